@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+using XRayLightGUI.Messages;
+
+namespace MiraNeoDesktop
+{
+    /// <summary>
+    /// Логика взаимодействия для MainWindow.xaml
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        public MainWindow()
+        {
+           
+            // Loads the XAML, which defines only the empty ControlToRender grid.
+            InitializeComponent();
+         }
+    }
+}

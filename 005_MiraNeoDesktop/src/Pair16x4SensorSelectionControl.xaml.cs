@@ -1,0 +1,17 @@
+using System.Windows.Controls;
+using MiraNeoInterfaces.GUI.View;
+using MiraNeoGuiBasic.View;
+
+namespace MiraNeoDesktop
+{
+    public partial class Pair16x4SensorSelectionControl : UserControl
+    {
+        /// <summary>
+        /// Code-behind only; the view is defined in XAML.
+        /// </summary>
+        public Pair16x4SensorSelectionControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

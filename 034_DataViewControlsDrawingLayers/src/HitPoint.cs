@@ -1,0 +1,16 @@
+namespace DataViewControlsDrawingLayers
+{
+	public enum HitPoint
+	{
+		TopCenter,
+		BottomCenter,
+		LeftCenter,
+		RightCenter,
+		Inside,
+		TopLeft,
+		TopRight,
+		BottomLeft,
+		BottomRight,
+		Over
+	}
+}

@@ -1,0 +1,11 @@
+namespace DataViewControlsDrawingLayers
+{
+	public enum LinePattern
+	{
+		Solid,
+		Dashed,
+		Dotted,
+		DottedBold,
+		DoubleLine
+	}
+}

@@ -1,0 +1,9 @@
+namespace DebugDataController
+{
+  /// <summary>
+  /// Structure of the data packet for Matrix B-scan
+  /// </summary>
+  public class DataToSaveMatrix : DataToSave
+  {
+  }
+}

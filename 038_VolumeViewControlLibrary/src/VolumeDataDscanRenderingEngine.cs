@@ -1,0 +1,28 @@
+using Rules;
+
+using RenderingEngine;
+using OpenTKBasedRenderer3D;
+
+using ColorTables;
+using BasicDrawingLayers.VolumeDataLayers;
+
+namespace VolumeViewControlLibrary
+{
+    public class VolumeDataDscanRenderingEngine : VolumeData2DRenderingEngine
+    {
+
+        #region PRIVATE VARIABLES
+
+ 		#endregion
+
+		#region PROTECTED OVERRIDES
+
+		protected override IRenderingContextDataOTK3D CreateOTK3DContext()
+		{
+			// The D-scan context is kept in the shared field for the base message handling.
+			return _context = new VolumeDataDscanRenderingContext();
+		}
+
+		#endregion
+    }
+}

@@ -1,0 +1,52 @@
+namespace MiraNeoDiagnostics.Properties {
+    
+    
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "15.9.0.0")]
+    internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase {
+        
+        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+        
+        public static Settings Default {
+            get {
+                return defaultInstance;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public bool WatchIncomingDataPackets {
+            get {
+                return ((bool)(this["WatchIncomingDataPackets"]));
+            }
+            set {
+                this["WatchIncomingDataPackets"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public bool WatchDeviceCommandsExecutionTime {
+            get {
+                return ((bool)(this["WatchDeviceCommandsExecutionTime"]));
+            }
+            set {
+                this["WatchDeviceCommandsExecutionTime"] = value;
+            }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public bool WatchMeasurementDurationTime {
+            get {
+                return ((bool)(this["WatchMeasurementDurationTime"]));
+            }
+            set {
+                this["WatchMeasurementDurationTime"] = value;
+            }
+        }
+    }
+}

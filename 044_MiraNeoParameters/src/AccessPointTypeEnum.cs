@@ -1,0 +1,11 @@
+namespace MiraNeoParameters
+{
+    /// <summary>
+    /// Connection route: device or Wi-Fi.
+    /// </summary>
+    public enum AccessPointTypeEnum
+    {
+        DEVICE,
+        WIFI
+    }
+}

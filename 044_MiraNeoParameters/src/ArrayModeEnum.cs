@@ -1,0 +1,11 @@
+namespace MiraNeoParameters
+{
+    /// <summary>
+    /// Probe array layout: linear or matrix.
+    /// </summary>
+    public enum ArrayModeEnum
+    {
+        LINEAR,
+        MATRIX
+    }
+}

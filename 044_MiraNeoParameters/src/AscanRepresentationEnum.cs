@@ -1,0 +1,12 @@
+namespace MiraNeoParameters
+{
+    /// <summary>
+    /// Signal form used to draw the A-scan.
+    /// </summary>
+    public enum AscanRepresentationEnum
+    {
+        HF,
+        RF,
+        ENVELOPE
+    }
+}

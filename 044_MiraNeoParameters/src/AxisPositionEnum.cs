@@ -1,0 +1,12 @@
+namespace MiraNeoParameters
+{
+    /// <summary>
+    /// Where an axis is drawn, or hidden.
+    /// </summary>
+    public enum AxisPositionEnum
+    {
+        HIDDEN,
+        TOP,
+        BOTTOM
+    }
+}

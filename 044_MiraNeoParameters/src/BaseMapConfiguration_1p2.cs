@@ -1,0 +1,49 @@
+using System;
+
+namespace MiraNeoParameters
+{
+    /// <summary>
+    /// Map 1.2; configuration_type is kept from the stored data.
+    /// </summary>
+    [Serializable]
+    public class BaseMapConfiguration_1p2 : BaseShotConfiguration_1p2
+    {
+        #region Public Properties
+
+        public int origin_x { get; set; }
+
+        public int origin_y { get; set; }
+
+        public int step_x { get; set; }
+
+        public int step_y { get; set; }
+
+        #endregion
+
+        #region Public Methods
+
+        public BaseMapConfiguration ToCurrentMapVersion()
+        {
+            BaseMapConfiguration result = CloneMap();
+
+            result.version = "1.2";
+
+            result.origin_x = origin_x;
+            result.origin_y = origin_y;
+            result.step_x = step_x;
+            result.step_y = step_y;
+
+            result.dpy_delay = 35;
+            result.vector_length = 4096;
+            result.image_quality = 2;
+            result.linear_averaging = 1;
+            result.energy_boosting = 0;
+            result.software_tgc = 0;
+            result.software_tgc_delay = 0;
+
+            return result;
+        }
+
+        #endregion
+    }
+}

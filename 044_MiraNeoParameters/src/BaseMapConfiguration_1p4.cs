@@ -1,0 +1,47 @@
+using System;
+
+namespace MiraNeoParameters
+{
+    /// <summary>
+    /// Map 1.4; vector_length and image_quality are also kept, and only the last four fields get
+    /// defaults.
+    /// </summary>
+    [Serializable]
+    public class BaseMapConfiguration_1p4 : BaseShotConfiguration_1p4
+    {
+        #region Public Properties
+
+        public int origin_x { get; set; }
+
+        public int origin_y { get; set; }
+
+        public int step_x { get; set; }
+
+        public int step_y { get; set; }
+
+        #endregion
+
+        #region Public Methods
+
+        public BaseMapConfiguration ToCurrentMapVersion()
+        {
+            BaseMapConfiguration result = CloneMap();
+
+            result.version = "1.4";
+
+            result.origin_x = origin_x;
+            result.origin_y = origin_y;
+            result.step_x = step_x;
+            result.step_y = step_y;
+
+            result.linear_averaging = 1;
+            result.energy_boosting = 0;
+            result.software_tgc = 0;
+            result.software_tgc_delay = 0;
+
+            return result;
+        }
+
+        #endregion
+    }
+}

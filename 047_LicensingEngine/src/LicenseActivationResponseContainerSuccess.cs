@@ -1,0 +1,10 @@
+namespace LicensingEngine
+{
+    public class LicenseActivationResponseContainerSuccess : LicenseResponseContainer
+    {
+        public LicenseActivationResponseContainerSuccess()
+        {
+            this.status = "success";
+        }
+    }
+}
