@@ -17,7 +17,7 @@ namespace MathLib
 
         #region Constructors
 
-        public Matrix4()
+        private Matrix4()
         {
         }
 

@@ -7,15 +7,14 @@ namespace MathLib
     /// </summary>
     public class Plane
     {
+        private readonly Point3 _point;
+        private readonly Vector3 _normal;
+
         public Plane(Point3 point, Vector3 normal)
         {
-            Point = point;
-            Normal = normal;
+            _point = point;
+            _normal = normal;
         }
-
-        public Point3 Point { get; set; }
-
-        public Vector3 Normal { get; set; }
 
         /// <summary>
         /// The point where the segment from p1 to p2 crosses the plane, ends included; null when
@@ -24,9 +23,9 @@ namespace MathLib
         public Point3 IntersectSegment(Point3 p1, Point3 p2)
         {
             Vector3 v = new Vector3(p1, p2);
-            double rq = Vector3.Dot(Normal, v);
+            double rq = Vector3.Dot(_normal, v);
             if (rq == 0) return null;
-            double k = Vector3.Dot(Normal, new Vector3(p1, Point)) / rq;
+            double k = Vector3.Dot(_normal, new Vector3(p1, _point)) / rq;
             if (k < 0 || k > 1) return null;
             return p1 + k * v;
         }

@@ -21,8 +21,7 @@ namespace MathLib
         public double Y { get; set; }
         public double Z { get; set; }
 
-        public double Magnitude         => Math.Sqrt(X * X + Y * Y + Z * Z);
-        public double MagnitudeSquared  => X * X + Y * Y + Z * Z;
+        public double Magnitude => Math.Sqrt(X * X + Y * Y + Z * Z);
 
         public Vector3 Normalized => Normalize(this);
 
