@@ -21,7 +21,7 @@ namespace LicensingEngine
         private const string STATUS_SUCCESS = "success";
         private const string STATUS_ERROR = "error";
 
-        public string BaseURL { get; set; } = "http://license.example/";
+        public string BaseURL { get; set; } = System.Configuration.ConfigurationManager.AppSettings["LicenseServerBaseURL"] ?? "http://license.example/";
 
         private Uri URIBase
         {
