@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using LicensingEngine;
+using Xunit;
+
+namespace MiraNeo.Tests
+{
+    /// <summary>
+    /// Starts the licence server stand-in on the loopback address of the LicenseServerBaseURL
+    /// setting in the test project's App.config.
+    /// </summary>
+    public class LicenceServerFixture : IDisposable
+    {
+        public LicenceServer.LicenceServer Server { get; } =
+            new LicenceServer.LicenceServer(System.Configuration.ConfigurationManager.AppSettings["LicenseServerBaseURL"]);
+
+        public LicenceServerFixture() => Server.Start();
+
+        public void Dispose() => Server.Dispose();
+    }
+
+    /// <summary>
+    /// Stores the licence text in a temporary file instead of the machine's isolated store.
+    /// </summary>
+    internal class TempFileStorage : IStorageHelper
+    {
+        public string Path { get; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), $"license-{Guid.NewGuid():N}.txt");
+        public void DeleteLicenseFile() => File.Delete(Path);
+        public string LoadLicensingInfo() => File.Exists(Path) ? File.ReadAllText(Path) : null;
+        public void SaveLicensingInfo(string textToSave) => File.WriteAllText(Path, textToSave);
+    }
+
+    public class LicensingTests : IClassFixture<LicenceServerFixture>, IDisposable
+    {
+        private const string Key = "ab12-cd34-ef56-gh78";
+
+        private readonly LicenceServerFixture _fixture;
+        private readonly TempFileStorage _storage = new TempFileStorage();
+        private readonly LicensingEngine.LicensingEngine _engine;
+
+        public LicensingTests(LicenceServerFixture fixture)
+        {
+            _fixture = fixture;
+            // Built as LicensingEngineBootStrapperMiraNeoDesktop (005) builds it: the base
+            // bootstrapper with a supported product; only the store is a temporary file.
+            _engine = new LicensingEngineBootStrapper
+            {
+                SupportedProduct = new LicensedProduct { ProductName = "Instrument", ProductNameAlias = "instrument", ProductId = 1 }
+            }.GetLicensingEngine();
+            ((LicensingDataManagement)_engine.DataManagement).StorageHelper = _storage;
+        }
+
+        public void Dispose() => _storage.DeleteLicenseFile();
+
+        private void StoreLicense() =>
+            _engine.SaveLicense(new LicensingLocalDetails
+            {
+                SerialNumber = Key,
+                ComputerID = SystemIdentifierGetter.SystemId,
+                DevicesSerialNumbers = new List<string> { "M1", "S1" },
+                LicenseFeatures = FeatureType.EBoosting
+            });
+
+        [Fact]
+        public async Task CheckWithoutStoredLicenseIsRefused()
+        {
+            Assert.Equal(ELicenseStatus.LicenseNotFound, await _engine.CheckLicense());
+        }
+
+        [Fact]
+        public async Task CheckOfStoredLicenseIsRefusedByServerAndKeepsIt()
+        {
+            StoreLicense();
+            var requests = _fixture.Server.RequestCount;
+
+            Assert.Equal(ELicenseStatus.GeneralError, await _engine.CheckLicense());
+            Assert.True(_fixture.Server.RequestCount > requests);
+            Assert.Equal(Key, _engine.LoadLicense().SerialNumber);
+        }
+
+        [Fact]
+        public async Task ActivationIsRefusedAndStoresNothing()
+        {
+            var requests = _fixture.Server.RequestCount;
+
+            Assert.Equal(ELicenseStatus.ProductNotFound, await _engine.ActivateLicense(Key));
+            Assert.True(_fixture.Server.RequestCount > requests);
+            Assert.False(File.Exists(_storage.Path));
+            Assert.Null(_engine.LoadLicense());
+        }
+
+        [Fact]
+        public async Task DeactivationRefusedByServerKeepsStoredLicense()
+        {
+            StoreLicense();
+
+            Assert.Equal(ELicenseStatus.GeneralError, await _engine.DeactivateLicense());
+            Assert.NotNull(_engine.LoadLicense());
+        }
+
+        [Fact]
+        public void StoredLicenseDetailsSurviveEncryptionOnlyWithTheSamePassword()
+        {
+            StoreLicense();
+            var stored = File.ReadAllText(_storage.Path);
+            Assert.DoesNotContain(Key, stored);
+
+            var loaded = _engine.LoadLicense();
+            Assert.Equal(Key, loaded.SerialNumber);
+            Assert.Equal(SystemIdentifierGetter.SystemId, loaded.ComputerID);
+            Assert.Equal(new[] { "M1", "S1" }, loaded.DevicesSerialNumbers);
+            Assert.Equal(FeatureType.EBoosting, loaded.LicenseFeatures);
+
+            var other = new Encryption<LicensingLocalDetails> { Password = "another machine" };
+            Assert.ThrowsAny<Exception>(() => other.Decrypt(stored));
+        }
+
+        [Theory]
+        [InlineData("ab12-cd34-ef56-gh78", "AB12CD34EF56GH78")]
+        [InlineData("AB12CD34EF56GH78", "AB12CD34EF56GH78")]
+        [InlineData("ab12-cd34-ef56-gh7", null)]
+        [InlineData("ab12-cd34-ef56-gh789", null)]
+        [InlineData("", null)]
+        [InlineData(null, null)]
+        public void TokenCorrectorRemovesDashesUppercasesAndWantsSixteenCharacters(string token, string expected)
+        {
+            Assert.Equal(expected, LicenseTokenCorrector.CorrectLicenseToken(token));
+        }
+    }
+}
