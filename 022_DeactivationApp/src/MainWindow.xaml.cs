@@ -56,28 +56,19 @@ namespace DeactivationApp
                 Log.Debug($"deactivator.Deactivate() returned status {status}");
                 switch (status)
                 {
-                    case LicensingEngine.ELicenseStatus.NotActivated:
+                    case LicensingEngine.ELicenseStatus.LicenseNotFound:
                         _viewModel.Status = "Deactivation failed: no license found on computer";
                         break;
 
-                    // Activated after a deactivation attempt leaves the status text at
-                    // "Deactivation is in progress".
-                    case LicensingEngine.ELicenseStatus.Activated:
-                        break;
-
-                    case LicensingEngine.ELicenseStatus.Deactivated:
+                    case LicensingEngine.ELicenseStatus.LicenseOk:
                         _viewModel.Status = "License is deactivated";
                         break;
 
-                    case LicensingEngine.ELicenseStatus.NoConnection:
+                    case LicensingEngine.ELicenseStatus.NoInternet:
                         _viewModel.Status = "Deactivation failed: no connection to licensing server";
                         break;
 
-                    case LicensingEngine.ELicenseStatus.EmptyResponse:
-                    case LicensingEngine.ELicenseStatus.InvalidResponse:
-                    case LicensingEngine.ELicenseStatus.ServerError:
-                    case LicensingEngine.ELicenseStatus.ZipOperationFailed:
-                    case LicensingEngine.ELicenseStatus.Unknown:
+                    case LicensingEngine.ELicenseStatus.GeneralError:
                         _viewModel.Status = $"Deactivation failed: error on deactivation: {status}";
                         break;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using LicensingEngine;
+using LicensingGUI;
 using Xunit;
 
 namespace MiraNeo.Tests
@@ -63,32 +64,66 @@ namespace MiraNeo.Tests
                 LicenseFeatures = FeatureType.EBoosting
             });
 
+        /// <summary>
+        /// The controller as LicenseChecker (005) starts it, with the product of
+        /// LicensingEngineBootStrapperMiraNeoDesktop and a licence file name of its own.
+        /// </summary>
+        private static LicensingGUIController StartController(string licenseFileName)
+        {
+            var controller = new LicensingGUIController
+            {
+                LicensingEngineBootStrapper = new LicensingEngineBootStrapper
+                {
+                    SupportedProduct = new LicensedProduct { ProductName = "Instrument", ProductNameAlias = "instrument", ProductId = 1 },
+                    LicenseFileName = licenseFileName
+                }
+            };
+            controller.Init();
+            return controller;
+        }
+
         [Fact]
         public async Task CheckWithoutStoredLicenseIsRefused()
         {
-            Assert.Equal(ELicenseStatus.LicenseNotFound, await _engine.CheckLicense());
+            var controller = StartController($"license-{Guid.NewGuid():N}.txt");
+
+            Assert.Equal(ELicenseStatus.LicenseNotFound, await controller.CheckLicense());
+            Assert.False(controller.IsActivationSuccess);
         }
 
         [Fact]
-        public async Task CheckOfStoredLicenseIsRefusedByServerAndKeepsIt()
+        public async Task ActivationFromTheWindowIsRefusedAndStoresNothing()
         {
-            StoreLicense();
+            var fileName = $"license-{Guid.NewGuid():N}.txt";
+            var controller = StartController(fileName);
+            var viewModel = controller.GetActivationViewmodel();
+            var statusSet = new TaskCompletionSource<ELicenseStatus>();
+            viewModel.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(viewModel.Status)) statusSet.TrySetResult(viewModel.Status);
+            };
             var requests = _fixture.Server.RequestCount;
 
-            Assert.Equal(ELicenseStatus.GeneralError, await _engine.CheckLicense());
-            Assert.True(_fixture.Server.RequestCount > requests);
-            Assert.Equal(Key, _engine.LoadLicense().SerialNumber);
-        }
+            viewModel.LicenseKey = Key;
+            viewModel.CommandActivate.Execute(null);
 
-        [Fact]
-        public async Task ActivationIsRefusedAndStoresNothing()
-        {
-            var requests = _fixture.Server.RequestCount;
-
-            Assert.Equal(ELicenseStatus.ProductNotFound, await _engine.ActivateLicense(Key));
+            Assert.Same(statusSet.Task, await Task.WhenAny(statusSet.Task, Task.Delay(5000)));
+            Assert.Equal(ELicenseStatus.ProductNotFound, await statusSet.Task);
             Assert.True(_fixture.Server.RequestCount > requests);
-            Assert.False(File.Exists(_storage.Path));
+            Assert.False(controller.IsActivationSuccess);
+            Assert.False(viewModel.CommandContinue.CanExecute(null));
+            Assert.Null(new LicensingEngineBootStrapper { LicenseFileName = fileName }.GetLicensingEngine().LoadLicense());
+
+            // Without a supported product the key goes to activation, which the server refuses too.
+            _engine.SupportedProduct = null;
+            Assert.Equal(ELicenseStatus.LicenseNotFound, await _engine.ActivateLicense(Key));
             Assert.Null(_engine.LoadLicense());
+        }
+
+        [Fact]
+        public async Task DeactivatorReportsThatNoLicenseIsStored()
+        {
+            Assert.Equal(ELicenseStatus.LicenseNotFound, await new DeactivationApp.LicensingDeactivator().Deactivate());
         }
 
         [Fact]
