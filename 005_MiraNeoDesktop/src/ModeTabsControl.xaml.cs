@@ -1,4 +1,3 @@
-using MiraNeoInterfaces.Basic.ViewModel;
 using System.Windows.Controls;
 
 namespace MiraNeoDesktop

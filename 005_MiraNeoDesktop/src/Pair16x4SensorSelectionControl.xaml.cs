@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using MiraNeoInterfaces.GUI.View;
 using MiraNeoGuiBasic.View;
 
 namespace MiraNeoDesktop

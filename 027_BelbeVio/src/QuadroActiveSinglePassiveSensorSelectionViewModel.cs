@@ -1,4 +1,4 @@
-using ValdeRexParameters;
+using MiraNeoParameters;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Input;

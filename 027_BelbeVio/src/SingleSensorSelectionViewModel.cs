@@ -1,5 +1,5 @@
-using ValdeRexParameters;
-using ValdeRexPopupControls;
+using MiraNeoParameters;
+using MiraNeoPopupControls;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Input;

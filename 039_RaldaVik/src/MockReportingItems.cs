@@ -1,4 +1,4 @@
-using ValdeRexInterfaces;
+using MiraNeoInterfaces;
 using ReportingEngine;
 using System.Collections.ObjectModel;
 

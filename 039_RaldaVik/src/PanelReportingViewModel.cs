@@ -1,6 +1,6 @@
 namespace RaldaVik
 {
-    using ValdeRexInterfaces;
+    using MiraNeoInterfaces;
     using ReportingEngine;
     using System;
     using System.Collections.ObjectModel;

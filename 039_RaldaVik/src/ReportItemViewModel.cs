@@ -1,6 +1,6 @@
 namespace RaldaVik
 {
-    using ValdeRexInterfaces;
+    using MiraNeoInterfaces;
     using System.Windows.Input;
     using System.Drawing;
     using WPFShared;
