@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -7,7 +8,7 @@ namespace WPFShared
     /// <summary>
     /// Base of the view models: tells the bound views which property changed.
     /// </summary>
-    public class ViewModelBase : INotifyPropertyChanged
+    public class ViewModelBase : INotifyPropertyChanged, IDisposable
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -26,6 +27,18 @@ namespace WPFShared
             field = value;
             OnPropertyChanged(propertyName);
             return true;
+        }
+
+        /// <summary>
+        /// Tells the views that every property may have changed, e.g. after the GUI language changed.
+        /// </summary>
+        public virtual void RefreshDataBindings()
+        {
+            OnPropertyChanged(string.Empty);
+        }
+
+        public virtual void Dispose()
+        {
         }
     }
 }
