@@ -280,6 +280,21 @@ namespace GraphicTypes
         }
 
         /// <summary>
+        /// Check if the point is in the RectS
+        /// </summary>
+        /// <param name="x">X coordinate</param>
+        /// <param name="y">Y coordinate</param>
+        /// <returns>
+        /// true if the point is in the RectS
+        /// false otherwise
+        /// </returns>
+        public bool Contains(double x, double y)
+        {
+            return x >= Math.Min(_left, _right) && x <= Math.Max(_left, _right)
+                && y >= Math.Min(_top, _bottom) && y <= Math.Max(_top, _bottom);
+        }
+
+        /// <summary>
         /// Inflate the RectS
         /// </summary>
         /// <param name="rect">RectS to inflate</param>
@@ -352,6 +367,35 @@ namespace GraphicTypes
             Union(rect.TopRight);
             Union(rect.BottomLeft);
             Union(rect.BottomRight);
+        }
+
+        /// <summary>
+        /// Union to Point
+        /// </summary>
+        /// <param name="point">Point</param>
+        public void Union(Point point)
+        {
+            if (Width < 0)
+            {
+                _left = Math.Max(_left, point.X);
+                _right = Math.Min(_right, point.X);
+            }
+            else
+            {
+                _left = Math.Min(_left, point.X);
+                _right = Math.Max(_right, point.X);
+            }
+
+            if (Height < 0)
+            {
+                _top = Math.Max(_top, point.Y);
+                _bottom = Math.Min(_bottom, point.Y);
+            }
+            else
+            {
+                _top = Math.Min(_top, point.Y);
+                _bottom = Math.Max(_bottom, point.Y);
+            }
         }
     }
 }
