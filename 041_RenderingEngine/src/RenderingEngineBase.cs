@@ -17,6 +17,14 @@ namespace RenderingEngine
 		bool IsVertical { set; }
 	}
 
+	/// <summary>
+	/// A 1D engine that renders to colour bytes, as the 1D data layers take it.
+	/// </summary>
+	public interface IRenderingEngine1DColorData
+		: IRenderingEngine1D<ColorData>
+	{
+	}
+
 	public interface IRenderingEngine<T> : IDisposable
 	{
 		void PushMessage(Message m, bool DoProcessImmediately);
