@@ -66,7 +66,7 @@ namespace Rules
 
         object _locker = new object();
 
-        public void CalculateTickSpacing(int pixelRange, double minimum, double maximum, bool usingNiceMinMax)
+        public void CalculateTickSpacing(int pixelRange, double minimum, double maximum, bool usingNiceMinMax = false)
         {
             lock (_locker)
             {

@@ -56,21 +56,21 @@ namespace SignalViewControlLibrary
             if (!_isInteractable)
                 return; //disabled
 
-            _Selected = SelectedPart.invalid;
+            _Selected = SelectedPart.None;
             Point point = pos.Item1;
             // Inside both hit areas the whole cross is dragged; otherwise only the line that was
             // hit.
             if (_hitAreaH.Contains(point) && _hitAreaV.Contains(point))
             {
-                _Selected = SelectedPart.cross;
+                _Selected = SelectedPart.All;
             }
             else if (_hitAreaV.Contains(point))
             {
-                _Selected = SelectedPart.vertical;
+                _Selected = SelectedPart.Vertical;
             }
             else if (_hitAreaH.Contains(point))
             {
-                _Selected = SelectedPart.horizontal;
+                _Selected = SelectedPart.Horizontal;
             }
         }
 

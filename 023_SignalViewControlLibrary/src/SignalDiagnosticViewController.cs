@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using DataViewControlLayering;
 using DataViewControlLayering.Zoom;
 using DataViewControlsDrawingLayers;
-using RenderingLayers;
 using WPFShared;
 
 namespace SignalViewControlLibrary

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Media;
 using DataViewControlsDrawingLayers;
-using RenderingLayers;
 using VisualControlElements;
 using WPFShared;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Media;
+using DataViewControlsDrawingLayers;
 using VisualControlElements;
 using WPFShared;
 using System.Collections.ObjectModel;
