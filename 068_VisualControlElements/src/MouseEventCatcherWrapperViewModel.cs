@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using System.Windows.Input;
 using WPFShared;
 
 namespace VisualControlElements
@@ -13,6 +12,11 @@ namespace VisualControlElements
     /// </summary>
     public class MouseEventCatcherWrapperViewModel : ViewModelBase
     {
+        /// <summary>
+        /// The buttons told apart (the view maps its MouseButton onto these).
+        /// </summary>
+        public enum Button { Left, Right, Middle }
+
         public event Action<Point> MouseLeftPressedDeltaEvent;
         public event Action<Point> MouseRightPressedDeltaEvent;
         public event Action<Point> MousePressedMoveEvent;
@@ -32,26 +36,26 @@ namespace VisualControlElements
         private bool _IsMiddlePressed;
         private Point _LastPosition;
 
-        public void MouseDown(MouseButton button, Point position, int clickCount)
+        public void MouseDown(Button button, Point position, int clickCount)
         {
             _LastPosition = position;
             switch (button)
             {
-                case MouseButton.Left:
+                case Button.Left:
                     _IsLeftPressed = true;
                     if (clickCount == 2)
                         MouseLeftDoubleClickEvent?.Invoke(position);
                     else
                         MouseLeftDownEvent?.Invoke(position);
                     break;
-                case MouseButton.Right:
+                case Button.Right:
                     _IsRightPressed = true;
                     if (clickCount == 2)
                         MouseRightDoubleClickEvent?.Invoke(position);
                     else
                         MouseRightDownEvent?.Invoke(position);
                     break;
-                case MouseButton.Middle:
+                case Button.Middle:
                     _IsMiddlePressed = true;
                     MouseMiddleDownEvent?.Invoke(position);
                     break;
@@ -73,20 +77,20 @@ namespace VisualControlElements
                 MouseHoverMoveEvent?.Invoke(position);
         }
 
-        public void MouseUp(MouseButton button, Point position)
+        public void MouseUp(Button button, Point position)
         {
             _LastPosition = position;
             switch (button)
             {
-                case MouseButton.Left:
+                case Button.Left:
                     _IsLeftPressed = false;
                     MouseLeftUpEvent?.Invoke(position);
                     break;
-                case MouseButton.Right:
+                case Button.Right:
                     _IsRightPressed = false;
                     MouseRightUpEvent?.Invoke(position);
                     break;
-                case MouseButton.Middle:
+                case Button.Middle:
                     _IsMiddlePressed = false;
                     break;
             }
