@@ -3,7 +3,10 @@ using System.Collections.Generic;
 
 namespace CommunicationShared
 {
-    public enum MessageType
+    /// <summary>
+    /// Shorter twin of MessageType (MessageType.cs); the engine and messages use MessageType.
+    /// </summary>
+    public enum MessageTypeShort
     {
         StartCommunication,
         StartPairCommunication,
