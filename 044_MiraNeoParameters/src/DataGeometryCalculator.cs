@@ -34,7 +34,7 @@ namespace MiraNeoParameters
 		/// <summary>
 		/// Without a matrix array, or with step N0, there is no Y extent, so the B-scan is flat.
 		/// </summary>
-		public int BscanSizeY_mm { get { return (_config.ArrayMode.Mode != ArrayModeEnum.MATRIX || _config.MatrixStep.Step == MatrixStepEnum.N0) ? 0 : 100; } }
+		public int BscanSizeY_mm { get { return (_config.ArrayMode.Mode != ArrayModeEnum.MATRIX || _config.MatrixStep.Step == MatrixSliceStepEnum.ZERO) ? 0 : 100; } }
 		/// <summary>
 		/// A zero size is replaced by 0.1 for the GL view so the volume is never zero thick.
 		/// </summary>
@@ -125,8 +125,8 @@ namespace MiraNeoParameters
 		{
 			get
 			{
-				// NOW and DEEP show only the cursor column, so the left edge follows the cursor.
-				if( _config.MapCompound.Compound == MapCompoundEnum.NOW || _config.MapCompound.Compound == MapCompoundEnum.DEEP )
+				// SINGLE and DEEP show only the cursor column, so the left edge follows the cursor.
+				if( _config.MapCompound.Compound == MapCompoundEnum.SINGLE || _config.MapCompound.Compound == MapCompoundEnum.DEEP )
 				{
 					return MapCursorPositionX_mm + _config.SectorPan.WindowLeft_mm;
 				}
@@ -156,7 +156,7 @@ namespace MiraNeoParameters
 			get
 			{
 				// In matrix mode the 100 mm B-scan depth is added to the stepped Y extent.
-				return (_config.ArrayMode.Mode != ArrayModeEnum.MATRIX || _config.MatrixStep.Step == MatrixStepEnum.N0) ? MapCountY * _config.MapStepY.Step :
+				return (_config.ArrayMode.Mode != ArrayModeEnum.MATRIX || _config.MatrixStep.Step == MatrixSliceStepEnum.ZERO) ? MapCountY * _config.MapStepY.Step :
 					(100 + MapCountY * _config.MapStepY.Step);
 			}
 		}
@@ -165,7 +165,7 @@ namespace MiraNeoParameters
 		/// <summary>
 		/// -50 is half the 100 mm matrix depth, matching BscanOriginY_mm.
 		/// </summary>
-		public float MapOriginYBack_mm { get { return (_config.ArrayMode.Mode != ArrayModeEnum.MATRIX || _config.MatrixStep.Step == MatrixStepEnum.N0) ? 0 : -50; } }
+		public float MapOriginYBack_mm { get { return (_config.ArrayMode.Mode != ArrayModeEnum.MATRIX || _config.MatrixStep.Step == MatrixSliceStepEnum.ZERO) ? 0 : -50; } }
 		public float MapOriginYFront_mm { get { return MapOriginYBack_mm + MapSizeY_mm; } }
 
 		public float MapSizeZ_mm { get { return _config.SectorZoom.WindowHeight_mm; } }
@@ -176,7 +176,7 @@ namespace MiraNeoParameters
 			get
 			{
 				// In matrix mode, slices per map step; for example 10 mm over 2 mm slices gives 5.
-				return (_config.ArrayMode.Mode != ArrayModeEnum.MATRIX || _config.MatrixStep.Step == MatrixStepEnum.N0) ? 1 :
+				return (_config.ArrayMode.Mode != ArrayModeEnum.MATRIX || _config.MatrixStep.Step == MatrixSliceStepEnum.ZERO) ? 1 :
 					(int)Math.Round(_config.MapStepY.Step / _config.MatrixStep.Step_mm);
 			}
 		}

@@ -953,7 +953,7 @@ namespace MiraNeoParameters
       // FeaturesContainer must be assigned before CreateParameters is called, because this line
       // and the later license checks dereference it. If it is null, creation stops partway and
       // leaves the earlier fields set and the later ones null.
-      DebugMeasurement = new DebugMeasurementItem(FeaturesContainer.HasFeature(FeatureType.DebugMeasurement)) { IsExpert = true };
+      DebugMeasurement = new DebugMeasurementItem(FeaturesContainer.HasFeature(FeatureType.Developer)) { IsExpert = true };
       Benchmark = new BenchmarkItem() { IsExpert = true };
       // Unlike its neighbours, TimeContainer is a container rather than an item and gets no
       // IsExpert flag.
@@ -968,9 +968,9 @@ namespace MiraNeoParameters
       
       ColorGain = new ColorGainItem();
 
-      // The licensed HarmonyWavesOption is read once, at creation. Granting or revoking the
+      // The licensed EBoosting feature is read once, at creation. Granting or revoking the
       // license later does not change this item until the set is rebuilt.
-      VectorLength = new VectorLengthCombinedItem(FeaturesContainer.HasFeature(FeatureType.HarmonyWavesOption));
+      VectorLength = new VectorLengthCombinedItem(FeaturesContainer.HasFeature(FeatureType.EBoosting));
       Amplification = new AmplificationItem() { IsExpert = true };
       AnalogGain = new AnalogGainItem();
       HardwareTGC = new HardwareTGCItem();
@@ -995,8 +995,8 @@ namespace MiraNeoParameters
       // The matrix step is both expert-only and locked, so it keeps its default value through this
       // item.
       MatrixStep = new MatrixSliceStepItem() { IsExpert = true, IsChangable = false };
-      // SectorZoom gets the same HarmonyWavesOption flag as VectorLength, read at the same moment.
-      SectorZoom = new SectorZoomItem(FeaturesContainer.HasFeature(FeatureType.HarmonyWavesOption));
+      // SectorZoom gets the same EBoosting flag as VectorLength, read at the same moment.
+      SectorZoom = new SectorZoomItem(FeaturesContainer.HasFeature(FeatureType.EBoosting));
       // SectorPan takes the SectorZoom instance, so SectorZoom must be created first. Replacing
       // SectorZoom afterwards leaves SectorPan bound to the old instance.
       SectorPan = new SectorPanItem(SectorZoom);
