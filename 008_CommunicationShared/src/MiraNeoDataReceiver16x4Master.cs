@@ -115,15 +115,13 @@ namespace CommunicationShared
          */
         override protected void ProcessAscan(int index, int dataSize)
         {
-            // 32 vectors of 8192 samples; the master fills only the even 8-vector blocks (0, 2, 4,
+            // 64 vectors of DataHelper.MAX_VECTOR_LENGTH samples, the stride of _sortedData; the master fills only the even 8-vector blocks (0, 2, 4,
             // 6), and the odd ones stay zero.
-            short[] singleAscan = new short[8192 * 32];
-            int vectorSize = 8192;
+            short[] singleAscan = new short[DataHelper.MAX_VECTOR_LENGTH * 64];
+            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
             int blockSize = 8 * vectorSize;
             for(int sourceId = 0; sourceId < 4; ++sourceId)
             {
-                // BlockCopy counts bytes while the arrays are short, so blockSize bytes cover only
-                // half of a block's samples: 8 * 8192 bytes = 32768 shorts.
                 System.Buffer.BlockCopy(_sortedData, sourceId * blockSize, singleAscan, sourceId * 2 * blockSize, blockSize);
             }
 
@@ -151,7 +149,7 @@ namespace CommunicationShared
 
             // Data arrangement
             int destIndex = (index * (31 - index)) / 2;
-            int vectorSize = 8192;
+            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
             for(int vectorIndex = 0; vectorIndex < (8 - index - 1); ++vectorIndex)
             {
                 // Offsets and lengths are in bytes because BlockCopy counts bytes, not shorts.
@@ -180,7 +178,7 @@ namespace CommunicationShared
 
             // Data arrangement
             int destIndex = (index * (31 - index)) / 2;
-            int vectorSize = 8192;
+            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
             for(int vectorIndex = 0; vectorIndex < (8 - index - 1); ++vectorIndex)
             { 
                 System.Buffer.BlockCopy(_sortedData, vectorIndex * vectorSize, _linearData, destIndex * vectorSize, vectorSize);
@@ -217,7 +215,7 @@ namespace CommunicationShared
 
             // Data arrangement
             int destIndex = (b * (31 - b)) / 2;
-            int vectorSize = 8192;
+            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
             for(int vectorIndex = 0; vectorIndex < (8 - b - 1); ++vectorIndex)
             { 
                 System.Buffer.BlockCopy(_sortedData, vectorIndex * vectorSize, golayData, destIndex * vectorSize, vectorSize);
@@ -247,7 +245,7 @@ namespace CommunicationShared
             index -= _speedShotCount;       // Patch the index to account for speed data
 
             _matrixDataSize += dataSize;       // Will be used in processing the measurement data
-            int vectorSize = 8192;
+            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
 
             // Shots fall into ranges; within each range the 32 received vectors are split across
             // the regions of _MatrixArrayOffsets for that row.
@@ -335,7 +333,7 @@ namespace CommunicationShared
             // Packs into a smaller triangle: shot i writes 7 - i vectors from i * (15 - i) / 2,
             // e.g. 0, 7, 13.
             int destIndex = (index * (15 - index)) / 2;
-            int vectorSize = 8192;
+            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
             for(int vectorIndex = 0; vectorIndex < (8 - index - 1); ++vectorIndex)
             { 
                 System.Buffer.BlockCopy(_sortedData, vectorIndex * vectorSize, _lausSwBasicData, destIndex * vectorSize, vectorSize);
@@ -362,7 +360,7 @@ namespace CommunicationShared
 
             // Data arrangement
             int destIndex = (shotIndex * (15 - shotIndex)) / 2;
-            int vectorSize = 8192;
+            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
             for(int vectorIndex = 0; vectorIndex < (8 - shotIndex - 1); ++vectorIndex)
             {
                 System.Buffer.BlockCopy(_sortedData, vectorIndex * vectorSize, golayData, destIndex * vectorSize, vectorSize);
@@ -385,7 +383,7 @@ namespace CommunicationShared
         {
             // Data arrangement
             int destIndex = (index * (31 - index)) / 2;
-            int vectorSize = 8192;
+            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
             for(int vectorIndex = 0; vectorIndex < (8 - index - 1); ++vectorIndex)
             { 
                 System.Buffer.BlockCopy(_sortedData, vectorIndex * vectorSize, _linearData, destIndex * vectorSize, vectorSize);
@@ -412,7 +410,7 @@ namespace CommunicationShared
 
             // Data arrangement
             int destIndex = (shotIndex * (31 - shotIndex)) / 2;
-            int vectorSize = 8192;
+            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
             for(int vectorIndex = 0; vectorIndex < (8 - shotIndex - 1); ++vectorIndex)
             {
                 System.Buffer.BlockCopy(_sortedData, vectorIndex * vectorSize, golayData, destIndex * vectorSize, vectorSize);
