@@ -146,6 +146,56 @@ namespace MiraNeo.Tests
         }
 
         [Fact]
+        public void ShortPressOnTheProbeButtonStartsAShotOnBothProbes()
+        {
+            Assert.True(Connect16x4());
+            var pressed = new ManualResetEventSlim();
+            _engine.ButtonShortPressEvent += () => pressed.Set();
+            // Button messages are listened to once a measuring state was set.
+            _engine.PushMessage(new SetMeasuringStateMessage(0));
+            WaitForCommand(_pair.Master, "SET MEASURING STATE 0");
+
+            _pair.Master.PressButton();
+
+            Assert.True(pressed.Wait(Timeout), "no ButtonShortPressEvent");
+            WaitForCommand(_pair.Slave, "SET BUTTON 1");
+            WaitForCommand(_pair.Master, "SET BUTTON 1");
+        }
+
+        [Fact]
+        public void DiagnosticInfoReportsTheDeviceErrorFlagsAsStates()
+        {
+            Assert.True(Connect16x4());
+            DiagnosticInfo info = null;
+            var received = new ManualResetEventSlim();
+            _engine.DiagnosticInfoEvent += i => { info = i; received.Set(); };
+
+            _engine.PushMessage(new GetDiagnosticInfoMessage(true));
+
+            Assert.True(received.Wait(Timeout), "no DiagnosticInfoEvent");
+            Assert.True(info.AVState);          // the device answered "AV ERROR" with NO
+            Assert.True(info.CalibrationState);
+            Assert.True(info.INA2State);
+            Assert.Equal("5010", info.INA2Voltage_mV);
+            Assert.Equal("2100", info.CalibrationMax_m5[31]);
+        }
+
+        [Fact]
+        public void IdentityEngineReadsTheSignatureOfAProbeAndMakesItBlink()
+        {
+            var identity = new MiraNeoIdentityEngine();
+
+            Assert.True(identity.GetDeviceSignature(SlaveAddress, out string sn, out string mac, out string version));
+            Assert.Equal("00000002", sn);
+            Assert.Equal("02:00:00:00:00:03", mac);
+            Assert.Equal(SupportedDeviceVersion.Version, version);
+
+            Assert.True(identity.Show(MasterAddress));
+            WaitForCommand(_pair.Master, "SET BLINK");
+            Assert.False(identity.GetDeviceSignature("127.0.6.9", out sn, out mac, out version));
+        }
+
+        [Fact]
         public void RefusedConnectionIsReportedAsNotConnected()
         {
             // Nothing listens on this slave address, so the pair is not driven.
