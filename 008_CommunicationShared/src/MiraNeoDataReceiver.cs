@@ -215,7 +215,7 @@ namespace CommunicationShared
             int count = 0;
             count += _noiseCheckCount * 32;
             count += 32 * 32;
-            _sensorCheckData = new short[count * DataHelper.MAX_VECTOR_LENGTH];
+            _sensorCheckData = new short[count * DataHelper.SORTED_VECTOR_LENGTH];
         }
 
         protected void CreateAscanMetrologyDataArray()
@@ -226,26 +226,26 @@ namespace CommunicationShared
 
         protected void CreateSpeedDataArray()
         {
-            _speedData = new short[_linearVectorCount * DataHelper.MAX_VECTOR_LENGTH];
+            _speedData = new short[_linearVectorCount * DataHelper.SORTED_VECTOR_LENGTH];
             _speedDataSize = 0;
         }
 
         protected void CreateLinearDataArray()
         {
-            _linearData = new short[_linearVectorCount * DataHelper.MAX_VECTOR_LENGTH];
+            _linearData = new short[_linearVectorCount * DataHelper.SORTED_VECTOR_LENGTH];
             _linearDataSize = 0;
         }
 
         protected void CreateGolayDataArrays()
         {
-            _golayAData = new short[_linearVectorCount * DataHelper.MAX_VECTOR_LENGTH];
-            _golayBData = new short[_linearVectorCount * DataHelper.MAX_VECTOR_LENGTH];
+            _golayAData = new short[_linearVectorCount * DataHelper.SORTED_VECTOR_LENGTH];
+            _golayBData = new short[_linearVectorCount * DataHelper.SORTED_VECTOR_LENGTH];
             _golayDataSize = 0;
         }
 
         protected void CreateMatrixDataArray()
         {
-            _matrixData = new short[_matrixVectorCount * DataHelper.MAX_VECTOR_LENGTH];
+            _matrixData = new short[_matrixVectorCount * DataHelper.SORTED_VECTOR_LENGTH];
             _matrixDataSize = 0;
         }
 
@@ -354,8 +354,9 @@ namespace CommunicationShared
                 SetDataAsSorted(buffer, vectorCount, vectorLength);
 
             if (dataType == DataTypeEnum.AscanLinear || dataType == DataTypeEnum.AscanMatrix ||
-                dataType == DataTypeEnum.SensorCheck ||
-                dataType == DataTypeEnum.LausPlainBasic || dataType == DataTypeEnum.LausPlainGolay)
+                dataType == DataTypeEnum.SensorCheck)
+                SetDataAsNotSorted(buffer, vectorLength, DataHelper.SORTED_VECTOR_LENGTH);
+            if (dataType == DataTypeEnum.LausPlainBasic || dataType == DataTypeEnum.LausPlainGolay)
                 SetDataAsNotSorted(buffer, vectorLength, DataHelper.MAX_VECTOR_LENGTH);
             OnSaveSortedData(dataType, dataIndex);
 
@@ -389,12 +390,12 @@ namespace CommunicationShared
                 OnFirstSectorBlockReceived();
             if (index < _noiseCheckCount)
             {
-                int length = 32 * DataHelper.MAX_VECTOR_LENGTH * 2;
+                int length = 32 * DataHelper.SORTED_VECTOR_LENGTH * 2;
                 Buffer.BlockCopy(_sortedData, 0, _sensorCheckData, index * length, length);
             }
             else
             {
-                int length = 32 * DataHelper.MAX_VECTOR_LENGTH * 2;
+                int length = 32 * DataHelper.SORTED_VECTOR_LENGTH * 2;
                 Buffer.BlockCopy(_sortedData, 0, _sensorCheckData, index * length, length);
             }
             if (index == _sensorCheckCount - 1)
@@ -499,7 +500,7 @@ namespace CommunicationShared
                 int tailLength = 256;
                 Array.Clear(_sortedData, 0, _sortedData.Length);
                 int copy_shorts_count = vectorLength * 2;
-                int vectorLengthDst = DataHelper.MAX_VECTOR_LENGTH * 2;
+                int vectorLengthDst = DataHelper.SORTED_VECTOR_LENGTH * 2;
                 int j = 0;
                 int k = 0;
                 int t = vectorLength * 2;
@@ -550,8 +551,8 @@ namespace CommunicationShared
 
         protected override void ProcessAscan(int index, int dataSize)
         {
-            short[] ascanData = new short[32 * DataHelper.MAX_VECTOR_LENGTH];
-            int lineSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            short[] ascanData = new short[32 * DataHelper.SORTED_VECTOR_LENGTH];
+            int lineSize = DataHelper.SORTED_VECTOR_LENGTH * 2;
             Buffer.BlockCopy(_sortedData, 0, ascanData, 0, 32 * lineSize);
             OnAscanAnalysisDataReady(ascanData, 0);
         }
@@ -570,7 +571,7 @@ namespace CommunicationShared
                 _speedDataSize += dataSize;
 
             int speedIndex = index * (2 * 8 - 2 - index + 1) / 2;
-            int lineSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            int lineSize = DataHelper.SORTED_VECTOR_LENGTH * 2;
             for (int i = 0; i < 8 - index - 1; i++)
             {
                 Buffer.BlockCopy(_sortedData, i * lineSize, _speedData, speedIndex * lineSize, lineSize);
@@ -589,7 +590,7 @@ namespace CommunicationShared
             index -= _speedShotCount;
             _linearDataSize += dataSize;
             int linearIndex = index * (2 * 8 - 2 - index + 1) / 2;
-            int lineSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            int lineSize = DataHelper.SORTED_VECTOR_LENGTH * 2;
             for (int i = 0; i < 8 - index - 1; i++)
             {
                 Buffer.BlockCopy(_sortedData, i * lineSize, _linearData, linearIndex * lineSize, lineSize);
@@ -617,7 +618,7 @@ namespace CommunicationShared
             var dstArray = dstArrayIndex == 0 ? _golayAData : _golayBData;
             var shotIndex = index % _linearShotCount;
             int golayViewIndex = shotIndex * (2 * 8 - 2 - shotIndex + 1) / 2;
-            int lineSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            int lineSize = DataHelper.SORTED_VECTOR_LENGTH * 2;
             for (int i = 0; i < 8 - shotIndex - 1; i++)
             {
                 Buffer.BlockCopy(_sortedData, i * lineSize, dstArray, golayViewIndex * lineSize, lineSize);
@@ -642,7 +643,7 @@ namespace CommunicationShared
             index -= _speedShotCount;
             _matrixDataSize += dataSize;
             int matrixIndex = index * (32 * 2 - 2 - index + 1) / 2;
-            int lineSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            int lineSize = DataHelper.SORTED_VECTOR_LENGTH * 2;
             for (int i = 0; i < 32 - index - 1; i++)
             {
                 Buffer.BlockCopy(_sortedData, i * lineSize, _matrixData, matrixIndex * lineSize, lineSize);
@@ -664,7 +665,7 @@ namespace CommunicationShared
                 OnFirstSectorBlockReceived();
             if (index < _metrologyLastInd)
             {
-                int lineSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+                int lineSize = DataHelper.SORTED_VECTOR_LENGTH * 2;
                 Buffer.BlockCopy(_sortedData, 0, _ascanMetrologyData, index * lineSize, lineSize);
             }
             else

@@ -115,13 +115,15 @@ namespace CommunicationShared
          */
         override protected void ProcessAscan(int index, int dataSize)
         {
-            // 64 vectors of DataHelper.MAX_VECTOR_LENGTH samples, the stride of _sortedData; the master fills only the even 8-vector blocks (0, 2, 4,
+            // 32 vectors of 8192 samples; the master fills only the even 8-vector blocks (0, 2, 4,
             // 6), and the odd ones stay zero.
-            short[] singleAscan = new short[DataHelper.MAX_VECTOR_LENGTH * 64];
-            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            short[] singleAscan = new short[8192 * 32];
+            int vectorSize = 8192;
             int blockSize = 8 * vectorSize;
             for(int sourceId = 0; sourceId < 4; ++sourceId)
             {
+                // BlockCopy counts bytes while the arrays are short, so blockSize bytes cover only
+                // half of a block's samples: 8 * 8192 bytes = 32768 shorts.
                 System.Buffer.BlockCopy(_sortedData, sourceId * blockSize, singleAscan, sourceId * 2 * blockSize, blockSize);
             }
 
@@ -149,7 +151,7 @@ namespace CommunicationShared
 
             // Data arrangement
             int destIndex = (index * (31 - index)) / 2;
-            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            int vectorSize = 8192;
             for(int vectorIndex = 0; vectorIndex < (8 - index - 1); ++vectorIndex)
             {
                 // Offsets and lengths are in bytes because BlockCopy counts bytes, not shorts.
@@ -178,7 +180,7 @@ namespace CommunicationShared
 
             // Data arrangement
             int destIndex = (index * (31 - index)) / 2;
-            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            int vectorSize = 8192;
             for(int vectorIndex = 0; vectorIndex < (8 - index - 1); ++vectorIndex)
             { 
                 System.Buffer.BlockCopy(_sortedData, vectorIndex * vectorSize, _linearData, destIndex * vectorSize, vectorSize);
@@ -215,7 +217,7 @@ namespace CommunicationShared
 
             // Data arrangement
             int destIndex = (b * (31 - b)) / 2;
-            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            int vectorSize = 8192;
             for(int vectorIndex = 0; vectorIndex < (8 - b - 1); ++vectorIndex)
             { 
                 System.Buffer.BlockCopy(_sortedData, vectorIndex * vectorSize, golayData, destIndex * vectorSize, vectorSize);
@@ -245,7 +247,7 @@ namespace CommunicationShared
             index -= _speedShotCount;       // Patch the index to account for speed data
 
             _matrixDataSize += dataSize;       // Will be used in processing the measurement data
-            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            int vectorSize = 8192;
 
             // Shots fall into ranges; within each range the 32 received vectors are split across
             // the regions of _MatrixArrayOffsets for that row.
@@ -333,7 +335,7 @@ namespace CommunicationShared
             // Packs into a smaller triangle: shot i writes 7 - i vectors from i * (15 - i) / 2,
             // e.g. 0, 7, 13.
             int destIndex = (index * (15 - index)) / 2;
-            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            int vectorSize = 8192;
             for(int vectorIndex = 0; vectorIndex < (8 - index - 1); ++vectorIndex)
             { 
                 System.Buffer.BlockCopy(_sortedData, vectorIndex * vectorSize, _lausSwBasicData, destIndex * vectorSize, vectorSize);
@@ -360,7 +362,7 @@ namespace CommunicationShared
 
             // Data arrangement
             int destIndex = (shotIndex * (15 - shotIndex)) / 2;
-            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            int vectorSize = 8192;
             for(int vectorIndex = 0; vectorIndex < (8 - shotIndex - 1); ++vectorIndex)
             {
                 System.Buffer.BlockCopy(_sortedData, vectorIndex * vectorSize, golayData, destIndex * vectorSize, vectorSize);
@@ -383,7 +385,7 @@ namespace CommunicationShared
         {
             // Data arrangement
             int destIndex = (index * (31 - index)) / 2;
-            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            int vectorSize = 8192;
             for(int vectorIndex = 0; vectorIndex < (8 - index - 1); ++vectorIndex)
             { 
                 System.Buffer.BlockCopy(_sortedData, vectorIndex * vectorSize, _linearData, destIndex * vectorSize, vectorSize);
@@ -410,7 +412,7 @@ namespace CommunicationShared
 
             // Data arrangement
             int destIndex = (shotIndex * (31 - shotIndex)) / 2;
-            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            int vectorSize = 8192;
             for(int vectorIndex = 0; vectorIndex < (8 - shotIndex - 1); ++vectorIndex)
             {
                 System.Buffer.BlockCopy(_sortedData, vectorIndex * vectorSize, golayData, destIndex * vectorSize, vectorSize);

@@ -116,8 +116,8 @@ namespace CommunicationShared
          */
         override protected void ProcessAscan(int index, int dataSize)
         {
-            short[] singleAscan = new short[DataHelper.MAX_VECTOR_LENGTH * 64];
-            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            short[] singleAscan = new short[8192 * 32];
+            int vectorSize = 8192;
             int blockSize = 8 * vectorSize;
             for(int sourceId = 0; sourceId < 4; ++sourceId)
             {
@@ -162,7 +162,7 @@ namespace CommunicationShared
                 destIndex = 92 + (index * (15 - index)) / 2;
             }
 
-            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            int vectorSize = 8192;
             for(int vectorIndex = 0; vectorIndex < nbVectors; ++vectorIndex)
             {
                 System.Buffer.BlockCopy(_sortedData, vectorIndex * vectorSize, _speedData, destIndex * vectorSize, vectorSize);
@@ -202,7 +202,7 @@ namespace CommunicationShared
                 destIndex = 92 + (subIndex * (15 - subIndex)) / 2;
             }
 
-            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            int vectorSize = 8192;
             for(int vectorIndex = 0; vectorIndex < nbVectors; ++vectorIndex)
             {
                 System.Buffer.BlockCopy(_sortedData, vectorIndex * vectorSize, _linearData, destIndex * vectorSize, vectorSize);
@@ -252,7 +252,7 @@ namespace CommunicationShared
                 destIndex = 92 + (subIndex * (15 - subIndex)) / 2;
             }
 
-            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            int vectorSize = 8192;
             for(int vectorIndex = 0; vectorIndex < nbVectors; ++vectorIndex)
             {
                 System.Buffer.BlockCopy(_sortedData, vectorIndex * vectorSize, golayData, destIndex * vectorSize, vectorSize);
@@ -281,7 +281,7 @@ namespace CommunicationShared
             index -= _speedShotCount;       // Patch the index to account for speed data
 
             _matrixDataSize += dataSize;       // Will be used in processing the measurement data
-            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            int vectorSize = 8192;
 
             // Shots 0 to 7 write 8 vectors into each of the four regions; the following ranges
             // alternate between trimmed and full rows and drop one region each time.
@@ -386,7 +386,7 @@ namespace CommunicationShared
                 destIndex = 92 + (subIndex * (15 - subIndex)) / 2;
             }
 
-            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            int vectorSize = 8192;
             for(int vectorIndex = 0; vectorIndex < nbVectors; ++vectorIndex)
             {
                 System.Buffer.BlockCopy(_sortedData, vectorIndex * vectorSize, _linearData, destIndex * vectorSize, vectorSize);
@@ -422,7 +422,7 @@ namespace CommunicationShared
                 destIndex = 92 + (subIndex * (15 - subIndex)) / 2;
             }
 
-            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            int vectorSize = 8192;
             for(int vectorIndex = 0; vectorIndex < nbVectors; ++vectorIndex)
             {
                 System.Buffer.BlockCopy(_sortedData, vectorIndex * vectorSize, golayData, destIndex * vectorSize, vectorSize);
@@ -443,8 +443,8 @@ namespace CommunicationShared
         override protected void ProcessLausPlainBasic(int index)
         {
             // Data for only one shot. Be careful the SlaveGate will be reset as soon as the block is received
-            short[] singleData = new short[DataHelper.MAX_VECTOR_LENGTH * 32];  //! Attention une seule shot pour cette mesure
-            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            short[] singleData = new short[8192 * 16];  //! Attention une seule shot pour cette mesure
+            int vectorSize = 8192;
             for(int vectorIndex = 0; vectorIndex < 32; ++vectorIndex)
             {
                 System.Buffer.BlockCopy(_sortedData, vectorIndex * vectorSize, singleData, vectorIndex * vectorSize, vectorSize);
@@ -456,7 +456,7 @@ namespace CommunicationShared
 
         override protected void ProcessLausPlainGolay(int index)
         {
-            int vectorSize = DataHelper.MAX_VECTOR_LENGTH * 2;
+            int vectorSize = 8192;
             // The Golay plain pair is two single blocks: block 0 is kept in _lausSingleDataArray
             // until block 1 arrives, and then both are published.
             if(index == 0)
@@ -468,7 +468,7 @@ namespace CommunicationShared
             }
             else
             {
-                short[] singleData = new short[DataHelper.MAX_VECTOR_LENGTH * 32];  //! Attention une seule shot pour cette mesure
+                short[] singleData = new short[8192 * 16];  //! Attention une seule shot pour cette mesure
                 for(int vectorIndex = 0; vectorIndex < 32; ++vectorIndex)
                 {
                     System.Buffer.BlockCopy(_sortedData, vectorIndex * vectorSize, singleData, vectorIndex * vectorSize, vectorSize);

@@ -70,8 +70,13 @@ namespace DeviceEmulator
         /// <summary>A short press of the device's button, sent on the button port.</summary>
         public void PressButton()
         {
-            NetworkStream stream;
-            lock (_lock) stream = _buttonStream;
+            NetworkStream stream = null;
+            // The program may still be connecting its button port.
+            for (int i = 0; i < 200 && stream == null; i++)
+            {
+                lock (_lock) stream = _buttonStream;
+                if (stream == null) Thread.Sleep(10);
+            }
             var bytes = Encoding.ASCII.GetBytes(MainButtonCommands.SET_BUTTON_SHORT_PRESS);
             stream?.Write(bytes, 0, bytes.Length);
         }
@@ -210,10 +215,14 @@ namespace DeviceEmulator
             {
                 try
                 {
+                    NetworkStream stream = null;
+                    for (int i = 0; i < 200 && stream == null; i++)
+                    {
+                        lock (_lock) stream = _dataStream;
+                        if (stream == null) Thread.Sleep(10);
+                    }
                     foreach (var block in MeasurementBlocks.For(MainState, state, VectorLength))
                     {
-                        NetworkStream stream;
-                        lock (_lock) stream = _dataStream;
                         if (stream == null || !_running) return;
                         var bytes = Encode(block);
                         stream.Write(bytes, 0, bytes.Length);

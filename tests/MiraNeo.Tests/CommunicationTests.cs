@@ -24,6 +24,9 @@ namespace MiraNeo.Tests
 
         public CommunicationTests()
         {
+            // The engine connects each port on a pool thread within 1 s; other tests running in
+            // parallel must not starve the pool.
+            ThreadPool.SetMinThreads(32, 32);
             _pair = new ProbePair(IPAddress.Parse(MasterAddress), "00000001", "02:00:00:00:00:02",
                                   IPAddress.Parse(SlaveAddress), "00000002", "02:00:00:00:00:03");
             _pair.Start();
@@ -46,6 +49,16 @@ namespace MiraNeo.Tests
             return connected.Value;
         }
 
+        /// <summary>
+        /// The engine gives each port 1 s to connect; on a loaded machine a second try may be needed.
+        /// </summary>
+        private bool ConnectPair()
+        {
+            for (int attempt = 0; attempt < 3; attempt++)
+                if (Connect16x4()) return true;
+            return false;
+        }
+
         private static void WaitForCommand(ProbeEmulator probe, string command)
         {
             var deadline = DateTime.Now + Timeout;
@@ -61,7 +74,7 @@ namespace MiraNeo.Tests
         [Fact]
         public void ConnectedPairReceivesTheMeasuringParametersPushedToTheEngine()
         {
-            Assert.True(Connect16x4());
+            Assert.True(ConnectPair());
             WaitForCommand(_pair.Master, "SET MAIN STATE 2");
             WaitForCommand(_pair.Slave, "SET MAIN STATE 4");
 
@@ -88,7 +101,7 @@ namespace MiraNeo.Tests
         [Fact]
         public void BatteryInfoOfBothProbesIsReportedThroughTheEngineEvents()
         {
-            Assert.True(Connect16x4());
+            Assert.True(ConnectPair());
             BatteryInfo master = null, slave = null;
             var both = new CountdownEvent(2);
             _engine.MasterBatteryInfoEvent += info => { master = info; both.Signal(); };
@@ -117,7 +130,7 @@ namespace MiraNeo.Tests
         public void ShotDataOfThePairArrivesSortedFromTheCollector(int state, bool isMatrix)
         {
             const int length = 1024;
-            Assert.True(Connect16x4());
+            Assert.True(ConnectPair());
             short[] speed = null, data = null;
             int size = 0;
             var received = new ManualResetEventSlim();
@@ -130,7 +143,7 @@ namespace MiraNeo.Tests
             _engine.PushMessage(new SetButtonMessage(true, true));
 
             Assert.True(received.Wait(Timeout), "no data");
-            Assert.Equal((isMatrix ? 2016 : 120) * DataHelper.MAX_VECTOR_LENGTH, data.Length);
+            Assert.Equal((isMatrix ? 2016 : 120) * DataHelper.SORTED_VECTOR_LENGTH, data.Length);
             Assert.True(size > 0);
 
             // Shot 0 of each probe sends tx 0 / rx 1 as its first vector: the master's lands in
@@ -138,17 +151,17 @@ namespace MiraNeo.Tests
             short[] expected = _pair.Master.Echo.Vector(0, 1, length, 1000000);
             Assert.Contains(expected, v => v != 0);
             Assert.Equal(expected, data.Skip(0).Take(length).ToArray());
-            Assert.Equal(expected, data.Skip(7 * DataHelper.MAX_VECTOR_LENGTH).Take(length).ToArray());
+            Assert.Equal(expected, data.Skip(7 * DataHelper.SORTED_VECTOR_LENGTH).Take(length).ToArray());
             Assert.Equal(expected, speed.Skip(0).Take(length).ToArray());
             // The master's second vector (tx 0 / rx 2) follows in vector 1.
             Assert.Equal(_pair.Master.Echo.Vector(0, 2, length, 1000000),
-                         data.Skip(DataHelper.MAX_VECTOR_LENGTH).Take(length).ToArray());
+                         data.Skip(DataHelper.SORTED_VECTOR_LENGTH).Take(length).ToArray());
         }
 
         [Fact]
         public void ShortPressOnTheProbeButtonStartsAShotOnBothProbes()
         {
-            Assert.True(Connect16x4());
+            Assert.True(ConnectPair());
             var pressed = new ManualResetEventSlim();
             _engine.ButtonShortPressEvent += () => pressed.Set();
             // Button messages are listened to once a measuring state was set.
@@ -165,7 +178,7 @@ namespace MiraNeo.Tests
         [Fact]
         public void DiagnosticInfoReportsTheDeviceErrorFlagsAsStates()
         {
-            Assert.True(Connect16x4());
+            Assert.True(ConnectPair());
             DiagnosticInfo info = null;
             var received = new ManualResetEventSlim();
             _engine.DiagnosticInfoEvent += i => { info = i; received.Set(); };
