@@ -42,11 +42,11 @@ namespace MiraNeo.Tests
             var im = new float[64];
             for (int j = 0; j < 64; j++) { re[j] = 1; im[j] = -1; }
 
-            new LinearTgc(constants).Process(re, im, new TgcParameters { TGCAdcFrequency_Hz = 1000000, TGC = 1, TGCDelay = 10 });
+            new LinearTgc(constants).Process(re, im, new TgcParameters { TGCAdcFrequency_Hz = 2000000, TGC = 1, TGCDelay = 10 });
 
-            Assert.Equal(1f, re[10]);
-            Assert.Equal(10f, re[30], 3);
-            Assert.Equal(-10f, im[30], 3);
+            Assert.Equal(1f, re[20]);
+            Assert.Equal(10f, re[60], 3);
+            Assert.Equal(-10f, im[60], 3);
         }
     }
 }

@@ -16,9 +16,8 @@ namespace MiraNeoMatrixCpuLibrary.Maths
         /// </summary>
         public void Process(float[] pReData, float[] pImData, ITgcMathCpuParameters parameters)
         {
-            // Microseconds per sample. Integer division, so the frequency must divide 1e6 to stay
-            // exact.
-            float adc = 1000000 / parameters.TGCAdcFrequency_Hz;
+            // Microseconds per sample.
+            float adc = 1000000.0f / parameters.TGCAdcFrequency_Hz;
             for (var i = 0; i < _pConstants.VECTOR_COUNT; i++)
             {
                 for (var j = 0; j < _pConstants.VECTOR_LENGTH; j++)

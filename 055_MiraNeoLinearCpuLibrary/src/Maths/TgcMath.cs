@@ -17,9 +17,8 @@ namespace MiraNeoLinearCpuLibrary.Maths
 
         public void Process(float[] pReData, float[] pImData, ITgcMathCpuParameters parameters)
         {
-            // Sample period in microseconds. If the frequency is an integer type, this division
-            // truncates.
-            float delayStep = 1000000 / parameters.TGCAdcFrequency_Hz;
+            // Sample period in microseconds.
+            float delayStep = 1000000.0f / parameters.TGCAdcFrequency_Hz;
 
             for (int i = 0; i < _pConstants.VECTOR_COUNT; i++)
             {
