@@ -23,8 +23,7 @@ namespace MiraNeoProcessing
         public override Task Initialize_16x4() => Initialize(MIRANEOConstants.SensorCountX_16x4);
 
         /// <summary>
-        /// The matrix constants add the Y sensor count and a SAFT scale, but take no input level or
-        /// velocity limits.
+        /// The matrix constants add the Y sensor count and a SAFT scale, but take no velocity limits.
         /// </summary>
         protected Task Initialize(int sensorCountX)
         {
@@ -35,6 +34,7 @@ namespace MiraNeoProcessing
                 SENSOR_STEP = MIRANEOConstants.SensorStep,
                 VECTOR_LENGTH = MIRANEOConstants.VectorLength,
                 SIGNIFCANT_LENGTH = MIRANEOConstants.SignificantLength,
+                INPUT_DATA_LEVEL = MIRANEOConstants.MaxRawSignalLevel,
                 SAFT_SCALE = MIRANEOConstants.SaftScaleMatrix,
                 OUTPUT_DATA_LEVEL = MIRANEOConstants.MaxSaftLevel,
                 VIEWER_SCALE = MIRANEOConstants.ViewerScale

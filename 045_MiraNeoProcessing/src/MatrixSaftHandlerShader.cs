@@ -34,6 +34,7 @@ namespace MiraNeoProcessing
                 SENSOR_STEP = MIRANEOConstants.SensorStep,
                 VECTOR_LENGTH = MIRANEOConstants.VectorLength,
                 SIGNIFCANT_LENGTH = MIRANEOConstants.SignificantLength,
+                INPUT_DATA_LEVEL = MIRANEOConstants.MaxRawSignalLevel,
                 SAFT_SCALE = MIRANEOConstants.SaftScaleMatrix,
                 OUTPUT_DATA_LEVEL = MIRANEOConstants.MaxSaftLevel,
                 VIEWER_SCALE = MIRANEOConstants.ViewerScale
