@@ -201,19 +201,19 @@ namespace MiraNeoSectorProcessing
 
             switch (mode)
             {
-                case ArrayModeEnum.Linear: // Linear mode
-                    if (type == ConfigurationTypeEnum.Type8x4)
+                case ArrayModeEnum.LINEAR: // Linear mode
+                    if (type == ConfigurationTypeEnum.TYPE_8x4)
                         DoLinearProcessing8x4();
-                    else if (type == ConfigurationTypeEnum.Type16x4)
+                    else if (type == ConfigurationTypeEnum.TYPE_16x4)
                         DoLinearProcessing16x4();
                     else
                         throw new Exception("Invalid configuration type");
                     break;
 
-                case ArrayModeEnum.Matrix: // Matrix mode
-                    if (type == ConfigurationTypeEnum.Type8x4)
+                case ArrayModeEnum.MATRIX: // Matrix mode
+                    if (type == ConfigurationTypeEnum.TYPE_8x4)
                         DoMatrixProcessing8x4();
-                    else if (type == ConfigurationTypeEnum.Type16x4)
+                    else if (type == ConfigurationTypeEnum.TYPE_16x4)
                         DoMatrixProcessing16x4();
                     else
                         throw new Exception("Invalid configuration type");
@@ -555,19 +555,19 @@ namespace MiraNeoSectorProcessing
             _saftConfig.m_bCrackDetection = false;
             switch (_config.ArrayMode.Mode)
             {
-                case ArrayModeEnum.Linear:  // Linear mode
-                    if (_config.ConnectionConfiguration.ConfigurationType == ConfigurationTypeEnum.Type8x4)
+                case ArrayModeEnum.LINEAR:  // Linear mode
+                    if (_config.ConnectionConfiguration.ConfigurationType == ConfigurationTypeEnum.TYPE_8x4)
                         DoAllLinearProcessing8x4();
-                    else if (_config.ConnectionConfiguration.ConfigurationType == ConfigurationTypeEnum.Type16x4)
+                    else if (_config.ConnectionConfiguration.ConfigurationType == ConfigurationTypeEnum.TYPE_16x4)
                         DoAllLinearProcessing16x4();
                     else
                         throw new Exception("Invalid configuration type");
                     break;
 
-                case ArrayModeEnum.Matrix: // Matrix mode
-                    if (_config.ConnectionConfiguration.ConfigurationType == ConfigurationTypeEnum.Type8x4)
+                case ArrayModeEnum.MATRIX: // Matrix mode
+                    if (_config.ConnectionConfiguration.ConfigurationType == ConfigurationTypeEnum.TYPE_8x4)
                         DoAllMatrixProcessing8x4();
-                    else if (_config.ConnectionConfiguration.ConfigurationType == ConfigurationTypeEnum.Type16x4)
+                    else if (_config.ConnectionConfiguration.ConfigurationType == ConfigurationTypeEnum.TYPE_16x4)
                         DoAllMatrixProcessing16x4();
                     else
                         throw new Exception("Invalid configuration type");
