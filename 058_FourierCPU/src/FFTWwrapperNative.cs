@@ -56,7 +56,7 @@ namespace FourierCPU
     /// Allocation, plan construction, execution and destruction of the wrappers. All transforms
     /// are unnormalised, as in FFTW.
     /// </summary>
-    public static unsafe class FFTWwrapperNative
+    internal static unsafe class FFTWwrapperNative
     {
         private const string LibSingle = "libfftw3f.so.3";
         private const string LibDouble = "libfftw3.so.3";
