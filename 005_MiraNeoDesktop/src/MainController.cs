@@ -1083,12 +1083,12 @@ namespace MiraNeoDesktop
 
     private void _CommunicationPairEngine_CommandExecutionTimedOutSlave(string obj)
     {
-      _channelsPubSubHelper.SetData(new EventCommandExecutionFinished("slave", obj, DateTime.Now, EventCommandExecutionFinished.EExecutionStatus.Failed));
+      _channelsPubSubHelper.SetData(new EventCommandExecutionFinished("slave", obj, DateTime.Now, EventCommandExecutionFinished.EExecutionStatus.TimeOut));
     }
 
     private void _CommunicationPairEngine_CommandExecutionDoneSlave(string obj)
     {
-      _channelsPubSubHelper.SetData(new EventCommandExecutionFinished("slave", obj, DateTime.Now, EventCommandExecutionFinished.EExecutionStatus.Succeeded));
+      _channelsPubSubHelper.SetData(new EventCommandExecutionFinished("slave", obj, DateTime.Now, EventCommandExecutionFinished.EExecutionStatus.Done));
     }
 
     private void _CommunicationPairEngine_CommandExecutionStartedSlave(string obj)
@@ -1098,12 +1098,12 @@ namespace MiraNeoDesktop
 
     private void _CommunicationPairEngine_CommandExecutionTimedOutMaster(string obj)
     {
-      _channelsPubSubHelper.SetData(new EventCommandExecutionFinished("master", obj, DateTime.Now, EventCommandExecutionFinished.EExecutionStatus.Failed));
+      _channelsPubSubHelper.SetData(new EventCommandExecutionFinished("master", obj, DateTime.Now, EventCommandExecutionFinished.EExecutionStatus.TimeOut));
     }
 
     private void _CommunicationPairEngine_CommandExecutionDoneMaster(string obj)
     {
-      _channelsPubSubHelper.SetData(new EventCommandExecutionFinished("master", obj, DateTime.Now, EventCommandExecutionFinished.EExecutionStatus.Succeeded));
+      _channelsPubSubHelper.SetData(new EventCommandExecutionFinished("master", obj, DateTime.Now, EventCommandExecutionFinished.EExecutionStatus.Done));
     }
 
     private void _CommunicationPairEngine_CommandExecutionStartedMaster(string obj)
