@@ -1,0 +1,108 @@
+using System;
+using System.Drawing;
+using OpenTK;
+using OpenTK.Graphics;
+using OpenTK.Graphics.OpenGL;
+
+namespace FrameBuffer
+{
+    /// <summary>
+    /// Off-screen drawing target of the renderers: one hidden window gives the GL context that all
+    /// handlers share (so models, textures and shaders made by one renderer can be drawn by any),
+    /// and each handler owns a frame buffer object with a colour and a depth/stencil buffer of the
+    /// size asked for in Prepare.
+    /// </summary>
+    public class FrameBufferHandler
+    {
+        private static GameWindow _window;
+        private static readonly object _lock = new object();
+
+        private int _frameBuffer = -1;
+        private int _colorBuffer = -1;
+        private int _depthBuffer = -1;
+        private Size _size = Size.Empty;
+
+        /// <summary>
+        /// Makes the shared context current, so the caller may set GL state right after.
+        /// </summary>
+        public FrameBufferHandler()
+        {
+            MakeContextCurrent();
+        }
+
+        private static void MakeContextCurrent()
+        {
+            lock (_lock)
+            {
+                if (_window == null)
+                {
+                    _window = new GameWindow(16, 16, new GraphicsMode(new ColorFormat(32), 24, 8), "FrameBuffer");
+                }
+                if (GraphicsContext.CurrentContext != _window.Context)
+                {
+                    _window.MakeCurrent();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Binds this handler's frame buffer, (re)created when the size changes, so the drawing
+        /// and reading that follow go to it.
+        /// </summary>
+        public void Prepare(Size size)
+        {
+            MakeContextCurrent();
+
+            if (size != _size || _frameBuffer == -1)
+            {
+                Delete();
+                _size = size;
+
+                _frameBuffer = GL.GenFramebuffer();
+                GL.BindFramebuffer(FramebufferTarget.Framebuffer, _frameBuffer);
+
+                _colorBuffer = GL.GenRenderbuffer();
+                GL.BindRenderbuffer(RenderbufferTarget.Renderbuffer, _colorBuffer);
+                GL.RenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.Rgba8, size.Width, size.Height);
+                GL.FramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.ColorAttachment0, RenderbufferTarget.Renderbuffer, _colorBuffer);
+
+                _depthBuffer = GL.GenRenderbuffer();
+                GL.BindRenderbuffer(RenderbufferTarget.Renderbuffer, _depthBuffer);
+                GL.RenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.Depth24Stencil8, size.Width, size.Height);
+                GL.FramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.DepthStencilAttachment, RenderbufferTarget.Renderbuffer, _depthBuffer);
+                GL.BindRenderbuffer(RenderbufferTarget.Renderbuffer, 0);
+
+                var status = GL.CheckFramebufferStatus(FramebufferTarget.Framebuffer);
+                if (status != FramebufferErrorCode.FramebufferComplete)
+                {
+                    throw new InvalidOperationException("Frame buffer incomplete: " + status);
+                }
+            }
+
+            GL.BindFramebuffer(FramebufferTarget.Framebuffer, _frameBuffer);
+            GL.DrawBuffer(DrawBufferMode.ColorAttachment0);
+            GL.ReadBuffer(ReadBufferMode.ColorAttachment0);
+        }
+
+        /// <summary>
+        /// Ends the frame: waits until the drawing is done. The frame buffer stays bound.
+        /// </summary>
+        public void SwapBuffers()
+        {
+            GL.Finish();
+            _window.SwapBuffers();
+        }
+
+        private void Delete()
+        {
+            if (_frameBuffer != -1)
+            {
+                GL.BindFramebuffer(FramebufferTarget.Framebuffer, 0);
+                GL.DeleteFramebuffer(_frameBuffer);
+                GL.DeleteRenderbuffer(_colorBuffer);
+                GL.DeleteRenderbuffer(_depthBuffer);
+                _frameBuffer = _colorBuffer = _depthBuffer = -1;
+            }
+        }
+    }
+}
