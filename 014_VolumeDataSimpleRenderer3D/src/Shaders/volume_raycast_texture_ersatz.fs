@@ -1,0 +1,30 @@
+#include "volume_raycast_common.glsl"
+// Texture mapping with the gain applied to every sample; samples below the threshold add
+// nothing.
+uniform float val_threshold;
+out vec4 frag_color;
+
+void main()
+{
+    vec3 p, step;
+    int steps;
+    if (!cast_ray(p, step, steps))
+        discard;
+
+    vec4 acc = vec4(0.0);
+    for (int i = 0; i < steps && acc.a < 0.99; i++)
+    {
+        float value = min(sample_value(p) * gain, 1.0);
+        if (value >= val_threshold && value > 0.0)
+        {
+            float a = value * opacity;
+            acc.rgb += (1.0 - acc.a) * a * transfer(value).rgb;
+            acc.a += (1.0 - acc.a) * a;
+        }
+        p += step;
+    }
+    if (acc.a <= 0.0)
+        discard;
+
+    frag_color = vec4(acc.rgb / acc.a, acc.a);
+}
