@@ -247,7 +247,7 @@ namespace ViewOpenTK.Model3D
             GL.Disable(EnableCap.CullFace);
 			GL.Enable(EnableCap.Blend);
 			// The One source factor assumes premultiplied alpha in the image.
-			GL.BlendFunc(BlendingFactor.One, BlendingFactor.OneMinusSrcAlpha);
+			GL.BlendFunc(BlendingFactorSrc.One, BlendingFactorDest.OneMinusSrcAlpha);
             GL.BindTexture(TextureTarget.Texture2D, _textureID);
 
             // Pushes the quad slightly back in depth so lines or surfaces drawn at the same place

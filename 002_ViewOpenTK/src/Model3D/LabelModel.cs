@@ -241,7 +241,7 @@ namespace ViewOpenTK.Model3D
             GL.Enable(EnableCap.Blend);
             // One / OneMinusSrcAlpha treats the colour as premultiplied by alpha, so the
             // transparent background adds nothing.
-            GL.BlendFunc(BlendingFactor.One, BlendingFactor.OneMinusSrcAlpha);
+            GL.BlendFunc(BlendingFactorSrc.One, BlendingFactorDest.OneMinusSrcAlpha);
             GL.BindTexture(TextureTarget.Texture2D, _textureID);
 
             GL.Enable(EnableCap.PolygonOffsetFill);

@@ -178,7 +178,7 @@ namespace ViewOpenTK.Model3D
                 GL.Enable(EnableCap.PolygonSmooth);
 
                 GL.Enable(EnableCap.Blend);
-                GL.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactor.OneMinusSrcAlpha);
+                GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
                 // Depth writes are turned off for translucent models so objects behind them still
                 // draw.
                 GL.DepthMask(false);

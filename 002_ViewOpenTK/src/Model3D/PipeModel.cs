@@ -175,7 +175,7 @@ namespace ViewOpenTK.Model3D
 			GL.Disable(EnableCap.CullFace);
 			GL.Enable(EnableCap.Blend);
 			// Premultiplied-alpha blending: source colour is added unscaled.
-			GL.BlendFunc(BlendingFactor.One, BlendingFactor.OneMinusSrcAlpha);
+			GL.BlendFunc(BlendingFactorSrc.One, BlendingFactorDest.OneMinusSrcAlpha);
 			GL.BindTexture(TextureTarget.Texture2D, _textureID);
 			GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, (float)TextureEnvMode.Replace);
 
