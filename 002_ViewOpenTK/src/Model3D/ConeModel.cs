@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using MathLib;
 using OpenTK;
+using Vector3 = MathLib.Vector3;
+using Matrix3 = MathLib.Matrix3;
 using OpenTK.Graphics.OpenGL;
 
 namespace ViewOpenTK.Model3D

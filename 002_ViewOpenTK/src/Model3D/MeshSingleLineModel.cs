@@ -384,5 +384,10 @@ namespace ViewOpenTK.Model3D
                 RenderScanning();
             }
         }
+
+        protected override BoundingBox GetBoundingBox()
+        {
+            return box;
+        }
     }
 }

@@ -7,49 +7,6 @@ using OpenTK.Graphics.OpenGL;
 
 namespace ViewOpenTK.Model3D
 {
-    public interface IModel
-    {
-        /// <summary>
-        /// Boundary
-        /// </summary>
-        BoundingBox BoundingBox { get; set; }
-
-        /// <summary>
-        /// Model's color
-        /// </summary>
-        Color Color { get; }
-
-        /// <summary>
-        /// Frame [X,Y,Z,A,B,C]
-        /// </summary>
-        Frame Position { get; set; }
-
-        /// <summary>
-        /// Indicates that a model must be rendered on a view port
-        /// </summary>
-        bool Visible { get; set; }
-
-        /// <summary>
-        /// Name
-        /// </summary>
-        string Name { get; set; }
-
-        /// <summary>
-        /// Release all OpenGL buffers
-        /// </summary>
-        void Clean();
-
-        /// <summary>
-        /// Initialize OpenGL buffer
-        /// </summary>
-        void Init();
-
-        /// <summary>
-        /// Rendering the model into a view-port (OpenGL stuff)
-        /// </summary>
-        void Render();
-    }
-
     /// <summary>
     /// Shared life cycle: buffers are made once by Init, drawn in the model's own frame by Render
     /// and freed by Clean.

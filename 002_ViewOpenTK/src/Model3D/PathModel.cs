@@ -101,5 +101,10 @@ namespace ViewOpenTK.Model3D
 
             GL.DisableClientState(ArrayCap.VertexArray);
         }
+
+        protected override BoundingBox GetBoundingBox()
+        {
+            return box;
+        }
     }
 }

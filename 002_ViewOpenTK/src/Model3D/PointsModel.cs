@@ -105,5 +105,10 @@ namespace ViewOpenTK.Model3D
 			RenderPoints();
 		}
 		#endregion
+
+		protected override BoundingBox GetBoundingBox()
+		{
+			return box;
+		}
 	}
 }

@@ -237,5 +237,10 @@ namespace ViewOpenTK.Model3D
             }
         }
         #endregion
+
+        protected override BoundingBox GetBoundingBox()
+        {
+            return box;
+        }
     }
 }

@@ -62,5 +62,10 @@ namespace ViewOpenTK.Model3D
             GL.DisableClientState(ArrayCap.NormalArray);
         }
         #endregion
+
+        protected override BoundingBox GetBoundingBox()
+        {
+            return box;
+        }
     }
 }

@@ -209,5 +209,10 @@ namespace ViewOpenTK.Model3D
             CheckAndDisableBlending();
         }
         #endregion
+
+        protected override BoundingBox GetBoundingBox()
+        {
+            return box;
+        }
     }
 }
