@@ -7,15 +7,18 @@ using OpenTK.Graphics.OpenGL;
 namespace FrameBuffer
 {
     /// <summary>
-    /// Off-screen drawing target of the renderers: one hidden window gives the GL context that all
-    /// handlers share (so models, textures and shaders made by one renderer can be drawn by any),
-    /// and each handler owns a frame buffer object with a colour and a depth/stencil buffer of the
-    /// size asked for in Prepare.
+    /// Off-screen drawing target of the renderers: one hidden window per thread gives the GL
+    /// context that all handlers made on that thread share (each rendering engine draws on its own
+    /// thread; models, textures and shaders made by one of its renderers can be drawn by any), and
+    /// each handler owns a frame buffer object with a colour and a depth/stencil buffer of the size
+    /// asked for in Prepare. A handler is used on the thread that made it.
     /// </summary>
     public class FrameBufferHandler
     {
-        private static GameWindow _window;
-        private static readonly object _lock = new object();
+        [ThreadStatic]
+        private static GameWindow _threadWindow;
+
+        private readonly GameWindow _window;
 
         private int _frameBuffer = -1;
         private int _colorBuffer = -1;
@@ -27,21 +30,19 @@ namespace FrameBuffer
         /// </summary>
         public FrameBufferHandler()
         {
+            if (_threadWindow == null)
+            {
+                _threadWindow = new GameWindow(16, 16, new GraphicsMode(new ColorFormat(32), 24, 8), "FrameBuffer");
+            }
+            _window = _threadWindow;
             MakeContextCurrent();
         }
 
-        private static void MakeContextCurrent()
+        private void MakeContextCurrent()
         {
-            lock (_lock)
+            if (GraphicsContext.CurrentContext != _window.Context)
             {
-                if (_window == null)
-                {
-                    _window = new GameWindow(16, 16, new GraphicsMode(new ColorFormat(32), 24, 8), "FrameBuffer");
-                }
-                if (GraphicsContext.CurrentContext != _window.Context)
-                {
-                    _window.MakeCurrent();
-                }
+                _window.MakeCurrent();
             }
         }
 
