@@ -10,6 +10,7 @@ using System.Drawing.Imaging;
 using ViewOpenTK.Model3D;
 using MathLib;
 using Vector3 = MathLib.Vector3;
+using Matrix4 = OpenTK.Matrix4;
 
 namespace ViewOpenTK
 {

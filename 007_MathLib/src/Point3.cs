@@ -79,6 +79,7 @@ namespace MathLib
 
         #region Arithmetic operations
         public static Point3 operator +(Point3 p, Vector3 v) => new Point3(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
+        public static Point3 operator +(Point3 p1, Point3 p2) => new Point3(p1.X + p2.X, p1.Y + p2.Y, p1.Z + p2.Z);
         public static Point3 operator -(Point3 p, Vector3 v) => new Point3(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
         /// <summary>
         /// Componentwise difference, still a point; ToVector() turns it into the vector from p2 to p1.

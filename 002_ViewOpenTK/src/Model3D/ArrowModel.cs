@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using MathLib;
 using OpenTK;
+using Vector3 = MathLib.Vector3;
 using OpenTK.Graphics.OpenGL;
 
 namespace ViewOpenTK.Model3D

@@ -29,6 +29,7 @@ namespace ViewOpenTK.Model3D
         }
 
 		private float _LineWidth = 1f;
+		private BoundingBox _BoundingBox;
 
         public BoundingBoxModel(BoundingBox bbox) {
             _BoundingBox = bbox;

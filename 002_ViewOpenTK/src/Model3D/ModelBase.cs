@@ -14,6 +14,8 @@ namespace ViewOpenTK.Model3D
     public abstract class ModelBase : IModel, IDisposable
     {
         #region Fields
+        protected const int DATA_SIZE_FLOAT = sizeof(float);
+        protected const int DATA_SIZE_INT = sizeof(int);
         protected bool _isInitiated;
         protected bool _NeedToRecomputeBoundingBox = true;
         protected BoundingBox box = new BoundingBox(new Point3(-10), new Point3(10));

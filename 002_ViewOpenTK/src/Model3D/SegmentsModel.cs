@@ -161,14 +161,14 @@ namespace ViewOpenTK.Model3D
                 GL.BufferData(BufferTarget.ElementArrayBuffer, new IntPtr(_vertexArray.Indices.Length * DATA_SIZE_INT), _vertexArray.Indices, BufferUsageHint.StaticDraw);
                 // Reads back the buffer size to confirm the upload; a mismatch throws instead of
                 // drawing incomplete data.
-                GL.GetBufferParameter(BufferTarget.ElementArrayBuffer, BufferParameterName.BufferSizeArb, out dataSize);
+                GL.GetBufferParameter(BufferTarget.ElementArrayBuffer, BufferParameterName.BufferSize, out dataSize);
                 if ((_vertexArray.Indices.Length * DATA_SIZE_INT) != dataSize)
                     throw new ApplicationException("Element data not uploaded correctly");
 
                 GL.GenBuffers(1, out _vertexVbo);
                 GL.BindBuffer(BufferTarget.ArrayBuffer, _vertexVbo);
                 GL.BufferData(BufferTarget.ArrayBuffer, new IntPtr(_vertexArray.VerticesData.Length * DATA_SIZE_FLOAT), _vertexArray.VerticesData, BufferUsageHint.StaticDraw);
-                GL.GetBufferParameter(BufferTarget.ArrayBuffer, BufferParameterName.BufferSizeArb, out dataSize);
+                GL.GetBufferParameter(BufferTarget.ArrayBuffer, BufferParameterName.BufferSize, out dataSize);
                 if ((_vertexArray.VerticesData.Length * DATA_SIZE_FLOAT) != dataSize)
                     throw new ApplicationException("Vertex data not uploaded correctly");
             }

@@ -7,7 +7,7 @@ using OpenTK.Graphics.OpenGL;
 using System.Linq;
 using ViewOpenTK.Utils;
 using FramePoint;
-using ViewerBaseClasses.SceneAssets;
+//TMP using ViewerBaseClasses.SceneAssets;
 using ColorTables;
 
 

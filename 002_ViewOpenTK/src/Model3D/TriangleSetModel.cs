@@ -301,9 +301,9 @@ namespace ViewOpenTK.Model3D
 
         protected override BoundingBox GetBoundingBox()
         {
-            q.Min = VertexMin.ToVector();
-            q.Max = VertexMax.ToVector();
-            return q;
+            box.Min = VertexMin.ToVector();
+            box.Max = VertexMax.ToVector();
+            return box;
         }
         
 
