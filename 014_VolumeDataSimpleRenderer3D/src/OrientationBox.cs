@@ -8,7 +8,7 @@ using QuickFontOTK;
 namespace VolumeDataSimpleRenderer3D
 {
     /// <summary>
-    /// The navigator: a cube of half size boxSize around the origin whose facets are tinted by
+    /// The navigator: a cube of edge boxSize around the origin whose facets are tinted by
     /// their axis (X red, Y green, Z blue) and labelled from the facet dictionary, so the view
     /// direction of the world camera can be read from it.
     /// </summary>
@@ -32,7 +32,7 @@ namespace VolumeDataSimpleRenderer3D
 
         public OrientationBox(int boxSize, FacetDictionary dictionary)
         {
-            _size = boxSize;
+            _size = boxSize / 2f;
             _facets = dictionary ?? new FacetDictionary();
         }
 

@@ -1,8 +1,10 @@
 using System;
 using System.Drawing;
+using System.Runtime.InteropServices;
 using OpenTK;
 using OpenTK.Graphics;
 using OpenTK.Graphics.OpenGL;
+using OpenTK.Platform;
 
 namespace FrameBuffer
 {
@@ -16,9 +18,12 @@ namespace FrameBuffer
     public class FrameBufferHandler
     {
         [ThreadStatic]
-        private static GameWindow _threadWindow;
+        private static GraphicsContext _threadContext;
+        [ThreadStatic]
+        private static IWindowInfo _threadWindowInfo;
 
-        private readonly GameWindow _window;
+        private readonly GraphicsContext _context;
+        private readonly IWindowInfo _windowInfo;
 
         private int _frameBuffer = -1;
         private int _colorBuffer = -1;
@@ -26,25 +31,63 @@ namespace FrameBuffer
         private Size _size = Size.Empty;
 
         /// <summary>
-        /// Makes the shared context current, so the caller may set GL state right after.
+        /// Makes the thread's context current, so the caller may set GL state right after.
         /// </summary>
         public FrameBufferHandler()
         {
-            if (_threadWindow == null)
+            if (_threadContext == null)
             {
-                _threadWindow = new GameWindow(16, 16, new GraphicsMode(new ColorFormat(32), 24, 8), "FrameBuffer");
+                CreateContext();
             }
-            _window = _threadWindow;
+            _context = _threadContext;
+            _windowInfo = _threadWindowInfo;
             MakeContextCurrent();
+        }
+
+        /// <summary>
+        /// On X11 the hidden window is a plain X window that is never mapped; elsewhere it is a
+        /// native window that is never shown.
+        /// </summary>
+        private static void CreateContext()
+        {
+            var mode = new GraphicsMode(new ColorFormat(32), 24, 8);
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                IntPtr display = XOpenDisplay(IntPtr.Zero);
+                if (display == IntPtr.Zero)
+                {
+                    throw new InvalidOperationException("No X display for the off-screen context");
+                }
+                int screen = XDefaultScreen(display);
+                IntPtr root = XRootWindow(display, screen);
+                IntPtr window = XCreateSimpleWindow(display, root, 0, 0, 16, 16, 0, UIntPtr.Zero, UIntPtr.Zero);
+                _threadWindowInfo = Utilities.CreateX11WindowInfo(display, screen, window, root, IntPtr.Zero);
+            }
+            else
+            {
+                _threadWindowInfo = new NativeWindow(16, 16, "FrameBuffer", GameWindowFlags.Default, mode, DisplayDevice.Default).WindowInfo;
+            }
+            _threadContext = new GraphicsContext(mode, _threadWindowInfo);
+            _threadContext.MakeCurrent(_threadWindowInfo);
+            _threadContext.LoadAll();
         }
 
         private void MakeContextCurrent()
         {
-            if (GraphicsContext.CurrentContext != _window.Context)
+            if (GraphicsContext.CurrentContext != _context)
             {
-                _window.MakeCurrent();
+                _context.MakeCurrent(_windowInfo);
             }
         }
+
+        [DllImport("libX11")]
+        private static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11")]
+        private static extern int XDefaultScreen(IntPtr display);
+        [DllImport("libX11")]
+        private static extern IntPtr XRootWindow(IntPtr display, int screen);
+        [DllImport("libX11")]
+        private static extern IntPtr XCreateSimpleWindow(IntPtr display, IntPtr parent, int x, int y, uint width, uint height, uint borderWidth, UIntPtr border, UIntPtr background);
 
         /// <summary>
         /// Binds this handler's frame buffer, (re)created when the size changes, so the drawing
@@ -91,7 +134,7 @@ namespace FrameBuffer
         public void SwapBuffers()
         {
             GL.Finish();
-            _window.SwapBuffers();
+            _context.SwapBuffers();
         }
 
         private void Delete()
