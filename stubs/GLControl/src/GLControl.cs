@@ -1,19 +1,18 @@
-// Stand-in for OpenTK.GLControl (not served): a WinForms control with a GL context, working on
-// Mono's WinForms. The context belongs to a hidden window kept at the control's size; SwapBuffers
-// copies the drawn frame into the control.
+// Stand-in for OpenTK.GLControl (not served): a WinForms control with a GL context drawing into
+// the control's own window, on Mono's WinForms (X11) or on Windows.
 using System;
-using System.Drawing;
-using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using OpenTK.Graphics;
-using OpenTK.Graphics.OpenGL;
+using OpenTK.Platform;
 
 namespace OpenTK
 {
     public class GLControl : UserControl
     {
         private readonly GraphicsMode _mode;
-        private GameWindow _window;
+        private GraphicsContext _context;
+        private IWindowInfo _windowInfo;
         private bool _vsync;
 
         public GLControl(GraphicsMode mode)
@@ -28,60 +27,54 @@ namespace OpenTK
             set
             {
                 _vsync = value;
-                if (_window != null) _window.VSync = value ? VSyncMode.On : VSyncMode.Off;
+                if (_context != null) _context.SwapInterval = value ? 1 : 0;
             }
         }
 
         public void MakeCurrent()
         {
-            int width = Math.Max(1, ClientSize.Width);
-            int height = Math.Max(1, ClientSize.Height);
-            if (_window == null)
+            if (_context == null)
             {
-                _window = new GameWindow(width, height, _mode, Name ?? "GLControl");
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                {
+                    // X window ids are valid on every connection to the server, so the context
+                    // uses a connection of its own.
+                    IntPtr display = XOpenDisplay(IntPtr.Zero);
+                    int screen = XDefaultScreen(display);
+                    _windowInfo = Utilities.CreateX11WindowInfo(display, screen, Handle, XRootWindow(display, screen), IntPtr.Zero);
+                }
+                else
+                {
+                    _windowInfo = Utilities.CreateWindowsWindowInfo(Handle);
+                }
+                _context = new GraphicsContext(_mode, _windowInfo);
+                _context.MakeCurrent(_windowInfo);
+                _context.LoadAll();
                 VSync = _vsync;
             }
-            else if (_window.ClientSize != new Size(width, height))
-            {
-                _window.ClientSize = new Size(width, height);
-            }
-            _window.MakeCurrent();
+            _context.MakeCurrent(_windowInfo);
         }
 
-        /// <summary>
-        /// Shows the frame drawn since the last swap in the control.
-        /// </summary>
         public void SwapBuffers()
         {
-            if (_window == null) return;
-
-            int width = Math.Max(1, ClientSize.Width);
-            int height = Math.Max(1, ClientSize.Height);
-            using (var bmp = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
-            {
-                BitmapData data = bmp.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-                GL.ReadPixels(0, 0, width, height, OpenTK.Graphics.OpenGL.PixelFormat.Bgra, PixelType.UnsignedByte, data.Scan0);
-                bmp.UnlockBits(data);
-                bmp.RotateFlip(RotateFlipType.RotateNoneFlipY);
-                if (IsHandleCreated)
-                {
-                    using (var g = CreateGraphics())
-                    {
-                        g.DrawImageUnscaled(bmp, 0, 0);
-                    }
-                }
-            }
-            _window.SwapBuffers();
+            _context?.SwapBuffers();
         }
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing && _window != null)
+            if (disposing && _context != null)
             {
-                _window.Dispose();
-                _window = null;
+                _context.Dispose();
+                _context = null;
             }
             base.Dispose(disposing);
         }
+
+        [DllImport("libX11")]
+        private static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11")]
+        private static extern int XDefaultScreen(IntPtr display);
+        [DllImport("libX11")]
+        private static extern IntPtr XRootWindow(IntPtr display, int screen);
     }
 }
