@@ -5,30 +5,26 @@ namespace MathLib
     /// </summary>
     public class Line2
     {
-        public Point2 P1 { get; set; }
-        public Point2 P2 { get; set; }
+        private readonly Point2 _p1;
+        private readonly Point2 _p2;
 
         public Line2(Point2 p1, Point2 p2)
         {
-            P1 = p1;
-            P2 = p2;
+            _p1 = p1;
+            _p2 = p2;
         }
 
         /// <summary>
-        /// Crossing point of the two lines; parallel lines give infinite or undefined coordinates.
+        /// The crossing point of the two lines; null when they are parallel.
         /// </summary>
-        public static Point2 Intersection(Line2 a, Line2 b)
+        public static Point2 Intersection(Line2 l1, Line2 l2)
         {
-            double a1 = a.P2.Y - a.P1.Y;
-            double b1 = a.P1.X - a.P2.X;
-            double c1 = a1 * a.P1.X + b1 * a.P1.Y;
-
-            double a2 = b.P2.Y - b.P1.Y;
-            double b2 = b.P1.X - b.P2.X;
-            double c2 = a2 * b.P1.X + b2 * b.P1.Y;
-
+            // Each line as A*x + B*y = C, solved by Cramer's rule.
+            double a1 = l1._p2.Y - l1._p1.Y, b1 = l1._p1.X - l1._p2.X, c1 = a1 * l1._p1.X + b1 * l1._p1.Y;
+            double a2 = l2._p2.Y - l2._p1.Y, b2 = l2._p1.X - l2._p2.X, c2 = a2 * l2._p1.X + b2 * l2._p1.Y;
             double det = a1 * b2 - a2 * b1;
-            return new Point2((b2 * c1 - b1 * c2) / det, (a1 * c2 - a2 * c1) / det);
+            if (det == 0) return null;
+            return new Point2((c1 * b2 - c2 * b1) / det, (a1 * c2 - a2 * c1) / det);
         }
     }
 }
