@@ -7,7 +7,6 @@ using RenderingEngine;
 using OpenTKBasedRenderer3D;
 
 using ColorTables;
-using BasicDrawingLayers.VolumeDataLayers;
 
 namespace VolumeViewControlLibrary
 {
