@@ -1,6 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Drawing;
+using System.Threading;
+using OpenTKBasedRenderer3D;
+using RenderingEngine;
+using VisualizationComponentInterfaces;
+using VolumeViewControlLibrary;
 using MathLib;
 using ViewOpenTK;
 using ViewOpenTK.Model3D;
@@ -13,7 +19,7 @@ using BoundingBox = MathLib.BoundingBox;
 namespace MiraNeo.Tests
 {
     /// <summary>
-    /// Off-screen 3D rendering (002, 014) in a hidden GL context; runs under xvfb-run.
+    /// Off-screen 3D rendering (002, 014, 038) in hidden GL contexts; runs under xvfb-run.
     /// </summary>
     public class Rendering3DTests
     {
@@ -59,24 +65,36 @@ namespace MiraNeo.Tests
         }
 
         [Fact]
-        public void VolumeBlockIsRaycastAtItsPlaceInThe3DView()
+        public void VolumeEngineRaycastsTheBlockAtItsPlaceOnItsOwnThread()
         {
-            var renderer = new ErsatzVolumeDataRendererWithOrientation();
-            renderer.SetBitmapSize(240, 180);
-            renderer.SetVolumeSize(16, 16, 16, 16f, 16f, 16f);
-            renderer.SetVolumeData(Block(16));
+            var engine = new VolumeData3DRenderingEngine();
+            var started = new ManualResetEventSlim();
+            var rendered = new BlockingCollection<ColorData>();
+            engine.OnContextCreated += () => started.Set();
+            engine.NewRenderedDataEvent += (data, messages) => rendered.Add(data);
+            engine.LaunchRenderingThread("3D test");
+            try
+            {
+                Assert.True(started.Wait(10000));
+                engine.PushMessage(new WindowSizeMessage { Width = 240, Height = 180 }, false);
+                engine.PushMessage(new SetVolumeSizeMessage { DimX = 16, DimY = 16, DimZ = 16, SizeX = 16f, SizeY = 16f, SizeZ = 16f }, false);
+                engine.PushMessage(new SetVolumeDataMessage { Data = Block(16) }, true);
+                Assert.True(rendered.TryTake(out ColorData image, 10000));
 
-            byte[] image = renderer.RenderColors(out int width, out int height);
+                // A camera on the same box is placed as the renderer's own world camera.
+                var camera = new Camera { ViewportWidth = image.Width, ViewportHeight = image.Height };
+                camera.SceneBox = new VolumeDataSimpleRenderer3D.BoundingBox(new GLVector3(-8), new GLVector3(8));
+                var p = camera.WorldToScreenCoords(BlockCenter(16, 16f));
 
-            // A camera on the same box is placed as the renderer's own world camera.
-            var camera = new Camera { ViewportWidth = width, ViewportHeight = height };
-            camera.SceneBox = new VolumeDataSimpleRenderer3D.BoundingBox(new GLVector3(-8), new GLVector3(8));
-            var p = camera.WorldToScreenCoords(BlockCenter(16, 16f));
-
-            Assert.True(Bright(image, width, (int)p.X, (int)p.Y));
-            // The navigator is drawn into the top-left corner; the opposite corner is empty.
-            Assert.NotEqual(0, image[(50 * width + 50) * 4 + 3]);
-            Assert.Equal(0, image[((height - 2) * width + width - 2) * 4 + 3]);
+                Assert.True(Bright(image.ColorDataArray, image.Width, (int)p.X, (int)p.Y));
+                // The navigator is drawn into the top-left corner; the opposite corner is empty.
+                Assert.NotEqual(0, image.ColorDataArray[(50 * image.Width + 50) * 4 + 3]);
+                Assert.Equal(0, image.ColorDataArray[((image.Height - 2) * image.Width + image.Width - 2) * 4 + 3]);
+            }
+            finally
+            {
+                engine.Dispose();
+            }
         }
 
         [Fact]
