@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Collections.Concurrent;
 using System.Drawing;
 using System.Threading;
@@ -67,19 +68,9 @@ namespace MiraNeo.Tests
         [Fact]
         public void VolumeEngineRaycastsTheBlockAtItsPlaceOnItsOwnThread()
         {
-            var engine = new VolumeData3DRenderingEngine();
-            var started = new ManualResetEventSlim();
-            var rendered = new BlockingCollection<ColorData>();
-            engine.OnContextCreated += () => started.Set();
-            engine.NewRenderedDataEvent += (data, messages) => rendered.Add(data);
-            engine.LaunchRenderingThread("3D test");
-            try
+            using (var engine = new EngineRun(new VolumeData3DRenderingEngine(), 240, 180))
             {
-                Assert.True(started.Wait(10000));
-                engine.PushMessage(new WindowSizeMessage { Width = 240, Height = 180 }, false);
-                engine.PushMessage(new SetVolumeSizeMessage { DimX = 16, DimY = 16, DimZ = 16, SizeX = 16f, SizeY = 16f, SizeZ = 16f }, false);
-                engine.PushMessage(new SetVolumeDataMessage { Data = Block(16) }, true);
-                Assert.True(rendered.TryTake(out ColorData image, 10000));
+                ColorData image = engine.Frame();
 
                 // A camera on the same box is placed as the renderer's own world camera.
                 var camera = new Camera { ViewportWidth = image.Width, ViewportHeight = image.Height };
@@ -91,41 +82,76 @@ namespace MiraNeo.Tests
                 Assert.NotEqual(0, image.ColorDataArray[(50 * image.Width + 50) * 4 + 3]);
                 Assert.Equal(0, image.ColorDataArray[((image.Height - 2) * image.Width + image.Width - 2) * 4 + 3]);
             }
-            finally
-            {
-                engine.Dispose();
-            }
         }
 
         [Fact]
-        public void OrthoViewShowsTheBlockInsideItsRectangleAndTheGateHidesIt()
+        public void CscanShowsTheBlockInItsRectangleCutByGatesUnlessOnlyItsOwnAxisIsGated()
         {
-            var renderer = new ErsatzVolumeDataOrthoRendering(ViewSideEnum.Z);
-            renderer.SetBitmapSize(64, 64);
-            renderer.SetVolumeSize(16, 16, 16, 16f, 16f, 16f);
-            renderer.SetVolumeData(Block(16));
-
-            byte[] image = renderer.RenderColors(out int width, out int height);
-            Assert.Equal(64, width);
-
-            // Seen along +Z with -Y up: x runs left to right, y top to bottom. Voxels 2..5 (x) and
-            // 10..13 (y) of 16 cover pixels 6..23 and 38..55.
-            int inside = 0, outside = 0;
-            for (int y = 0; y < height; y++)
+            using (var engine = new EngineRun(new VolumeDataCscanRenderingEngine(), 64, 64))
             {
-                for (int x = 0; x < width; x++)
-                {
-                    if (image[(y * width + x) * 4 + 3] == 0) continue;
-                    if (x >= 4 && x <= 25 && y >= 36 && y <= 57) inside++; else outside++;
-                }
-            }
-            Assert.True(inside > 200);
-            Assert.Equal(0, outside);
+                byte[] image = engine.Frame().ColorDataArray;
 
-            // A gate on X from voxel 8 to 15 leaves the block out.
-            renderer.SetGateIndexX(8, 15);
-            image = renderer.RenderColors(out width, out height);
-            for (int i = 3; i < image.Length; i += 4) Assert.Equal(0, image[i]);
+                // Seen along +Z with -Y up: x runs left to right, y top to bottom. Voxels 2..5 (x)
+                // and 10..13 (y) of 16 cover pixels 6..23 and 38..55.
+                int inside = 0, outside = 0;
+                for (int y = 0; y < 64; y++)
+                {
+                    for (int x = 0; x < 64; x++)
+                    {
+                        if (image[(y * 64 + x) * 4 + 3] == 0) continue;
+                        if (x >= 4 && x <= 25 && y >= 36 && y <= 57) inside++; else outside++;
+                    }
+                }
+                Assert.True(inside > 200);
+                Assert.Equal(0, outside);
+
+                // A gate on X from voxel 8 to 15 leaves the block out...
+                engine.Push(new SetGateIndexMessage { Dimension = SetSliceGateMessage.DimensionEnum.X, BeginIndex = 8, EndIndex = 15 });
+                byte[] gated = engine.Frame().ColorDataArray;
+                Assert.True(Enumerable.Range(0, 64 * 64).All(i => gated[i * 4 + 3] == 0));
+
+                // ...unless the view keeps only the gates of its own axis (Z).
+                engine.Push(new UseAllGates { Use = false });
+                Assert.True(engine.Frame().ColorDataArray[(46 * 64 + 14) * 4 + 3] > 200);
+            }
+        }
+
+        /// <summary>
+        /// A volume rendering engine on its own thread, sized and given the block volume.
+        /// </summary>
+        private sealed class EngineRun : IDisposable
+        {
+            private readonly RenderingEngineBase<ColorData> _engine;
+            private readonly BlockingCollection<ColorData> _frames = new BlockingCollection<ColorData>();
+
+            public EngineRun(RenderingEngineBase<ColorData> engine, int width, int height)
+            {
+                _engine = engine;
+                var started = new ManualResetEventSlim();
+                engine.OnContextCreated += () => started.Set();
+                engine.NewRenderedDataEvent += (data, messages) => _frames.Add(data);
+                engine.LaunchRenderingThread("Rendering3DTests");
+                Assert.True(started.Wait(10000));
+                engine.PushMessage(new WindowSizeMessage { Width = width, Height = height }, false);
+                engine.PushMessage(new SetVolumeSizeMessage { DimX = 16, DimY = 16, DimZ = 16, SizeX = 16f, SizeY = 16f, SizeZ = 16f }, false);
+                Push(new SetVolumeDataMessage { Data = Block(16) });
+            }
+
+            public void Push(Message message)
+            {
+                _engine.PushMessage(message, true);
+            }
+
+            public ColorData Frame()
+            {
+                Assert.True(_frames.TryTake(out ColorData frame, 10000));
+                return frame;
+            }
+
+            public void Dispose()
+            {
+                _engine.Dispose();
+            }
         }
 
         /// <summary>
