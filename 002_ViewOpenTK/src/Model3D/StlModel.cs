@@ -7,7 +7,6 @@ using OpenTK.Graphics.OpenGL;
 using System.Linq;
 using ViewOpenTK.Utils;
 using FramePoint;
-//TMP using ViewerBaseClasses.SceneAssets;
 using ColorTables;
 
 
