@@ -7,49 +7,6 @@ using OpenTK.Graphics.OpenGL;
 
 namespace ViewOpenTK.Model3D
 {
-    public interface IModel
-    {
-        /// <summary>
-        /// Boundary
-        /// </summary>
-        BoundingBox BoundingBox { get; set; }
-
-        /// <summary>
-        /// Model's color
-        /// </summary>
-        Color Color { get; }
-
-        /// <summary>
-        /// Frame [X,Y,Z,A,B,C]
-        /// </summary>
-        Frame Position { get; set; }
-
-        /// <summary>
-        /// Indicates that a model must be rendered on a view port
-        /// </summary>
-        bool Visible { get; set; }
-
-        /// <summary>
-        /// Name
-        /// </summary>
-        string Name { get; set; }
-
-        /// <summary>
-        /// Release all OpenGL buffers
-        /// </summary>
-        void Clean();
-
-        /// <summary>
-        /// Initialize OpenGL buffer
-        /// </summary>
-        void Init();
-
-        /// <summary>
-        /// Rendering the model into a view-port (OpenGL stuff)
-        /// </summary>
-        void Render();
-    }
-
     /// <summary>
     /// Shared life cycle: buffers are made once by Init, drawn in the model's own frame by Render
     /// and freed by Clean.
@@ -57,6 +14,8 @@ namespace ViewOpenTK.Model3D
     public abstract class ModelBase : IModel, IDisposable
     {
         #region Fields
+        protected const int DATA_SIZE_FLOAT = sizeof(float);
+        protected const int DATA_SIZE_INT = sizeof(int);
         protected bool _isInitiated;
         protected bool _NeedToRecomputeBoundingBox = true;
         protected BoundingBox box = new BoundingBox(new Point3(-10), new Point3(10));
@@ -178,7 +137,7 @@ namespace ViewOpenTK.Model3D
                 GL.Enable(EnableCap.PolygonSmooth);
 
                 GL.Enable(EnableCap.Blend);
-                GL.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactor.OneMinusSrcAlpha);
+                GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
                 // Depth writes are turned off for translucent models so objects behind them still
                 // draw.
                 GL.DepthMask(false);
