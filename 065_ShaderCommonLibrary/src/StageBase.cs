@@ -23,18 +23,35 @@ namespace ShaderCommonLibrary
             _maxInvocations = GL.GetInteger((GetPName)All.MaxComputeWorkGroupInvocations);
         }
 
+        /// <summary>
+        /// The group size is the largest divisor of the length within the limit, so the groups
+        /// cover the task exactly and no invocation falls outside it.
+        /// </summary>
         protected void CalculateWorkGroup(ProcessingWorkGroup1D pwg)
         {
-            pwg.Size = Math.Max(1, Math.Min(Math.Min(pwg.Length, GROUP_SIZE_1D), _maxInvocations));
-            pwg.Count = (pwg.Length + pwg.Size - 1) / pwg.Size;
+            pwg.Size = LargestDivisor(pwg.Length, Math.Min(GROUP_SIZE_1D, _maxInvocations));
+            pwg.Count = pwg.Length / pwg.Size;
         }
 
         protected void CalculateWorkGroup(ProcessingWorkGroup2D pwg)
         {
-            pwg.SizeX = Math.Max(1, Math.Min(pwg.LengthX, GROUP_SIZE_2D));
-            pwg.SizeY = Math.Max(1, Math.Min(pwg.LengthY, Math.Min(GROUP_SIZE_2D, _maxInvocations / pwg.SizeX)));
-            pwg.CountX = (pwg.LengthX + pwg.SizeX - 1) / pwg.SizeX;
-            pwg.CountY = (pwg.LengthY + pwg.SizeY - 1) / pwg.SizeY;
+            pwg.SizeX = LargestDivisor(pwg.LengthX, GROUP_SIZE_2D);
+            pwg.SizeY = LargestDivisor(pwg.LengthY, Math.Min(GROUP_SIZE_2D, _maxInvocations / pwg.SizeX));
+            pwg.CountX = pwg.LengthX / pwg.SizeX;
+            pwg.CountY = pwg.LengthY / pwg.SizeY;
+        }
+
+        private static int LargestDivisor(int length, int limit)
+        {
+            for (int size = Math.Min(length, limit); size > 1; size--)
+            {
+                if (length % size == 0)
+                {
+                    return size;
+                }
+            }
+
+            return 1;
         }
 
         /// <summary>

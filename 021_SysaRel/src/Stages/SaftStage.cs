@@ -188,10 +188,9 @@ namespace SysaRel.Stages
             // slices run from -offset to +offset; for an even count the range is not symmetric.
             program.SetUniform("u_sliceOffset", ((_ImageCount - 1) / 2) * sliceStep_mm);
             program.SetUniform("u_left", parameters.SaftLeft_mm);
-            // The regular SAFT program only gets 1000/speed, whereas the triangle variants also
-            // fold in the ADC frequency.
-            program.SetUniform("u_freqSpeed", 1000.0f / parameters.SaftSpeed);
-            program.SetUniform("u_delay", parameters.SaftDelay); // SAFT_TIMEGAIN
+            // Samples per unit distance and the delay in samples, as in the triangle variants.
+            program.SetUniform("u_freqSpeed", parameters.SaftADCFrequency_Hz / 1000.0f / parameters.SaftSpeed);
+            program.SetUniform("u_freqDelay", parameters.SaftADCFrequency_Hz * parameters.SaftDelay / 1000000.0f); // SAFT_TIMEGAIN
 
             // bind buffers
             inputBuffer.EnableBinding(0);

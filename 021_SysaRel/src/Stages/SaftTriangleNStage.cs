@@ -175,7 +175,7 @@ namespace SysaRel.Stages
             program.SetUniform("u_resolution", parameters.SaftHeight_mm / _ImageHeight);
 
             program.SetUniform("u_sliceStep", sliceStep_mm);
-            program.SetUniform("u_sliceOffset", ((_ImageCount - 1) / 2) * sliceStep_mm);
+            program.SetUniform("u_sliceOffset", ((_ImageCount - 1) / 2.0f) * sliceStep_mm);
             program.SetUniform("u_left", parameters.SaftLeft_mm);
             // Samples per unit distance: the ADC rate in kHz divided by speed.
             program.SetUniform("u_freqSpeed", parameters.SaftADCFrequency_Hz / 1000.0f / parameters.SaftSpeed);
