@@ -1,16 +1,20 @@
 using System;
 using System.Collections.Concurrent;
 using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
 using System.Threading;
 using OpenTK;
 using OpenTK.Graphics;
 using OpenTK.Graphics.OpenGL;
+using OpenTK.Platform;
 
 namespace ShaderCommonLibrary
 {
     /// <summary>
     /// A thread that owns a GL 4.3 context on a hidden window and runs the handler's GL work on
     /// it, one action at a time. Execute waits for the action and rethrows its exception.
+    /// On X11 the window is a plain unmapped X window, since OpenTK's own X11 window needs an
+    /// entry assembly, which a host without one (a test runner) lacks.
     /// </summary>
     public class ProcessingWorker : IDisposable
     {
@@ -18,6 +22,22 @@ namespace ShaderCommonLibrary
         private readonly Thread _thread;
         private NativeWindow _window;
         private GraphicsContext _context;
+        private IntPtr _display;
+        private IntPtr _x11Window;
+
+        [DllImport("libX11")]
+        private static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11")]
+        private static extern int XDefaultScreen(IntPtr display);
+        [DllImport("libX11")]
+        private static extern IntPtr XRootWindow(IntPtr display, int screen);
+        [DllImport("libX11")]
+        private static extern IntPtr XCreateSimpleWindow(IntPtr display, IntPtr parent, int x, int y,
+            uint width, uint height, uint borderWidth, UIntPtr border, UIntPtr background);
+        [DllImport("libX11")]
+        private static extern int XDestroyWindow(IntPtr display, IntPtr window);
+        [DllImport("libX11")]
+        private static extern int XCloseDisplay(IntPtr display);
 
         public ProcessingWorker()
         {
@@ -58,9 +78,27 @@ namespace ShaderCommonLibrary
 
         private void CreateContext()
         {
-            _window = new NativeWindow(16, 16, "", GameWindowFlags.Default, GraphicsMode.Default, DisplayDevice.Default);
-            _context = new GraphicsContext(GraphicsMode.Default, _window.WindowInfo, 4, 3, GraphicsContextFlags.Default);
-            _context.MakeCurrent(_window.WindowInfo);
+            IWindowInfo windowInfo;
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                _display = XOpenDisplay(IntPtr.Zero);
+                if (_display == IntPtr.Zero)
+                {
+                    throw new InvalidOperationException("No X display");
+                }
+                int screen = XDefaultScreen(_display);
+                IntPtr root = XRootWindow(_display, screen);
+                _x11Window = XCreateSimpleWindow(_display, root, 0, 0, 16, 16, 0, UIntPtr.Zero, UIntPtr.Zero);
+                windowInfo = Utilities.CreateX11WindowInfo(_display, screen, _x11Window, root, IntPtr.Zero);
+            }
+            else
+            {
+                _window = new NativeWindow(16, 16, "", GameWindowFlags.Default, GraphicsMode.Default, DisplayDevice.Default);
+                windowInfo = _window.WindowInfo;
+            }
+
+            _context = new GraphicsContext(GraphicsMode.Default, windowInfo, 4, 3, GraphicsContextFlags.Default);
+            _context.MakeCurrent(windowInfo);
             _context.LoadAll();
         }
 
@@ -69,8 +107,14 @@ namespace ShaderCommonLibrary
             _context?.MakeCurrent(null);
             _context?.Dispose();
             _window?.Dispose();
+            if (_x11Window != IntPtr.Zero)
+            {
+                XDestroyWindow(_display, _x11Window);
+                XCloseDisplay(_display);
+            }
             _context = null;
             _window = null;
+            _x11Window = IntPtr.Zero;
         }
 
         /// <summary>

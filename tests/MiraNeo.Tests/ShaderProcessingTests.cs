@@ -1,0 +1,158 @@
+using System;
+using System.Linq;
+using MiraNeoLinearShaderLibrary;
+using MiraNeoMatrixCpuLibrary;
+using SysaRel;
+using Xunit;
+using LinearCpuConstants = MiraNeoLinearCpuLibrary.MiraNeoLinearCpuConstants;
+using LinearCpuHandler = MiraNeoLinearCpuLibrary.LinearCpuProcessingHandler;
+using SpeedCpuHandler = MiraNeoLinearCpuLibrary.SpeedCpuProcessingHandler;
+
+namespace MiraNeo.Tests
+{
+    /// <summary>
+    /// Shader processing (run under xvfb-run): each GL handler against its CPU twin on the same
+    /// synthetic raw shot of an 8x4 probe.
+    /// </summary>
+    public class ShaderProcessingTests
+    {
+        const int VectorLength = 2048;
+        const int AdcFrequency = 10000000;
+        const int UsFrequency = 2500000;
+        const float Speed = 5900;
+
+        /// <summary>
+        /// One shot's settings, read by the shader and the CPU handler alike.
+        /// </summary>
+        class ShotParameters : IMatrixTriangleContainer, IMatrixCpuTriangleContainer,
+            ILinearContainer, MiraNeoLinearCpuLibrary.ILinearCpuContainer,
+            ISpeedContainer, MiraNeoLinearCpuLibrary.ISpeedCpuContainer
+        {
+            public int ImageWidth { get; set; } = 24;
+            public int ImageHeight { get; set; } = 24;
+            public int ImageCount { get; set; } = 2;
+            public int MatrixQuality { get; set; } = 1;
+            public bool Overflow;
+            public bool InputOverflow { set { Overflow = value; } }
+            public int MeasuredSpeed { get; set; }
+            public int MeasuredDelay { get; set; }
+
+            public bool WaveUseSWCompensation { get; set; } = true;
+            public int WaveADCFrequency_Hz => AdcFrequency;
+            public int WaveSpeed => 8333;
+            public int WaveDelay => 2;
+
+            public int GaussFilterAdcFrequency_Hz => AdcFrequency;
+            public int GaussFilterUsFrequency_Hz => UsFrequency;
+            public int GaussFilterBandwidth_Hz => 1500000;
+
+            public int TGCAdcFrequency_Hz => AdcFrequency;
+            public float TGC => 0.2f;
+            public int TGCDelay => 5;
+
+            public float SaftHeight_mm => 60;
+            public float SaftLeft_mm => -30;
+            public float SaftDelay => 1;
+            public float SaftSpeed => Speed;
+            public float SaftADCFrequency_Hz => AdcFrequency;
+            public bool SaftCrackDetection { get; set; }
+            public int SaftSignalLength => VectorLength;
+            public int SmoothingKernelSize => 3;
+        }
+
+        /// <summary>
+        /// Raw samples of every sensor pair (i &lt; j, in triangle order): offset and noise, a
+        /// surface wave arriving later the farther apart the pair is, and the echo of a point
+        /// reflector at (5, 0, 30) mm.
+        /// </summary>
+        static float[] RawShot(float[][] sensors)
+        {
+            var random = new Random(7);
+            int count = sensors.Length;
+            var data = new float[count * (count - 1) / 2 * VectorLength];
+            int pair = 0;
+            for (int i = 0; i < count; i++)
+            {
+                for (int j = i + 1; j < count; j++, pair++)
+                {
+                    float distance = Distance(sensors[i], 5, 0, 30) + Distance(sensors[j], 5, 0, 30);
+                    float echo = (distance / 1000 / Speed + 1e-6f) * AdcFrequency;
+                    float surface = 20 + Distance(sensors[i], sensors[j][0], sensors[j][1], 0) * 1.2f;
+                    for (int t = 0; t < VectorLength; t++)
+                    {
+                        double value = 12 + random.Next(-40, 41)
+                            + 600 * Pulse(t - echo) + 300 * Pulse(t - surface);
+                        data[pair * VectorLength + t] = (float)Math.Round(value);
+                    }
+                }
+            }
+
+            return data;
+        }
+
+        static double Pulse(double t)
+        {
+            return Math.Exp(-t * t / 40) * Math.Sin(2 * Math.PI * UsFrequency / AdcFrequency * t);
+        }
+
+        static float Distance(float[] sensor, float x, float y, float z)
+        {
+            return (float)Math.Sqrt((sensor[0] - x) * (sensor[0] - x) + (sensor[1] - y) * (sensor[1] - y) + z * z);
+        }
+
+        /// <summary>
+        /// Largest difference relative to the largest value of the CPU image.
+        /// </summary>
+        static float RelativeDifference(float[] cpu, float[] shader)
+        {
+            Assert.Equal(cpu.Length, shader.Length);
+            float max = cpu.Max(Math.Abs);
+            Assert.True(max > 0);
+            return cpu.Zip(shader, (a, b) => Math.Abs(a - b)).Max() / max;
+        }
+
+        static float[][] MatrixSensors()
+        {
+            return Enumerable.Range(0, 32).Select(s => new[] { 25 * (s % 8) - 87.5f, 25 * (s / 8) - 37.5f }).ToArray();
+        }
+
+        static float[][] LinearSensors()
+        {
+            return Enumerable.Range(0, 8).Select(s => new[] { 25 * s - 87.5f, 0f }).ToArray();
+        }
+
+        [Fact]
+        public void MatrixShaderImageEqualsCpuImageAtEveryQuality()
+        {
+            var shaderConstants = MiraNeoMatrixTriangleConstants.CreateConstants8x4();
+            shaderConstants.VECTOR_LENGTH = VectorLength;
+            var cpuConstants = MiraNeoMatrixCpuTriangleConstants.CreateConstants8x4();
+            cpuConstants.VECTOR_LENGTH = VectorLength;
+            var parameters = new ShotParameters();
+            float[] raw = RawShot(MatrixSensors());
+
+            var shader = new MatrixTriangleProcessingHandler(shaderConstants, parameters);
+            var cpu = new MatrixCpuTriangleProcessingHandler(cpuConstants, parameters);
+            try
+            {
+                shader.Initialize();
+                cpu.Initialize();
+                shader.LoadData(raw);
+                cpu.LoadData(raw);
+
+                foreach (int quality in new[] { 1, 2, 4 })
+                {
+                    parameters.MatrixQuality = quality;
+                    shader.Do();
+                    cpu.Do();
+
+                    Assert.True(RelativeDifference(cpu.ReadData(), shader.ReadData()) < 0.01f, $"quality {quality}");
+                }
+            }
+            finally
+            {
+                shader.Dispose();
+            }
+        }
+    }
+}
