@@ -14,7 +14,7 @@ namespace ShaderCommonLibrary
     public abstract class StageBase
     {
         private const int GROUP_SIZE_1D = 64;
-        private const int GROUP_SIZE_2D = 8;
+        private const int GROUP_SIZE_2D = 64;
 
         protected int _maxInvocations = GROUP_SIZE_1D;
 
@@ -36,7 +36,7 @@ namespace ShaderCommonLibrary
         protected void CalculateWorkGroup(ProcessingWorkGroup2D pwg)
         {
             pwg.SizeX = LargestDivisor(pwg.LengthX, GROUP_SIZE_2D);
-            pwg.SizeY = LargestDivisor(pwg.LengthY, Math.Min(GROUP_SIZE_2D, _maxInvocations / pwg.SizeX));
+            pwg.SizeY = LargestDivisor(pwg.LengthY, Math.Min(GROUP_SIZE_2D, _maxInvocations) / pwg.SizeX);
             pwg.CountX = pwg.LengthX / pwg.SizeX;
             pwg.CountY = pwg.LengthY / pwg.SizeY;
         }

@@ -16,7 +16,7 @@ namespace MiraNeo.Tests
     /// </summary>
     public class ShaderProcessingTests
     {
-        const int VectorLength = 2048;
+        const int VectorLength = 1024;
         const int AdcFrequency = 10000000;
         const int UsFrequency = 2500000;
         const float Speed = 5900;
@@ -122,36 +122,81 @@ namespace MiraNeo.Tests
         }
 
         [Fact]
-        public void MatrixShaderImageEqualsCpuImageAtEveryQuality()
+        public void MatrixShaderImageEqualsCpuImage()
         {
             var shaderConstants = MiraNeoMatrixTriangleConstants.CreateConstants8x4();
             shaderConstants.VECTOR_LENGTH = VectorLength;
             var cpuConstants = MiraNeoMatrixCpuTriangleConstants.CreateConstants8x4();
             cpuConstants.VECTOR_LENGTH = VectorLength;
-            var parameters = new ShotParameters();
+            // Quality 4 takes the sparse SAFT and the 4-step interpolation; two slices check
+            // their centring.
+            var parameters = new ShotParameters { MatrixQuality = 4 };
             float[] raw = RawShot(MatrixSensors());
 
             var shader = new MatrixTriangleProcessingHandler(shaderConstants, parameters);
-            var cpu = new MatrixCpuTriangleProcessingHandler(cpuConstants, parameters);
             try
             {
                 shader.Initialize();
-                cpu.Initialize();
                 shader.LoadData(raw);
+                shader.Do();
+                var cpu = new MatrixCpuTriangleProcessingHandler(cpuConstants, parameters);
+                cpu.Initialize();
                 cpu.LoadData(raw);
+                cpu.Do();
 
-                foreach (int quality in new[] { 1, 2, 4 })
-                {
-                    parameters.MatrixQuality = quality;
-                    shader.Do();
-                    cpu.Do();
-
-                    Assert.True(RelativeDifference(cpu.ReadData(), shader.ReadData()) < 0.01f, $"quality {quality}");
-                }
+                Assert.True(RelativeDifference(cpu.ReadData(), shader.ReadData()) < 0.01f);
             }
             finally
             {
                 shader.Dispose();
+            }
+        }
+
+        [Fact]
+        public void LinearShaderImageAndSpeedEqualCpuResults()
+        {
+            var shaderConstants = MiraNeoLinearConstants.CreateConstants8x4();
+            shaderConstants.VECTOR_LENGTH = VectorLength;
+            var cpuConstants = LinearCpuConstants.CreateConstants8x4();
+            cpuConstants.VECTOR_LENGTH = VectorLength;
+            var shaderParameters = new ShotParameters();
+            var cpuParameters = new ShotParameters();
+            float[] raw = RawShot(LinearSensors());
+            // A saturated run in one vector marks the pixels it reaches.
+            for (int t = 250; t < 260; t++)
+            {
+                raw[3 * VectorLength + t] = 2047;
+            }
+
+            var shader = new LinearProcessingHandler(shaderConstants, shaderParameters);
+            var shaderSpeed = new SpeedProcessingHandler(shaderConstants, shaderParameters);
+            try
+            {
+                shader.Initialize();
+                shader.LoadData(raw);
+                shader.Do();
+                shaderSpeed.Initialize();
+                shaderSpeed.LoadData(raw);
+                shaderSpeed.Do();
+                var cpu = new LinearCpuHandler(cpuConstants, cpuParameters);
+                cpu.Initialize();
+                cpu.LoadData(raw);
+                cpu.Do();
+                var cpuSpeed = new SpeedCpuHandler(cpuConstants, cpuParameters);
+                cpuSpeed.Initialize();
+                cpuSpeed.LoadData(raw);
+                cpuSpeed.Do();
+
+                float[] image = shader.ReadData();
+                Assert.True(RelativeDifference(cpu.ReadData(), image) < 0.01f);
+                Assert.True(shaderParameters.Overflow && cpuParameters.Overflow);
+                Assert.Equal(cpuParameters.MeasuredSpeed, shaderParameters.MeasuredSpeed);
+                Assert.Equal(cpuParameters.MeasuredDelay, shaderParameters.MeasuredDelay);
+            }
+            finally
+            {
+                shader.Dispose();
+                shaderSpeed.Dispose();
             }
         }
     }

@@ -16,7 +16,19 @@ void main()
     uint shOffset = base * VECTOR_LENGTH;
     uint zaOffset = base * ZA_ITEM_SIZE + pair * TIME1;
 
-    float ka = (0.3 + float(trial) / 50.0) * dza[base * VECTOR_COUNT + pair] / dus[base];
+    uint pos = base * MP_ITEM_SIZE + pair * KAIN + trial;
+
+    // A pair outside this base has an empty za row: its spread stays 0 for every factor, so
+    // no factor is chosen for it, as with a flat row of the base itself.
+    float spread = dza[base * VECTOR_COUNT + pair];
+    if (spread == 0.0)
+    {
+        mp[2 * pos] = 0.0;
+        mp[2 * pos + 1] = 0.0;
+        return;
+    }
+
+    float ka = (0.3 + float(trial) / 50.0) * spread / dus[base];
 
     float mean = 0.0;
     for (int i = 0; i < TIME1; i++)
@@ -32,7 +44,6 @@ void main()
         std += value * value;
     }
 
-    uint pos = base * MP_ITEM_SIZE + pair * KAIN + trial;
     mp[2 * pos] = sqrt(std / float(TIME1 - 1));
     mp[2 * pos + 1] = ka;
 }

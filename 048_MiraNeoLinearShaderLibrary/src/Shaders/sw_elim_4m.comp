@@ -1,0 +1,19 @@
+// Subtracts the scaled template from TIME1 samples of each pair (y) of one base, from its travel
+// time on.
+
+layout(std430, binding = 0) readonly buffer Sh { float sh[]; };
+layout(std430, binding = 1) readonly buffer Ka { float ka[]; };
+layout(std430, binding = 2) buffer Data { float data[]; };
+
+uniform int u_base;
+uniform float u_speed;
+
+void main()
+{
+    int t = int(gl_GlobalInvocationID.x);
+    int idx = BASE_ONE_ASCANS[gl_GlobalInvocationID.y] + u_base - 1;
+    int more = int(roundEven(float(u_base) * SENSOR_STEP / u_speed));
+    int pos = idx * VECTOR_LENGTH + t + more;
+
+    data[pos] = data[pos] - sh[t] * ka[idx];
+}
