@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using MiraNeoEnergyBoostongProcessing;
 using MiraNeoLinearShaderLibrary;
 using MiraNeoMatrixCpuLibrary;
 using SysaRel;
@@ -197,6 +198,51 @@ namespace MiraNeo.Tests
             {
                 shader.Dispose();
                 shaderSpeed.Dispose();
+            }
+        }
+
+        [Fact]
+        public void EnergyBoostingCorrelatesEachBlockWithTheReferenceBlocks()
+        {
+            // 28 blocks (8x4) of 256 samples; block b holds one pulse at 100 + 2b, so against the
+            // reference (mean of blocks 0, 7, 13, 18, 22, 25, 27) it peaks at the lags of those
+            // blocks, shifted by 60 samples (60 us at 1 MHz) less one.
+            int[] reference = { 0, 7, 13, 18, 22, 25, 27 };
+            var data = new short[28 * 256];
+            for (int block = 0; block < 28; block++)
+            {
+                data[block * 256 + 100 + 2 * block] = 1000;
+            }
+
+            var processing = new EnergyBoostingProcessing();
+            try
+            {
+                processing.Initialize();
+                processing.SetVectorLength(256);
+                processing.SetADCFrequency(1000000);
+                short[] result = processing.Process(data, data);
+
+                Assert.Equal(data.Length, result.Length);
+                for (int block = 0; block < 28; block++)
+                {
+                    var peaks = reference.Select(r => 59 + 2 * (block - r)).ToArray();
+                    for (int sample = 0; sample < 256; sample++)
+                    {
+                        short value = result[block * 256 + sample];
+                        if (peaks.Contains(sample))
+                        {
+                            Assert.InRange(value, 2040, 2046);
+                        }
+                        else
+                        {
+                            Assert.InRange(value, -5, 5);
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                processing.Dispose();
             }
         }
     }
