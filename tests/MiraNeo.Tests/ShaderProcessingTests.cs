@@ -51,7 +51,7 @@ namespace MiraNeo.Tests
             public float TGC => 0.2f;
             public int TGCDelay => 5;
 
-            public float SaftHeight_mm => 60;
+            public float SaftHeight_mm => 30;
             public float SaftLeft_mm => -30;
             public float SaftDelay => 1;
             public float SaftSpeed => Speed;
@@ -63,8 +63,8 @@ namespace MiraNeo.Tests
 
         /// <summary>
         /// Raw samples of every sensor pair (i &lt; j, in triangle order): offset and noise, a
-        /// surface wave arriving later the farther apart the pair is, and the echo of a point
-        /// reflector at (5, 0, 30) mm.
+        /// strong surface wave arriving later the farther apart the pair is, and the echo of a
+        /// point reflector at (5, 0, 12) mm, close enough to fall within the compensated samples.
         /// </summary>
         static float[] RawShot(float[][] sensors)
         {
@@ -76,13 +76,13 @@ namespace MiraNeo.Tests
             {
                 for (int j = i + 1; j < count; j++, pair++)
                 {
-                    float distance = Distance(sensors[i], 5, 0, 30) + Distance(sensors[j], 5, 0, 30);
+                    float distance = Distance(sensors[i], 5, 0, 12) + Distance(sensors[j], 5, 0, 12);
                     float echo = (distance / 1000 / Speed + 1e-6f) * AdcFrequency;
                     float surface = 20 + Distance(sensors[i], sensors[j][0], sensors[j][1], 0) * 1.2f;
                     for (int t = 0; t < VectorLength; t++)
                     {
                         double value = 12 + random.Next(-40, 41)
-                            + 600 * Pulse(t - echo) + 300 * Pulse(t - surface);
+                            + 600 * Pulse(t - echo) + 1500 * Pulse(t - surface);
                         data[pair * VectorLength + t] = (float)Math.Round(value);
                     }
                 }
@@ -102,7 +102,8 @@ namespace MiraNeo.Tests
         }
 
         /// <summary>
-        /// Largest difference relative to the largest value of the CPU image.
+        /// Largest difference relative to the largest value of the CPU image. Leaving out the
+        /// surface wave elimination on one side alone moves it by several percent.
         /// </summary>
         static float RelativeDifference(float[] cpu, float[] shader)
         {
