@@ -165,7 +165,7 @@ namespace MiraNeo.Tests
             var cpuParameters = new ShotParameters();
             float[] raw = RawShot(LinearSensors());
             // A saturated run in one vector marks the pixels it reaches.
-            for (int t = 250; t < 260; t++)
+            for (int t = 190; t < 200; t++)
             {
                 raw[3 * VectorLength + t] = 2047;
             }
