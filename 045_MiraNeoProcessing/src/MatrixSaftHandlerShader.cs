@@ -12,6 +12,7 @@ namespace MiraNeoProcessing
     public class MatrixSaftHandlerShader : SaftHandler
     {
         protected MatrixTriangleProcessingHandler m_pSaft;
+        protected MiraNeoMatrixConstants m_pConstants;
 
         public MatrixSaftHandlerShader(SaftConfig pConfig) : base(pConfig)
         {
@@ -40,6 +41,8 @@ namespace MiraNeoProcessing
                 VIEWER_SCALE = MIRANEOConstants.ViewerScale
             };
 
+            m_pConstants = constants;
+
             await Task.Run(() =>
             {
                 Trace.TraceInformation("Starting initializing MatrixProcessingHandler");
@@ -51,7 +54,7 @@ namespace MiraNeoProcessing
 
         public override void CalculateSaft()
         {
-            float[] afSignals = ConvertShortToFloat(m_pConfig.m_psRawData);
+            float[] afSignals = SelectTrianglePairs(m_pConfig.m_psRawData);
 
             m_pSaft.LoadData(afSignals);
             m_pSaft.Do();
@@ -66,7 +69,7 @@ namespace MiraNeoProcessing
         /// </summary>
         public override void CalculateSaft_Time(out float[] times)
         {
-            float[] afSignals = ConvertShortToFloat(m_pConfig.m_psRawData);
+            float[] afSignals = SelectTrianglePairs(m_pConfig.m_psRawData);
 
             m_pSaft.LoadData(afSignals);
             m_pSaft.Do_Time();
@@ -80,6 +83,31 @@ namespace MiraNeoProcessing
             {
                 timeLog["PREP"], timeLog["NORM"], timeLog["WAVE"], timeLog["GAUS"], timeLog["SAFT"]
             };
+        }
+
+        /// <summary>
+        /// The raw data hold every ordered sensor pair (vector s1 * n + s2); the triangle engine
+        /// takes the pairs s1 &lt; s2, row by row.
+        /// </summary>
+        protected float[] SelectTrianglePairs(Int16[] input)
+        {
+            int count = m_pConstants.SENSOR_COUNT;
+            int length = m_pConstants.VECTOR_LENGTH;
+            float[] output = new float[m_pConstants.INPUT_DATA_SIZE];
+
+            int pair = 0;
+            for (int s1 = 0; s1 < count; s1++)
+            {
+                for (int s2 = s1 + 1; s2 < count; s2++, pair++)
+                {
+                    for (int i = 0; i < length; i++)
+                    {
+                        output[pair * length + i] = input[(s1 * count + s2) * length + i];
+                    }
+                }
+            }
+
+            return output;
         }
 
         /// <summary>

@@ -1,8 +1,13 @@
 using System;
 using System.Linq;
+using System.Threading;
+using LicensingEngine;
 using MiraNeoEnergyBoostongProcessing;
 using MiraNeoLinearShaderLibrary;
 using MiraNeoMatrixCpuLibrary;
+using MiraNeoParameters;
+using MiraNeoSectorProcessing;
+using ProcessingInterfaces;
 using SysaRel;
 using Xunit;
 using LinearCpuConstants = MiraNeoLinearCpuLibrary.MiraNeoLinearCpuConstants;
@@ -245,6 +250,86 @@ namespace MiraNeo.Tests
             {
                 processing.Dispose();
             }
+        }
+
+        /// <summary>
+        /// SectorProcessing as the program builds it (bShader on), on a smaller image.
+        /// </summary>
+        class ShaderSectorProcessing : SectorProcessing
+        {
+            public ShaderSectorProcessing(ParameterSet config, int width, int height) : base(config)
+            {
+                _saftConfig.m_SaftArea_px_Width = width;
+                _saftConfig.m_SaftArea_px_Height = height;
+            }
+        }
+
+        class ShotData : ISectorDataContainer
+        {
+            public short[] Raw;
+            public ushort[] Image;
+
+            public void GetSpeedData(short[] array) { }
+            public void GetRawData(short[] array) => Array.Copy(Raw, array, Raw.Length);
+            public void SetRecData(ushort[] array) => Image = (ushort[])array.Clone();
+            public void SetComputedValues(bool ovf, int velocity, int delay) { }
+        }
+
+        /// <summary>
+        /// Raw shot as the probe sends it at the default settings (1 MHz, 50 kHz bursts, 2600 m/s,
+        /// 35 us): the matrix holds every ordered pair s1 * 32 + s2, the linear array the pairs
+        /// k &lt; l of its 8 sensors. The reflector is at x 10 mm, 150 mm deep.
+        /// </summary>
+        static short[] SectorShot(bool matrix)
+        {
+            float[][] sensors = matrix ? MatrixSensors() : LinearSensors();
+            int count = sensors.Length;
+            var pairs = Enumerable.Range(0, count).SelectMany(s1 => Enumerable.Range(0, count)
+                .Where(s2 => matrix || s1 < s2).Select(s2 => (s1, s2))).ToArray();
+            var data = new short[pairs.Length * 4096];
+            int amplitude = matrix ? 4 : 20;
+            for (int v = 0; v < pairs.Length; v++)
+            {
+                double echo = (Distance(sensors[pairs[v].s1], 10, 0, 150) + Distance(sensors[pairs[v].s2], 10, 0, 150)) / 2.6 + 35;
+                for (int t = (int)echo - 80; t < echo + 80; t++)
+                {
+                    double d = t - echo;
+                    data[v * 4096 + t] = (short)Math.Round(amplitude * Math.Exp(-d * d / 288) * Math.Cos(2 * Math.PI * 0.05 * d));
+                }
+            }
+
+            return data;
+        }
+
+        [Theory]
+        [InlineData(ArrayModeEnum.LINEAR)]
+        [InlineData(ArrayModeEnum.MATRIX)]
+        public void SectorShaderSaft8x4PutsTheBrightestPixelOnTheReflector(ArrayModeEnum mode)
+        {
+            var config = new ParameterSet { FeaturesContainer = new FeaturesContainer(FeatureType.None) };
+            config.CreateParameters();
+            config.VectorLength.SetDefaultValue();
+            config.ImageQuality.SetDefaultValue();
+            config.ImageSmoothing.SetDefaultValue();
+            config.MatrixStep.SetNewValue(MatrixSliceStepEnum.ZERO);
+            config.ConnectionConfiguration.SetNewConfigurationType(ConfigurationTypeEnum.TYPE_8x4);
+            config.SectorZoom.SetNewValue(1);   // 208 mm deep, 464 mm wide, from -232 mm
+            var shot = new ShotData { Raw = SectorShot(mode == ArrayModeEnum.MATRIX) };
+
+            using (var processing = new ShaderSectorProcessing(config, 116, 52) { DataContainer = shot })
+            using (var done = new ManualResetEventSlim())
+            {
+                processing.InitializeSaft().Wait();
+                processing.LinearSaftComputedEvent += done.Set;
+                processing.MatrixSaftComputedEvent += done.Set;
+                processing.DoProcessingCurrent(mode, ConfigurationTypeEnum.TYPE_8x4, false);
+                Assert.True(done.Wait(60000));
+            }
+
+            int best = Array.IndexOf(shot.Image, shot.Image.Max());
+            Assert.InRange(shot.Image[best], 1000, 32766);
+            Assert.InRange(-232 + 4.0 * (best % 116), 6, 14);
+            Assert.InRange(4.0 * (best / 116), 144, 156);
         }
     }
 }
