@@ -145,13 +145,21 @@ namespace MiraNeo.Tests
             {
                 shader.Initialize();
                 shader.LoadData(raw);
-                shader.Do();
                 var cpu = new MatrixCpuTriangleProcessingHandler(cpuConstants, parameters);
                 cpu.Initialize();
                 cpu.LoadData(raw);
-                cpu.Do();
 
-                Assert.True(RelativeDifference(cpu.ReadData(), shader.ReadData()) < 0.01f);
+                // Then crack detection: only the pairs across the array's middle, and no surface
+                // wave compensation, as MatrixContainer gives it.
+                foreach (bool crack in new[] { false, true })
+                {
+                    parameters.SaftCrackDetection = crack;
+                    parameters.WaveUseSWCompensation = !crack;
+                    shader.Do();
+                    cpu.Do();
+
+                    Assert.True(RelativeDifference(cpu.ReadData(), shader.ReadData()) < 0.01f, $"crack {crack}");
+                }
             }
             finally
             {
