@@ -57,10 +57,10 @@ namespace MiraNeoPopupControls
             {
                 // Checks all four codes whether or not the unit is connected, so the header can
                 // show even when CreateErrors adds no rows for a disconnected unit.
-                return _battery.ErrorMasterLeft != BatteryInfoItem.BatteryCalculator.ErrorEnum.NONE ||
-                       _battery.ErrorMasterRight != BatteryInfoItem.BatteryCalculator.ErrorEnum.NONE ||
-                       _battery.ErrorSlaveLeft != BatteryInfoItem.BatteryCalculator.ErrorEnum.NONE ||
-                       _battery.ErrorSlaveRight != BatteryInfoItem.BatteryCalculator.ErrorEnum.NONE;
+                return _battery.ErrorMasterLeft != BatteryInfoItem.BatteryCalculator.ErrorEnum.None ||
+                       _battery.ErrorMasterRight != BatteryInfoItem.BatteryCalculator.ErrorEnum.None ||
+                       _battery.ErrorSlaveLeft != BatteryInfoItem.BatteryCalculator.ErrorEnum.None ||
+                       _battery.ErrorSlaveRight != BatteryInfoItem.BatteryCalculator.ErrorEnum.None;
             }
         }
 
@@ -147,13 +147,13 @@ namespace MiraNeoPopupControls
             if (_isMasterExists)
             {
                 // Левый клин мастера
-                if (_battery.ErrorMasterLeft != BatteryInfoItem.BatteryCalculator.ErrorEnum.NONE)
+                if (_battery.ErrorMasterLeft != BatteryInfoItem.BatteryCalculator.ErrorEnum.None)
                 {
                     items.Add(CreteErrorItem(_configuration.DeviceMaster.SN, true, _battery.ErrorMasterLeft));
                 }
 
                 // Правый клин мастера
-                if (_battery.ErrorMasterRight != BatteryInfoItem.BatteryCalculator.ErrorEnum.NONE)
+                if (_battery.ErrorMasterRight != BatteryInfoItem.BatteryCalculator.ErrorEnum.None)
                 {
                     items.Add(CreteErrorItem(_configuration.DeviceMaster.SN, false, _battery.ErrorMasterRight));
                 }
@@ -163,13 +163,13 @@ namespace MiraNeoPopupControls
             if (_isSlaveExists)
             {
                 // Левый клин слейва
-                if (_battery.ErrorSlaveLeft != BatteryInfoItem.BatteryCalculator.ErrorEnum.NONE)
+                if (_battery.ErrorSlaveLeft != BatteryInfoItem.BatteryCalculator.ErrorEnum.None)
                 {
                     items.Add(CreteErrorItem(_configuration.DeviceSlave.SN, true, _battery.ErrorSlaveLeft));
                 }
 
                 // Правый клин слейва
-                if (_battery.ErrorSlaveRight != BatteryInfoItem.BatteryCalculator.ErrorEnum.NONE)
+                if (_battery.ErrorSlaveRight != BatteryInfoItem.BatteryCalculator.ErrorEnum.None)
                 {
                     items.Add(CreteErrorItem(_configuration.DeviceSlave.SN, false, _battery.ErrorSlaveRight));
                 }
@@ -197,46 +197,46 @@ namespace MiraNeoPopupControls
 
             switch (error)
             {
-                case BatteryInfoItem.BatteryCalculator.ErrorEnum.NO_BATTERY:
+                case BatteryInfoItem.BatteryCalculator.ErrorEnum.NotFound:
                     textError = GuiResource.ErrorAccuNotFound;
                     itemsGuide.Add(GuiResource.MessageAccuCorrect);
                     itemsGuide.Add(GuiResource.MessageNextStepContactSupport);
                     break;
-                case BatteryInfoItem.BatteryCalculator.ErrorEnum.CELL_MALFUNCTION:
+                case BatteryInfoItem.BatteryCalculator.ErrorEnum.CellError:
                     textError = GuiResource.ErrorAccuCellError;
                     itemsGuide.Add(GuiResource.MessagePullCharger);
                     itemsGuide.Add(GuiResource.MessageAccuCorrect);
                     itemsGuide.Add(GuiResource.MessageNextNextStepContactSupport);
                     break;
-                case BatteryInfoItem.BatteryCalculator.ErrorEnum.LOW_TEMPERATURE:
+                case BatteryInfoItem.BatteryCalculator.ErrorEnum.LowTemperature:
                     textError = GuiResource.ErrorAccuLowTemperature;
                     itemsGuide.Add(GuiResource.MessageChargingProhibited);
                     itemsGuide.Add(GuiResource.MessageWaitTemperature);
                     break;
-                case BatteryInfoItem.BatteryCalculator.ErrorEnum.HIGH_TEMPERATURE:
+                case BatteryInfoItem.BatteryCalculator.ErrorEnum.HighTemperature:
                     textError = GuiResource.ErrorAccuHighTemperature;
                     itemsGuide.Add(GuiResource.MessageChargingProhibited);
                     itemsGuide.Add(GuiResource.MessageWaitTemperature);
                     break;
-                case BatteryInfoItem.BatteryCalculator.ErrorEnum.UNKNOWN_WARNING:
+                case BatteryInfoItem.BatteryCalculator.ErrorEnum.UnknownWarning:
                     textError = GuiResource.ErrorUnknownWarning;
                     itemsGuide.Add(GuiResource.MessageContactSupport);
                     break;
-                case BatteryInfoItem.BatteryCalculator.ErrorEnum.OVERDISCHARGE:
+                case BatteryInfoItem.BatteryCalculator.ErrorEnum.Overdischarge:
                     textError = GuiResource.ErrorAccuOverdischarge;
                     itemsGuide.Add(GuiResource.MessageWaitCharging);
                     itemsGuide.Add(GuiResource.MessageNextStepContactSupport);
                     break;
-                case BatteryInfoItem.BatteryCalculator.ErrorEnum.OVERCHARGE:
+                case BatteryInfoItem.BatteryCalculator.ErrorEnum.Overcharge:
                     textError = GuiResource.ErrorAccuOvercharge;
                     itemsGuide.Add(GuiResource.MessageLeaveSwitched);
                     itemsGuide.Add(GuiResource.MessageNextStepContactSupport);
                     break;
-                case BatteryInfoItem.BatteryCalculator.ErrorEnum.CHANGE_ACCU:
+                case BatteryInfoItem.BatteryCalculator.ErrorEnum.CellExchange:
                     textError = GuiResource.ErrorAccuCellExchange;
                     itemsGuide.Add(GuiResource.MessageCellExchange);
                     break;
-                case BatteryInfoItem.BatteryCalculator.ErrorEnum.UNKNOWN_SAFTY:
+                case BatteryInfoItem.BatteryCalculator.ErrorEnum.UknonwSafty:
                     textError = GuiResource.ErrorAccuUknonwSafty;
                     itemsGuide.Add(GuiResource.MessageContactSupport);
                     break;

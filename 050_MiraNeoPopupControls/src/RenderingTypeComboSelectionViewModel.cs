@@ -17,7 +17,7 @@ namespace MiraNeoPopupControls
         {
 
 
-            Parameter.ParameterChangedEvent += Parameter_ParameterChangedEvent;
+            _parameter.ParameterChangedEvent += Parameter_ParameterChangedEvent;
 
         }
 
