@@ -89,7 +89,7 @@ namespace MiraNeoGuiBasic
         {
             switch (obj.DataOperationType)
             {
-                case MiraNeoParameters.DataOperationTypeEnum.Add:
+                case MiraNeoParameters.DataOperationTypeEnum.SELECT:
                     // If no item has that ID, IndexOf gets null and returns -1, which clears the
                     // selection.
                     DataItemViewModel viewModelDataItem = Find(obj.DataItem.ID);
@@ -98,7 +98,7 @@ namespace MiraNeoGuiBasic
                     SelectedDataIndex = index;
                     break;
 
-                case MiraNeoParameters.DataOperationTypeEnum.Remove:
+                case MiraNeoParameters.DataOperationTypeEnum.UNSELECT:
                     // After a removal nothing is selected.
                     SelectedDataIndex = -1;
                     break;

@@ -122,7 +122,7 @@ namespace MiraNeoGuiBasic
         /// </summary>
         protected string GetHorizontalPosition()
         {
-            if (_config.CursorType.CursorType == CursorTypeEnum.Intensity && _HorizontalFoundPosition.HasValue)
+            if (_config.CursorType.CursorType == CursorTypeEnum.AREA && _HorizontalFoundPosition.HasValue)
             {
                 return _HorizontalFoundPosition.ToString();
             }
@@ -134,7 +134,7 @@ namespace MiraNeoGuiBasic
         
         protected string GetVerticalPosition()
         {
-            if (_config.CursorType.CursorType == CursorTypeEnum.Intensity && _VerticalFoundPosition.HasValue)
+            if (_config.CursorType.CursorType == CursorTypeEnum.AREA && _VerticalFoundPosition.HasValue)
             {
                 return _VerticalFoundPosition.ToString();
             }

@@ -122,7 +122,7 @@ namespace MiraNeoGuiBasic
         /// </summary>
         protected string GetPositionX()
         {
-            if (_config.CursorType.CursorType == CursorTypeEnum.Intensity && _FoundPositionX.HasValue)
+            if (_config.CursorType.CursorType == CursorTypeEnum.AREA && _FoundPositionX.HasValue)
             {
                 return _FoundPositionX.ToString();
             }
@@ -133,7 +133,7 @@ namespace MiraNeoGuiBasic
         }
         protected string GetPositionY()
         {
-            if (_config.CursorType.CursorType == CursorTypeEnum.Intensity && _FoundPositionY.HasValue)
+            if (_config.CursorType.CursorType == CursorTypeEnum.AREA && _FoundPositionY.HasValue)
             {
                 return _FoundPositionY.ToString();
             }
@@ -144,7 +144,7 @@ namespace MiraNeoGuiBasic
         }
         protected string GetPositionZ()
         {
-            if (_config.CursorType.CursorType == CursorTypeEnum.Intensity && _FoundPositionZ.HasValue)
+            if (_config.CursorType.CursorType == CursorTypeEnum.AREA && _FoundPositionZ.HasValue)
             {
                 return _FoundPositionZ.ToString();
             }

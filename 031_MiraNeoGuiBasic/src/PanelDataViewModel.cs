@@ -29,9 +29,9 @@ namespace MiraNeoGuiBasic
             {
                 switch (_sortType)
                 {
-                    case DataSortTypeEnum.NameDown:
+                    case DataSortTypeEnum.NAME_DESCENDING:
                         return "/MiraNeoGuiBasic;component/DataPanel/Images/Data_SortNameDown.png";
-                    case DataSortTypeEnum.NameUp:
+                    case DataSortTypeEnum.NAME_ASCENDING:
                         return "/MiraNeoGuiBasic;component/DataPanel/Images/Data_SortNameUp.png";
                     default:
                         return "/MiraNeoGuiBasic;component/DataPanel/Images/Data_SortNameNone.png";
@@ -48,9 +48,9 @@ namespace MiraNeoGuiBasic
             {
                 switch (_sortType)
                 {
-                    case DataSortTypeEnum.DateDown:
+                    case DataSortTypeEnum.DATE_DESCENDING:
                         return "/MiraNeoGuiBasic;component/DataPanel/Images/Data_SortDateDown.png";
-                    case DataSortTypeEnum.DateUp:
+                    case DataSortTypeEnum.DATE_ASCENDING:
                         return "/MiraNeoGuiBasic;component/DataPanel/Images/Data_SortDateUp.png";
                     default:
                         return "/MiraNeoGuiBasic;component/DataPanel/Images/Data_SortDateNone.png";

@@ -223,7 +223,7 @@ namespace DataManagement
             }
         }
 
-        public DataSortTypeEnum SortType { get; protected set; } = DataSortTypeEnum.ByNameAsc;
+        public DataSortTypeEnum SortType { get; protected set; } = DataSortTypeEnum.NAME_ASCENDING;
 
         /// <summary>
         /// First press after a date sort starts at ascending name; later presses toggle between
@@ -233,9 +233,9 @@ namespace DataManagement
         {
             switch (SortType)
             {
-                case DataSortTypeEnum.ByNameAsc: SortType=DataSortTypeEnum.ByNameDesc; break;
-                case DataSortTypeEnum.ByNameDesc: SortType=DataSortTypeEnum.ByNameAsc; break;
-                default: SortType=DataSortTypeEnum.ByNameAsc; break;
+                case DataSortTypeEnum.NAME_ASCENDING: SortType=DataSortTypeEnum.NAME_DESCENDING; break;
+                case DataSortTypeEnum.NAME_DESCENDING: SortType=DataSortTypeEnum.NAME_ASCENDING; break;
+                default: SortType=DataSortTypeEnum.NAME_ASCENDING; break;
             }
             ResortAllDataLists();
             DataListRefreshEvent?.Invoke();
@@ -249,9 +249,9 @@ namespace DataManagement
         {
             switch (SortType)
             {
-                case DataSortTypeEnum.ByDateAsc: SortType=DataSortTypeEnum.ByDateDesc; break;
-                case DataSortTypeEnum.ByDateDesc: SortType=DataSortTypeEnum.ByDateAsc; break;
-                default: SortType=DataSortTypeEnum.ByDateAsc; break;
+                case DataSortTypeEnum.DATE_ASCENDING: SortType=DataSortTypeEnum.DATE_DESCENDING; break;
+                case DataSortTypeEnum.DATE_DESCENDING: SortType=DataSortTypeEnum.DATE_ASCENDING; break;
+                default: SortType=DataSortTypeEnum.DATE_ASCENDING; break;
             }
             ResortAllDataLists();
             DataListRefreshEvent?.Invoke();
@@ -265,10 +265,10 @@ namespace DataManagement
         {
             switch (SortType)
             {
-                case DataSortTypeEnum.ByNameAsc: return list.OrderBy(o => o.DataName).ToList();
-                case DataSortTypeEnum.ByNameDesc: return list.OrderByDescending(o => o.DataName).ToList();
-                case DataSortTypeEnum.ByDateAsc: return list.OrderBy(o => o.DateTime).ToList();
-                case DataSortTypeEnum.ByDateDesc: return list.OrderByDescending(o => o.DateTime).ToList();
+                case DataSortTypeEnum.NAME_ASCENDING: return list.OrderBy(o => o.DataName).ToList();
+                case DataSortTypeEnum.NAME_DESCENDING: return list.OrderByDescending(o => o.DataName).ToList();
+                case DataSortTypeEnum.DATE_ASCENDING: return list.OrderBy(o => o.DateTime).ToList();
+                case DataSortTypeEnum.DATE_DESCENDING: return list.OrderByDescending(o => o.DateTime).ToList();
                 // Reached only if SortType holds a value outside the four handled cases.
                 default: throw new Exception();
             }
@@ -373,7 +373,7 @@ namespace DataManagement
             _currentMeasurement.ClearMeasurement();
 
             _config.SetInternalParameters();
-            DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.ClearMeasurement });
+            DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.UNSELECT });
 
             EmptyDataEvent?.Invoke();
         }
@@ -440,7 +440,7 @@ namespace DataManagement
                 // busy state even if this throws.
                 await Task.Run(() => { _config.SetExternalParameters(measConfig); });
 
-                DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.ActivateMeasurement, DataItem=_currentMeasurement.DataDescription });
+                DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.SELECT, DataItem=_currentMeasurement.DataDescription });
                 OfflineDataEvent?.Invoke();
             }
             finally
@@ -602,7 +602,7 @@ namespace DataManagement
                 }
                 DataListRefreshEvent?.Invoke();
                 // Sent again as an activation so listeners pick up the new name.
-                DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.ActivateMeasurement, DataItem=_currentMeasurement.DataDescription });
+                DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.SELECT, DataItem=_currentMeasurement.DataDescription });
             }
         }
 
@@ -763,7 +763,7 @@ namespace DataManagement
             // Clearing and notifying come before CloneMapParameters and SetInternalParameters;
             // EmptyDataEvent is raised only once the new parameters are set.
             _currentMeasurement.ClearMeasurement();
-            DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.ClearMeasurement });
+            DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.UNSELECT });
             _config.CloneMapParameters();
             _config.SetInternalParameters();
             EmptyDataEvent?.Invoke();
@@ -827,7 +827,7 @@ namespace DataManagement
 
             _currentMeasurement.ClearMeasurement();
 
-            DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.ClearMeasurement });
+            DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.UNSELECT });
             // Internal parameters must be active before the defaults are written, or the offline
             // dataset's parameters would be changed.
             _config.SetInternalParameters();

@@ -255,7 +255,7 @@ namespace DataManagement
             }
         }
 
-        public DataSortTypeEnum SortType { get; protected set; } = DataSortTypeEnum.Name_Asc;
+        public DataSortTypeEnum SortType { get; protected set; } = DataSortTypeEnum.NAME_ASCENDING;
 
         /// <summary>
         /// Toggles between ascending and descending name order; from a date order it always starts
@@ -265,14 +265,14 @@ namespace DataManagement
         {
             switch (SortType)
             {
-                case DataSortTypeEnum.Name_Asc:
-                    SortType = DataSortTypeEnum.Name_Desc;
+                case DataSortTypeEnum.NAME_ASCENDING:
+                    SortType = DataSortTypeEnum.NAME_DESCENDING;
                     break;
-                case DataSortTypeEnum.Name_Desc:
-                    SortType = DataSortTypeEnum.Name_Asc;
+                case DataSortTypeEnum.NAME_DESCENDING:
+                    SortType = DataSortTypeEnum.NAME_ASCENDING;
                     break;
                 default:
-                    SortType = DataSortTypeEnum.Name_Asc;
+                    SortType = DataSortTypeEnum.NAME_ASCENDING;
                     break;
             }
             ResortAllDataLists();
@@ -287,14 +287,14 @@ namespace DataManagement
         {
             switch (SortType)
             {
-                case DataSortTypeEnum.Date_Asc:
-                    SortType = DataSortTypeEnum.Date_Desc;
+                case DataSortTypeEnum.DATE_ASCENDING:
+                    SortType = DataSortTypeEnum.DATE_DESCENDING;
                     break;
-                case DataSortTypeEnum.Date_Desc:
-                    SortType = DataSortTypeEnum.Date_Asc;
+                case DataSortTypeEnum.DATE_DESCENDING:
+                    SortType = DataSortTypeEnum.DATE_ASCENDING;
                     break;
                 default:
-                    SortType = DataSortTypeEnum.Date_Asc;
+                    SortType = DataSortTypeEnum.DATE_ASCENDING;
                     break;
             }
             ResortAllDataLists();
@@ -309,13 +309,13 @@ namespace DataManagement
         {
             switch (SortType)
             {
-                case DataSortTypeEnum.Name_Asc:
+                case DataSortTypeEnum.NAME_ASCENDING:
                     return list.OrderBy(o => o.DataName).ToList();
-                case DataSortTypeEnum.Name_Desc:
+                case DataSortTypeEnum.NAME_DESCENDING:
                     return list.OrderByDescending(o => o.DataName).ToList();
-                case DataSortTypeEnum.Date_Asc:
+                case DataSortTypeEnum.DATE_ASCENDING:
                     return list.OrderBy(o => o.DateTime).ToList();
-                case DataSortTypeEnum.Date_Desc:
+                case DataSortTypeEnum.DATE_DESCENDING:
                     return list.OrderByDescending(o => o.DateTime).ToList();
                 default:
                     // Only the four name and date orders are handled; any other SortType value
@@ -424,7 +424,7 @@ namespace DataManagement
         {
             _currentMeasurement.ClearMeasurement();
             _config.SetInternalParameters();
-            DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType = DataOperationTypeEnum.LoadFromRuntime });
+            DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType = DataOperationTypeEnum.UNSELECT });
             EmptyDataEvent?.Invoke();
         }
         /// <summary>
@@ -482,7 +482,7 @@ namespace DataManagement
                 // Parameters are applied before the change events are raised, so listeners see the
                 // loaded settings.
                 await Task.Run(() => { _config.SetExternalParameters(measConfig, IsCrack); });
-                DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType = DataOperationTypeEnum.LoadFromSetShotParameters, DataItem = _currentMeasurement.DataDescription });
+                DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType = DataOperationTypeEnum.SELECT, DataItem = _currentMeasurement.DataDescription });
                 OfflineDataEvent?.Invoke();
             }
             finally
@@ -639,7 +639,7 @@ namespace DataManagement
 
                 DataListRefreshEvent?.Invoke();
 
-                DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType = DataOperationTypeEnum.LoadFromSetShotParameters, DataItem = _currentMeasurement.DataDescription });
+                DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType = DataOperationTypeEnum.SELECT, DataItem = _currentMeasurement.DataDescription });
             }
         }
         public void DoDatasetShare()
@@ -731,7 +731,7 @@ namespace DataManagement
             _currentMeasurement.ClearMeasurement();
             // The pool switches to runtime before the offline parameters are cloned into the
             // runtime set, then the internal parameters are applied.
-            DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType = DataOperationTypeEnum.LoadFromRuntime });
+            DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType = DataOperationTypeEnum.UNSELECT });
             _config.CloneShotParameters(IsCrack);
             _config.SetInternalParameters();
 
@@ -788,7 +788,7 @@ namespace DataManagement
 
             // Switches back to runtime and internal parameters before factory defaults are
             // applied, so the defaults end up in the runtime set.
-            DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType = DataOperationTypeEnum.LoadFromRuntime });
+            DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType = DataOperationTypeEnum.UNSELECT });
             _config.SetInternalParameters();
             _config.SetShotDefaultParameters();
 
