@@ -84,8 +84,8 @@ namespace DataManagement
         public void Initialize()
         {
             //Get state of license/feature, if not, don't show (filter out)
-            bool bEBoostingLicensed = _config.FeaturesContainer.HasFeature(FeatureType.EBOOSTING);
-            bool bDeveloperLicensed = _config.FeaturesContainer.HasFeature(FeatureType.DEVELOPER_MODE);
+            bool bEBoostingLicensed = _config.FeaturesContainer.HasFeature(FeatureType.EBoosting);
+            bool bDeveloperLicensed = _config.FeaturesContainer.HasFeature(FeatureType.Developer);
 
             List<DataItemModel> measurements = null;
 
@@ -151,11 +151,11 @@ namespace DataManagement
                                 _measurements16x4.Add(measurement);
                             }
                         }
-                        else if (measConfig.config.configuration_type==(int)ConfigurationTypeEnum.ConfigurationType8x4)
+                        else if (measConfig.config.configuration_type==(int)ConfigurationTypeEnum.TYPE_8x4)
                         {
                             _measurements8x4.Add(measurement);
                         }
-                        else if (measConfig.config.configuration_type==(int)ConfigurationTypeEnum.ConfigurationType16x4)
+                        else if (measConfig.config.configuration_type==(int)ConfigurationTypeEnum.TYPE_16x4)
                         {
                             _measurements16x4.Add(measurement);
                         }
@@ -925,19 +925,19 @@ namespace DataManagement
 
             switch (_config.MapCompound.Compound)
             {
-                case MapCompoundEnum.CompoundX:
+                case MapCompoundEnum.WIDE:
                     _config.MapShots.ComputeAreaX(_config.MapCursorPosition.PositionY, out minX_in_px, out maxX_in_px);
                     break;
-                case MapCompoundEnum.CompoundY:
+                case MapCompoundEnum.DEEP:
                     _config.MapShots.ComputeAreaY(_config.MapCursorPosition.PositionX, out minY_in_px, out maxY_in_px);
                     break;
-                case MapCompoundEnum.CompoundXY:
+                case MapCompoundEnum.ALL:
                     minX_in_px=_config.MapShots.Left;
                     maxX_in_px=_config.MapShots.Right;
                     minY_in_px=_config.MapShots.Top;
                     maxY_in_px=_config.MapShots.Bottom;
                     break;
-                case MapCompoundEnum.CompoundNone:
+                case MapCompoundEnum.SINGLE:
                     break;
             }
 

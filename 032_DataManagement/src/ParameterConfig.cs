@@ -68,7 +68,7 @@ namespace DataManagement
         /// both the volume view and the rendering type, so they stay in step.
         /// </summary>
         private void ShotSingleChangedEvent() =>
-            BscanVolumeView.IsSlice = BscanRenderingType.IsSlice = ArrayMode.Mode == ArrayModeEnum.single;
+            BscanVolumeView.IsSlice = BscanRenderingType.IsSlice = ArrayMode.Mode == ArrayModeEnum.LINEAR;
 
         /// <summary>
         /// Reevaluated on array mode, shots, compound mode and cursor moves, since IsMapSingle
@@ -93,7 +93,7 @@ namespace DataManagement
         {
             // The subnet is editable only for the Android access point type. Any other type keeps
             // its subnet fixed.
-            AccessPointSubnet.IsChangable = AccessPointType.APType == AccessPointTypeEnum.Android;
+            AccessPointSubnet.IsChangable = AccessPointType.APType == AccessPointTypeEnum.WIFI;
         }
 
         /// <summary>
@@ -110,13 +110,13 @@ namespace DataManagement
                 return String.Format("{0} {1} {2}", device.IP, device.MAC, device.SN);
             }
 
-            // Crack shot and crack map modes are never restored on start. Both are saved as plain
-            // SHOT, so the next start opens in the shot view.
+            // The crack mode is never restored on start. It is saved as plain BSCAN, so the next
+            // start opens in the shot view.
             var main_state = MainViewMode.Mode;
-            if (main_state == MainViewModeEnum.CRACK_SHOT)
-                main_state = MainViewModeEnum.SHOT;
-            if (main_state == MainViewModeEnum.CRACK_MAP)
-                main_state = MainViewModeEnum.SHOT;
+            if (main_state == MainViewModeEnum.CRACK)
+                main_state = MainViewModeEnum.BSCAN;
+            if (main_state == MainViewModeEnum.CRACK)
+                main_state = MainViewModeEnum.BSCAN;
 
             var config = new AppParametersConfiguration()
             {
@@ -361,7 +361,7 @@ namespace DataManagement
             LinearAveraging.IsOffline = b;
             EnergyBoosting.IsOffline = b;
 
-            if (MainViewMode.Mode == MainViewModeEnum.CRACK_CONFIG)
+            if (MainViewMode.Mode == MainViewModeEnum.CRACK)
             {
                 SoftwareTGC.ConfirmationRequired = b;
                 SoftwareTGCDelay.ConfirmationRequired = b;
@@ -436,7 +436,7 @@ namespace DataManagement
             config.hardware_tgc = HardwareTGC.TGC;
             config.hardware_tgc_delay = HardwareTGCDelay.Delay;
 
-            config.array_mode = (isCrack) ? (int)ArrayModeEnum.matrix : (int)ArrayMode.Mode;
+            config.array_mode = (isCrack) ? (int)ArrayModeEnum.MATRIX : (int)ArrayMode.Mode;
 
             config.vector_length = VectorLength.VectorLength;
 
@@ -495,7 +495,7 @@ namespace DataManagement
             LinearAveraging.SetNewValue(config.linear_averaging);
             // Energy boosting is applied only when the license has the feature. Otherwise the
             // stored value is ignored and the current one stays.
-            if (FeaturesContainer.HasFeature(LicensingEngine.FeatureType.EnergyBoosting))
+            if (FeaturesContainer.HasFeature(LicensingEngine.FeatureType.EBoosting))
                 EnergyBoosting.SetNewValue((EnergyBoostingEnum)config.energy_boosting);
 
             SoftwareTGC.SetNewValue((int)(config.software_tgc * 1000));
@@ -537,8 +537,8 @@ namespace DataManagement
             string array_mode = "";
             switch (ArrayMode.Mode)
             {
-                case ArrayModeEnum.single: array_mode = "linear"; break;
-                case ArrayModeEnum.matrix: array_mode = "matrix"; break;
+                case ArrayModeEnum.LINEAR: array_mode = "linear"; break;
+                case ArrayModeEnum.MATRIX: array_mode = "matrix"; break;
             }
 
             int frames = 1;
@@ -547,7 +547,7 @@ namespace DataManagement
             // the same as ||. Frames cover 100 mm. For example, a 2.0 mm step gives 100/2 + 1 = 51
             // frames. A zero step would divide by zero to infinity, and the int cast then gives an
             // undefined count.
-            if (ArrayMode.Mode == ArrayModeEnum.matrix | isCrack)
+            if (ArrayMode.Mode == ArrayModeEnum.MATRIX | isCrack)
             {
                 frame_step = MatrixStep.Step_mm;
                 frames = (int)(100.0f / frame_step) + 1;
@@ -556,18 +556,18 @@ namespace DataManagement
             string image_smoothing = "";
             switch (ImageSmoothing.Filter)
             {
-                case ImageSmoothingEnum.Off: image_smoothing = "off"; break;
-                case ImageSmoothingEnum.Weak: image_smoothing = "weak"; break;
-                case ImageSmoothingEnum.Medium: image_smoothing = "medium"; break;
-                case ImageSmoothingEnum.Strong: image_smoothing = "strong"; break;
+                case ImageSmoothingEnum.OFF: image_smoothing = "off"; break;
+                case ImageSmoothingEnum.WEAK: image_smoothing = "weak"; break;
+                case ImageSmoothingEnum.MEDIUM: image_smoothing = "medium"; break;
+                case ImageSmoothingEnum.STRONG: image_smoothing = "strong"; break;
             }
 
             string image_quality = "";
             switch (ImageQuality.Quality)
             {
-                case ImageQualityEnum.Low: image_quality = "low"; break;
-                case ImageQualityEnum.Average: image_quality = "average"; break;
-                case ImageQualityEnum.High: image_quality = "high"; break;
+                case ImageQualityEnum.LOW: image_quality = "low"; break;
+                case ImageQualityEnum.AVERAGE: image_quality = "average"; break;
+                case ImageQualityEnum.HIGH: image_quality = "high"; break;
             }
 
             return new List<string>()
@@ -851,7 +851,7 @@ namespace DataManagement
             config.hardware_tgc = HardwareTGC.TGC;
             config.hardware_tgc_delay = HardwareTGCDelay.Delay;
 
-            config.array_mode = (isCrack) ? (int)ArrayModeEnum.matrix : (int)ArrayMode.Mode;
+            config.array_mode = (isCrack) ? (int)ArrayModeEnum.MATRIX : (int)ArrayMode.Mode;
 
             config.vector_length = VectorLength.VectorLength;
 
@@ -957,11 +957,11 @@ namespace DataManagement
 
                 switch (MapCompound.Compound)
                 {
-                    case MapCompoundEnum.Cursor:
+                    case MapCompoundEnum.SINGLE:
                         var s0 = MapShots.Get(pos_x, pos_y);
                         return s0?.overflow;
 
-                    case MapCompoundEnum.HorizontalLine:
+                    case MapCompoundEnum.WIDE:
                         MapShots.ComputeAreaX(pos_y, out left, out right);
 
                         for (int i = left; i <= right; i++)
@@ -972,7 +972,7 @@ namespace DataManagement
                         }
                         return false;
 
-                    case MapCompoundEnum.VerticalLine:
+                    case MapCompoundEnum.DEEP:
                         MapShots.ComputeAreaY(pos_x, out top, out bottom);
 
                         for (int j = top; j <= bottom; j++)
@@ -983,7 +983,7 @@ namespace DataManagement
                         }
                         return false;
 
-                    case MapCompoundEnum.Area:
+                    case MapCompoundEnum.ALL:
                         left = MapShots.Left;
                         right = MapShots.Right;
                         top = MapShots.Top;
@@ -1013,7 +1013,7 @@ namespace DataManagement
         {
             get
             {
-                if (MapCompound.Compound == MapCompoundEnum.Cursor)
+                if (MapCompound.Compound == MapCompoundEnum.SINGLE)
                     return MapShots.Get(MapCursorPosition.PositionX, MapCursorPosition.PositionY)?.computed_velocity;
 
                 return null;
@@ -1024,7 +1024,7 @@ namespace DataManagement
         {
             get
             {
-                if (MapCompound.Compound == MapCompoundEnum.Cursor)
+                if (MapCompound.Compound == MapCompoundEnum.SINGLE)
                     return MapShots.Get(MapCursorPosition.PositionX, MapCursorPosition.PositionY)?.computed_delay;
 
                 return null;
@@ -1038,13 +1038,13 @@ namespace DataManagement
         /// </summary>
         protected bool IsMapSingle()
         {
-            if (ArrayMode.Mode == ArrayModeEnum.matrix)
+            if (ArrayMode.Mode == ArrayModeEnum.MATRIX)
                 return false;
 
-            if ((MapCompound.Compound == MapCompoundEnum.Cursor) || (MapCompound.Compound == MapCompoundEnum.HorizontalLine))
+            if ((MapCompound.Compound == MapCompoundEnum.SINGLE) || (MapCompound.Compound == MapCompoundEnum.WIDE))
                 return true;
 
-            if ((MapCompound.Compound == MapCompoundEnum.Area))
+            if ((MapCompound.Compound == MapCompoundEnum.ALL))
                 return (MapShots.Top >= MapShots.Bottom);
 
             MapShots.ComputeAreaY(MapCursorPosition.PositionX, out int top, out int bottom);

@@ -113,7 +113,7 @@ namespace DataManagement
         public void Initialize()
         {
             bool hasEboost = _config.FeaturesContainer.HasFeature(LicensingEngine.FeatureType.EBoosting);
-            bool hasDeveloper = _config.FeaturesContainer.HasFeature(LicensingEngine.FeatureType.DEVELOPER);
+            bool hasDeveloper = _config.FeaturesContainer.HasFeature(LicensingEngine.FeatureType.Developer);
 
             var mfo = new MapFileOperations();
             var folders = _measurementOperationsHelper.GetAvailableFolders();
@@ -185,9 +185,9 @@ namespace DataManagement
                             // Newer configs state the layout in configuration_type; a value that
                             // matches neither Mode8x4 nor Mode16x4 puts the dataset in no list at
                             // all, so it is not shown.
-                            if (cfg.config.configuration_type == (int)ScanVersion.Mode8x4)
+                            if (cfg.config.configuration_type == (int)ConfigurationTypeEnum.TYPE_8x4)
                                 _measurements8x4.Add(di);
-                            if (cfg.config.configuration_type == (int)ScanVersion.Mode16x4)
+                            if (cfg.config.configuration_type == (int)ConfigurationTypeEnum.TYPE_16x4)
                                 _measurements16x4.Add(di);
                         }
                     }
