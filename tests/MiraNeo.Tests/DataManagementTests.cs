@@ -88,6 +88,40 @@ namespace MiraNeo.Tests
         }
 
         [Fact]
+        public void MapShotsAreAutosavedOneByOneAndLoadedBack()
+        {
+            string dataPath = Path.Combine(_root, "data");
+            var config = CreateConfig();
+            var manager = new MapDataManager(config, dataPath);
+            manager.Initialize();
+            // Two shots along X, each reconstructed (SetRecData, SetComputedValues) and flushed.
+            for (int i = 0; i < 2; i++)
+            {
+                manager.SetRuntimeRawData(new short[] { 1, 2, 3 }, Enumerable.Repeat((short)(100 + i), 16).ToArray());
+                manager.SectorDataContainer.SetRecData(Enumerable.Repeat((ushort)(200 + i), 8).ToArray());
+                manager.SectorDataContainer.SetComputedValues(false, 2500 + i, 7);
+                manager.FlushCurrentMeasurement(null);
+                config.MapCursorPosition.IncrementPositionX(0);
+            }
+            new MeasurementOperationsHelper(dataPath, "MAP").RenameTmpFolder(Path.Combine("MAP", "bridge"));
+
+            var next = CreateConfig();
+            var loader = new MapDataManager(next, dataPath);
+            loader.Initialize();
+            var item = Assert.Single(loader.MeasurementsActive);
+            var loaded = new ManualResetEventSlim();
+            loader.OfflineDataEvent += loaded.Set;
+            loader.SelectData(item.ID);
+            Assert.True(loaded.Wait(5000));
+
+            Assert.Equal(2501, next.MapShots.Get(2, 1).computed_velocity);
+            Assert.Equal(2, loader.MapDataContainer.GetCount());
+            var raw = new short[16];
+            loader.MapDataContainer.GetRawData(1, raw);
+            Assert.All(raw, v => Assert.Equal(101, v));
+        }
+
+        [Fact]
         public void MeasurementParametersAreSavedAndRestoredOnTheNextStart()
         {
             var config = CreateConfig();
