@@ -1,4 +1,3 @@
-using DataManagement.SectorScanManager;
 using MiraNeoGuiBasic;
 using MiraNeoInterfaces;
 using MiraNeoParameters;
