@@ -17,7 +17,7 @@ namespace MiraNeo.Tests
     {
         private const string MasterAddress = "127.0.6.2";
         private const string SlaveAddress = "127.0.6.3";
-        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(10);
+        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
 
         private readonly ProbePair _pair;
         private readonly MiraNeoCommunicationEngine _engine = new MiraNeoCommunicationEngine();

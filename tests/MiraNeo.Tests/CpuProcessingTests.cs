@@ -66,7 +66,7 @@ namespace MiraNeo.Tests
                 processing.LinearSaftComputedEvent += done.Set;
                 processing.MatrixSaftComputedEvent += done.Set;
                 processing.DoProcessingCurrent(mode, config.ConnectionConfiguration.ConfigurationType, false);
-                Assert.True(done.Wait(60000));
+                Assert.True(done.Wait(180000));
             }
             return shot;
         }

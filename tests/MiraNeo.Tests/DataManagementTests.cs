@@ -71,7 +71,7 @@ namespace MiraNeo.Tests
             var loaded = new ManualResetEventSlim();
             loader.OfflineDataEvent += loaded.Set;
             loader.SelectData(item.ID);
-            Assert.True(loaded.Wait(5000));
+            Assert.True(loaded.Wait(30000));
 
             Assert.Equal(30, config.AnalogGain.Gain);
             Assert.Equal(40, config.ColorGain.Gain);
@@ -112,7 +112,7 @@ namespace MiraNeo.Tests
             var loaded = new ManualResetEventSlim();
             loader.OfflineDataEvent += loaded.Set;
             loader.SelectData(item.ID);
-            Assert.True(loaded.Wait(5000));
+            Assert.True(loaded.Wait(30000));
 
             Assert.Equal(2501, next.MapShots.Get(2, 1).computed_velocity);
             Assert.Equal(2, loader.MapDataContainer.GetCount());

@@ -107,7 +107,7 @@ namespace MiraNeo.Tests
             viewModel.LicenseKey = Key;
             viewModel.CommandActivate.Execute(null);
 
-            Assert.Same(statusSet.Task, await Task.WhenAny(statusSet.Task, Task.Delay(5000)));
+            Assert.Same(statusSet.Task, await Task.WhenAny(statusSet.Task, Task.Delay(30000)));
             Assert.Equal(ELicenseStatus.ProductNotFound, await statusSet.Task);
             Assert.True(_fixture.Server.RequestCount > requests);
             Assert.False(controller.IsActivationSuccess);

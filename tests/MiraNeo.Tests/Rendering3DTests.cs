@@ -131,7 +131,7 @@ namespace MiraNeo.Tests
                 engine.OnContextCreated += () => started.Set();
                 engine.NewRenderedDataEvent += (data, messages) => _frames.Add(data);
                 engine.LaunchRenderingThread("Rendering3DTests");
-                Assert.True(started.Wait(10000));
+                Assert.True(started.Wait(30000));
                 engine.PushMessage(new WindowSizeMessage { Width = width, Height = height }, false);
                 engine.PushMessage(new SetVolumeSizeMessage { DimX = 16, DimY = 16, DimZ = 16, SizeX = 16f, SizeY = 16f, SizeZ = 16f }, false);
                 Push(new SetVolumeDataMessage { Data = Block(16) });

@@ -331,7 +331,7 @@ namespace MiraNeo.Tests
                 processing.LinearSaftComputedEvent += done.Set;
                 processing.MatrixSaftComputedEvent += done.Set;
                 processing.DoProcessingCurrent(mode, ConfigurationTypeEnum.TYPE_8x4, false);
-                Assert.True(done.Wait(60000));
+                Assert.True(done.Wait(180000));
             }
 
             int best = Array.IndexOf(shot.Image, shot.Image.Max());

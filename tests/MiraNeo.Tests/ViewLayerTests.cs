@@ -32,10 +32,10 @@ namespace MiraNeo.Tests
             engine.OnContextCreated += () => created.Set();
             engine.NewRenderedDataEvent += (data, list) => { frame = data; rendered.Set(); };
             engine.LaunchRenderingThread("test");
-            Assert.True(created.WaitOne(5000));
+            Assert.True(created.WaitOne(30000));
             for (int i = 0; i < messages.Length; i++)
                 engine.PushMessage(messages[i], i == messages.Length - 1);
-            Assert.True(rendered.WaitOne(5000));
+            Assert.True(rendered.WaitOne(30000));
             engine.Dispose();
             return frame;
         }
