@@ -1,4 +1,3 @@
-using CommunicationSharedContainer.SharedContainer;
 using System.Collections.Generic;
 
 

@@ -1,6 +1,5 @@
 using System;
 
-using CommunicationSharedContainer.SharedData;
 
 using GuiTranslation.Languages;
 

@@ -2,7 +2,6 @@ using System;
 
 using GuiTranslation.Languages;
 
-using CommunicationSharedContainer.SharedData;
 
 namespace MiraNeoParameters
 {

@@ -1,6 +1,5 @@
 using System;
 
-using CommunicationSharedContainer.SharedData;
 
 namespace MiraNeoParameters
 {

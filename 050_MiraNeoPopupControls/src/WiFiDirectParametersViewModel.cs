@@ -1,4 +1,3 @@
-using CommunicationSharedContainer;
 using MiraNeoParameters;
 using System.Windows.Input;
 using WPFShared;
