@@ -7,6 +7,13 @@ namespace CommunicationShared
     {
         Unknown = 0,
         Started = 1,
-        Stopped = 2
+        Stopped = 2,
+        InProgress = 3,
+
+        // Other names the callers use for the started and the stopped state.
+        On = Started,
+        Running = Started,
+        Off = Stopped,
+        NotRunning = Stopped
     }
 }

@@ -20,7 +20,7 @@ namespace AccessPointRPCClient
     public class AccessPointRPCClient : IDevicesPinger, IDisposable
     {
         public int RPC_PORT { get; set; } = 5001;
-        public string RPC_ServerIp { get; set; } = "192.168.20.52";
+        public string RPC_ServerIp { get; set; } = System.Configuration.ConfigurationManager.AppSettings["AccessPointRPCServerIp"] ?? "192.168.20.52";
 
         private AccessPointRPC.AccessPointRPCClient _client;
         private Channel _channel;
