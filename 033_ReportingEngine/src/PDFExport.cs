@@ -12,10 +12,10 @@ namespace ReportingEngine
         private static XColor backgroundTitle = XColor.FromArgb(255, 189, 229, 250);
         private static FontFamily fontFamilyTitle = new FontFamily("Verdana");
         private static int fontSizeTitle = 16;
-        private static XFont fontTitle = new XFont(fontFamilyTitle, fontSizeTitle, XFontStyle.Bold);
+        private static XFont fontTitle = new XFont(fontFamilyTitle.Name, fontSizeTitle, XFontStyleEx.Bold);
         private static FontFamily fontFamilyText = new FontFamily("Verdana");
         private static int fontSizeText = 14;
-        private static XFont fontText = new XFont(fontFamilyText, fontSizeText, XFontStyle.Regular);
+        private static XFont fontText = new XFont(fontFamilyText.Name, fontSizeText, XFontStyleEx.Regular);
 
         private double pageWidth;    
         private double pageHeight;    
