@@ -9,6 +9,8 @@ namespace ReportingEngine
 {
     public class PDFExport
     {
+        // Set before the fonts below are made.
+        private static readonly bool fontResolverSet = ReportFontResolver.Register();
         private static XColor backgroundTitle = XColor.FromArgb(255, 189, 229, 250);
         private static FontFamily fontFamilyTitle = new FontFamily("Verdana");
         private static int fontSizeTitle = 16;
