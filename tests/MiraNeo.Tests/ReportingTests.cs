@@ -3,6 +3,8 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Text;
+using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
 using ReportingEngine;
 using Xunit;
@@ -41,6 +43,12 @@ namespace MiraNeo.Tests
             return bitmap;
         }
 
+        // The page's drawing operators; the report's fonts are WinAnsi-encoded, so its text is plain.
+        private static string PageText(PdfPage page)
+        {
+            return Encoding.ASCII.GetString(page.Contents.CreateSingleContent().Stream.UnfilteredValue);
+        }
+
         [Fact]
         public void ScreenshotsAndImagesAreExportedAsPdfAndKeptOverARestart()
         {
@@ -67,6 +75,11 @@ namespace MiraNeo.Tests
                 // Two items fit on a page (a new page starts past half its height).
                 Assert.Equal(2, pdf.PageCount);
                 Assert.Equal("MIRA NEO Report", pdf.Info.Title);
+                string firstPage = PageText(pdf.Pages[0]);
+                Assert.Contains("(Shot-1) Tj", firstPage);
+                Assert.Contains("(first) Tj", firstPage);
+                Assert.Contains("(Shot-2) Tj", firstPage);
+                Assert.Contains("(Shot-3) Tj", PageText(pdf.Pages[1]));
             }
 
             var restarted = new ReportingController();
