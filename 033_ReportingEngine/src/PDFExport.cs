@@ -9,13 +9,15 @@ namespace ReportingEngine
 {
     public class PDFExport
     {
+        // Set before the fonts below are made.
+        private static readonly bool fontResolverSet = ReportFontResolver.Register();
         private static XColor backgroundTitle = XColor.FromArgb(255, 189, 229, 250);
         private static FontFamily fontFamilyTitle = new FontFamily("Verdana");
         private static int fontSizeTitle = 16;
-        private static XFont fontTitle = new XFont(fontFamilyTitle, fontSizeTitle, XFontStyle.Bold);
+        private static XFont fontTitle = new XFont(fontFamilyTitle.Name, fontSizeTitle, XFontStyleEx.Bold);
         private static FontFamily fontFamilyText = new FontFamily("Verdana");
         private static int fontSizeText = 14;
-        private static XFont fontText = new XFont(fontFamilyText, fontSizeText, XFontStyle.Regular);
+        private static XFont fontText = new XFont(fontFamilyText.Name, fontSizeText, XFontStyleEx.Regular);
 
         private double pageWidth;    
         private double pageHeight;    
