@@ -84,8 +84,8 @@ namespace DataManagement
         public void Initialize()
         {
             //Get state of license/feature, if not, don't show (filter out)
-            bool bEBoostingLicensed = _config.FeaturesContainer.HasFeature(FeatureType.EBOOSTING);
-            bool bDeveloperLicensed = _config.FeaturesContainer.HasFeature(FeatureType.DEVELOPER_MODE);
+            bool bEBoostingLicensed = _config.FeaturesContainer.HasFeature(FeatureType.EBoosting);
+            bool bDeveloperLicensed = _config.FeaturesContainer.HasFeature(FeatureType.Developer);
 
             List<DataItemModel> measurements = null;
 
@@ -151,11 +151,11 @@ namespace DataManagement
                                 _measurements16x4.Add(measurement);
                             }
                         }
-                        else if (measConfig.config.configuration_type==(int)ConfigurationTypeEnum.ConfigurationType8x4)
+                        else if (measConfig.config.configuration_type==(int)ConfigurationTypeEnum.TYPE_8x4)
                         {
                             _measurements8x4.Add(measurement);
                         }
-                        else if (measConfig.config.configuration_type==(int)ConfigurationTypeEnum.ConfigurationType16x4)
+                        else if (measConfig.config.configuration_type==(int)ConfigurationTypeEnum.TYPE_16x4)
                         {
                             _measurements16x4.Add(measurement);
                         }
@@ -223,7 +223,7 @@ namespace DataManagement
             }
         }
 
-        public DataSortTypeEnum SortType { get; protected set; } = DataSortTypeEnum.ByNameAsc;
+        public DataSortTypeEnum SortType { get; protected set; } = DataSortTypeEnum.NAME_ASCENDING;
 
         /// <summary>
         /// First press after a date sort starts at ascending name; later presses toggle between
@@ -233,9 +233,9 @@ namespace DataManagement
         {
             switch (SortType)
             {
-                case DataSortTypeEnum.ByNameAsc: SortType=DataSortTypeEnum.ByNameDesc; break;
-                case DataSortTypeEnum.ByNameDesc: SortType=DataSortTypeEnum.ByNameAsc; break;
-                default: SortType=DataSortTypeEnum.ByNameAsc; break;
+                case DataSortTypeEnum.NAME_ASCENDING: SortType=DataSortTypeEnum.NAME_DESCENDING; break;
+                case DataSortTypeEnum.NAME_DESCENDING: SortType=DataSortTypeEnum.NAME_ASCENDING; break;
+                default: SortType=DataSortTypeEnum.NAME_ASCENDING; break;
             }
             ResortAllDataLists();
             DataListRefreshEvent?.Invoke();
@@ -249,9 +249,9 @@ namespace DataManagement
         {
             switch (SortType)
             {
-                case DataSortTypeEnum.ByDateAsc: SortType=DataSortTypeEnum.ByDateDesc; break;
-                case DataSortTypeEnum.ByDateDesc: SortType=DataSortTypeEnum.ByDateAsc; break;
-                default: SortType=DataSortTypeEnum.ByDateAsc; break;
+                case DataSortTypeEnum.DATE_ASCENDING: SortType=DataSortTypeEnum.DATE_DESCENDING; break;
+                case DataSortTypeEnum.DATE_DESCENDING: SortType=DataSortTypeEnum.DATE_ASCENDING; break;
+                default: SortType=DataSortTypeEnum.DATE_ASCENDING; break;
             }
             ResortAllDataLists();
             DataListRefreshEvent?.Invoke();
@@ -265,10 +265,10 @@ namespace DataManagement
         {
             switch (SortType)
             {
-                case DataSortTypeEnum.ByNameAsc: return list.OrderBy(o => o.DataName).ToList();
-                case DataSortTypeEnum.ByNameDesc: return list.OrderByDescending(o => o.DataName).ToList();
-                case DataSortTypeEnum.ByDateAsc: return list.OrderBy(o => o.DateTime).ToList();
-                case DataSortTypeEnum.ByDateDesc: return list.OrderByDescending(o => o.DateTime).ToList();
+                case DataSortTypeEnum.NAME_ASCENDING: return list.OrderBy(o => o.DataName).ToList();
+                case DataSortTypeEnum.NAME_DESCENDING: return list.OrderByDescending(o => o.DataName).ToList();
+                case DataSortTypeEnum.DATE_ASCENDING: return list.OrderBy(o => o.DateTime).ToList();
+                case DataSortTypeEnum.DATE_DESCENDING: return list.OrderByDescending(o => o.DateTime).ToList();
                 // Reached only if SortType holds a value outside the four handled cases.
                 default: throw new Exception();
             }
@@ -373,7 +373,7 @@ namespace DataManagement
             _currentMeasurement.ClearMeasurement();
 
             _config.SetInternalParameters();
-            DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.ClearMeasurement });
+            DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.UNSELECT });
 
             EmptyDataEvent?.Invoke();
         }
@@ -440,7 +440,7 @@ namespace DataManagement
                 // busy state even if this throws.
                 await Task.Run(() => { _config.SetExternalParameters(measConfig); });
 
-                DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.ActivateMeasurement, DataItem=_currentMeasurement.DataDescription });
+                DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.SELECT, DataItem=_currentMeasurement.DataDescription });
                 OfflineDataEvent?.Invoke();
             }
             finally
@@ -602,7 +602,7 @@ namespace DataManagement
                 }
                 DataListRefreshEvent?.Invoke();
                 // Sent again as an activation so listeners pick up the new name.
-                DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.ActivateMeasurement, DataItem=_currentMeasurement.DataDescription });
+                DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.SELECT, DataItem=_currentMeasurement.DataDescription });
             }
         }
 
@@ -763,7 +763,7 @@ namespace DataManagement
             // Clearing and notifying come before CloneMapParameters and SetInternalParameters;
             // EmptyDataEvent is raised only once the new parameters are set.
             _currentMeasurement.ClearMeasurement();
-            DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.ClearMeasurement });
+            DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.UNSELECT });
             _config.CloneMapParameters();
             _config.SetInternalParameters();
             EmptyDataEvent?.Invoke();
@@ -827,7 +827,7 @@ namespace DataManagement
 
             _currentMeasurement.ClearMeasurement();
 
-            DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.ClearMeasurement });
+            DataPoolChangedEvent?.Invoke(new DataOperationResult() { DataOperationType=DataOperationTypeEnum.UNSELECT });
             // Internal parameters must be active before the defaults are written, or the offline
             // dataset's parameters would be changed.
             _config.SetInternalParameters();
@@ -925,19 +925,19 @@ namespace DataManagement
 
             switch (_config.MapCompound.Compound)
             {
-                case MapCompoundEnum.CompoundX:
+                case MapCompoundEnum.WIDE:
                     _config.MapShots.ComputeAreaX(_config.MapCursorPosition.PositionY, out minX_in_px, out maxX_in_px);
                     break;
-                case MapCompoundEnum.CompoundY:
+                case MapCompoundEnum.DEEP:
                     _config.MapShots.ComputeAreaY(_config.MapCursorPosition.PositionX, out minY_in_px, out maxY_in_px);
                     break;
-                case MapCompoundEnum.CompoundXY:
+                case MapCompoundEnum.ALL:
                     minX_in_px=_config.MapShots.Left;
                     maxX_in_px=_config.MapShots.Right;
                     minY_in_px=_config.MapShots.Top;
                     maxY_in_px=_config.MapShots.Bottom;
                     break;
-                case MapCompoundEnum.CompoundNone:
+                case MapCompoundEnum.SINGLE:
                     break;
             }
 
