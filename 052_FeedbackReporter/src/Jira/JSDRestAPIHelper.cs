@@ -180,4 +180,9 @@ namespace FeedbackReporter.Jira
         public string id { get; set; }
         public string name { get; set; }
     }
+    public class Issue
+    {
+        public string id { get; set; }
+        public string key { get; set; }
+    }
 }
