@@ -130,9 +130,7 @@ namespace FeedbackReporter.Jira
 
         public string GetFileNameToStore()
         {
-            // "hh" is the 12-hour clock, so a morning and an evening report in the same minute and
-            // second of a day get the same name.
-            return $"{DateTime.Now:yyyyMMdd_hhmmss}.{ValidExtension}";
+            return $"{DateTime.Now:yyyyMMdd_HHmmss}.{ValidExtension}";
         }
        
     }
