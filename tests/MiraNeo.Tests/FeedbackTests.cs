@@ -14,9 +14,9 @@ namespace MiraNeo.Tests
     /// Crash reports of FeedbackReporter.exe sent to the service desk stand-in at the URL of the
     /// shipped jsd.json, and resent as MiraNeoDesktop does at its start. The logs folder lies in the
     /// user's local application data, which Mono takes from XDG_DATA_HOME: each test points that at
-    /// its own folder.
+    /// its own folder, alone, as DataManagementTests sets it too.
     /// </summary>
-    [Collection("XDG_DATA_HOME")]
+    [Collection(nameof(FeedbackTests))]
     public class FeedbackTests : IDisposable
     {
         private readonly string _root = Path.Combine(Path.GetTempPath(), "miraneo-feedback-" + Guid.NewGuid().ToString("N"));
@@ -93,6 +93,11 @@ namespace MiraNeo.Tests
                 }
             }
         }
+    }
+
+    [CollectionDefinition(nameof(FeedbackTests), DisableParallelization = true)]
+    public class FeedbackTestsCollection
+    {
     }
 
     internal static class TaskTimeout
