@@ -48,9 +48,9 @@ namespace FeedbackReporter.Jira
             // Throws before any network call when user name or token is missing.
             CheckCredentialsNonEmpty();
             RestResponse<Issue> response;
-            using (RestClient client = new RestClient(URL))
+            using (RestClient client = new RestClient(new RestClientOptions(URL)
+                   { Authenticator = new RestSharp.Authenticators.HttpBasicAuthenticator(UserName, UserToken) }))
             {
-                client.Authenticator = new RestSharp.Authenticators.HttpBasicAuthenticator(UserName, UserToken);
                 // Wiki-formatted text is sent in the description field, the format the REST API
                 // version 2 endpoint accepts.
                 string adfDescriptionString = FeedbackContentFormatter.GetWikiContent(content);
