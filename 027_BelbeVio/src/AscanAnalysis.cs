@@ -31,7 +31,7 @@ namespace BelbeVio
         {
             switch (_config.Algorithm.Algorithm)
             {
-                case AscanAlgorithmEnum.IF:
+                case AscanAlgorithmEnum.PEAK:
                     ComputePeak(Data1, _config.GateFirst, _config.AmplitudeFirstResult, _config.TimeFirstResult);
                     ComputePeak(Data2, _config.GateSecond, _config.AmplitudeSecondResult, _config.TimeSecondResult);
                     // Non-delta algorithms clear the delta results so that no values remain from
@@ -39,13 +39,13 @@ namespace BelbeVio
                     _config.AmplitudeDeltaResult.SetNewValue(null);
                     _config.TimeDeltaResult.SetNewValue(null);
                     break;
-                case AscanAlgorithmEnum.FR:
+                case AscanAlgorithmEnum.FRONT:
                     ComputeFront(Data1, _config.GateFirst, _config.AmplitudeFirstResult, _config.TimeFirstResult);
                     ComputeFront(Data2, _config.GateSecond, _config.AmplitudeSecondResult, _config.TimeSecondResult);
                     _config.AmplitudeDeltaResult.SetNewValue(null);
                     _config.TimeDeltaResult.SetNewValue(null);
                     break;
-                case AscanAlgorithmEnum.IF_Delta:
+                case AscanAlgorithmEnum.DISTANCE_PEAK:
                     ComputePeak(Data1, _config.GateFirst, _config.AmplitudeFirstResult, _config.TimeFirstResult);
                     ComputePeak(Data2, _config.GateSecond, _config.AmplitudeSecondResult, _config.TimeSecondResult);
                     // These must run after both gates have been computed, because they read the
@@ -53,7 +53,7 @@ namespace BelbeVio
                     _config.ComputeAmplitudeDelta();
                     _config.ComputeTimeDelta();
                     break;
-                case AscanAlgorithmEnum.FR_Delta:
+                case AscanAlgorithmEnum.DISTANCE_FRONT:
                     ComputeFront(Data1, _config.GateFirst, _config.AmplitudeFirstResult, _config.TimeFirstResult);
                     ComputeFront(Data2, _config.GateSecond, _config.AmplitudeSecondResult, _config.TimeSecondResult);
                     _config.ComputeAmplitudeDelta();

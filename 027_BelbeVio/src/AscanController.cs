@@ -204,7 +204,7 @@ namespace BelbeVio
             _infoViewModel = new AscanInfoViewModel(_config);
 
 
-            _menuViewModel = new AscanMenuViewModel(AscanPanelEnum.None);
+            _menuViewModel = new AscanMenuViewModel(AscanPanelEnum.OFF);
             _menuViewModel.AscanPanelChangedEvent += MenuViewModel_AscanPanelChangedEvent;
             _menuViewModel.CommandAddToReport = new RelayCommand(AddCurrentViewToScreenshot);
         }
@@ -305,7 +305,7 @@ namespace BelbeVio
             _ascanViewController.TopRuleVisible = false;
             // Rectified and envelope traces are non-negative, so only the Raw representation needs
             // the signed axis.
-            _ascanViewController.IsPositive = _config.AscanRepresentation.Representation != AscanRepresentationEnum.Raw;
+            _ascanViewController.IsPositive = _config.AscanRepresentation.Representation != AscanRepresentationEnum.RF;
             _ascanViewController.TgcRuleMinValue = 0;
             _ascanViewController.TgcRuleMaxValue = 36;
             _ascanViewController.MaxAmplitude = 0x800;
@@ -454,7 +454,7 @@ namespace BelbeVio
             {
                 ProcessData(_rawData);
 
-                _ascanViewController.IsPositive = _config.AscanRepresentation.Representation != AscanRepresentationEnum.Raw;
+                _ascanViewController.IsPositive = _config.AscanRepresentation.Representation != AscanRepresentationEnum.RF;
 
                 // Update is called before SignalData is assigned, the same order used at start-up,
                 // so the axis change takes effect before the new trace is drawn.
@@ -691,7 +691,7 @@ namespace BelbeVio
         {
             switch (_config.ArrayMode.Mode)
             {
-                case ArrayModeEnum.WorkZone:
+                case ArrayModeEnum.LINEAR:
                     {
                         int sensor = _config.ConnectionConfiguration.IsType8x4 ? _config.Quadro8x4Transmitter.Sensor : _config.Quadro16x4Transmitter.Sensor;
                         int step = _config.ConnectionConfiguration.IsType8x4 ? 8 : 16;
@@ -700,7 +700,7 @@ namespace BelbeVio
                             ret.Add(ii * step + sensor);
                         return ret;
                     }
-                case ArrayModeEnum.Sequential:
+                case ArrayModeEnum.MATRIX:
                     {
                         return new System.Collections.Generic.List<int> { _config.ConnectionConfiguration.IsType8x4 ? _config.Single8x4Transmitter.Sensor : _config.Single16x4Transmitter.Sensor };
                     }
@@ -730,13 +730,13 @@ namespace BelbeVio
             Buffer.BlockCopy(rawData, sensor * 4096 * 2, _processedData, 0, 4096 * 2);
             switch (_config.AscanRepresentation.Representation)
             {
-                case AscanRepresentationEnum.Raw:
+                case AscanRepresentationEnum.RF:
                     {
 
                     }
                     break;
 
-                case AscanRepresentationEnum.Absolute:
+                case AscanRepresentationEnum.HF:
                     {
                         for (int ii = 0; ii < 4096; ii++)
                         {
@@ -747,7 +747,7 @@ namespace BelbeVio
                     }
                     break;
 
-                case AscanRepresentationEnum.Overview:
+                case AscanRepresentationEnum.ENVELOPE:
                     {
                         AscanEnvelope.Do(_processedData);
                     }

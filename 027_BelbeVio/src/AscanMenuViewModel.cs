@@ -20,22 +20,22 @@ namespace BelbeVio
 
         public bool IsCheckedConfig
         {
-            get { return _ascanPanelState == AscanPanelEnum.Config; }
+            get { return _ascanPanelState == AscanPanelEnum.CONFIG; }
             set
             {
                 // Unchecking sets None even if the other panel is open; both flags are raised so
                 // the two toggles stay exclusive.
-                _ascanPanelState = value? AscanPanelEnum.Config : AscanPanelEnum.None;
+                _ascanPanelState = value? AscanPanelEnum.CONFIG : AscanPanelEnum.OFF;
                 OnPanelChanged();
             }
         }
 
         public bool IsCheckedReporting
         {
-            get { return _ascanPanelState == AscanPanelEnum.Reporting; }
+            get { return _ascanPanelState == AscanPanelEnum.REPORTING; }
             set
             {
-                _ascanPanelState = value ? AscanPanelEnum.Reporting : AscanPanelEnum.None;
+                _ascanPanelState = value ? AscanPanelEnum.REPORTING : AscanPanelEnum.OFF;
                 OnPanelChanged();
             }
         }

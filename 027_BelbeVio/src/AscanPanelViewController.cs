@@ -77,9 +77,9 @@ namespace BelbeVio
         {
             switch (_panelState)
             {
-                case AscanPanelEnum.None: { _panelViewModel.ContentVM = null; break; }
-                case AscanPanelEnum.Config: { _panelViewModel.ContentVM = _panelConfigViewModel; break; }
-                case AscanPanelEnum.Reporting: { _panelViewModel.ContentVM = _panelReportingViewModel; break; }
+                case AscanPanelEnum.OFF: { _panelViewModel.ContentVM = null; break; }
+                case AscanPanelEnum.CONFIG: { _panelViewModel.ContentVM = _panelConfigViewModel; break; }
+                case AscanPanelEnum.REPORTING: { _panelViewModel.ContentVM = _panelReportingViewModel; break; }
                 default: { _panelViewModel.ContentVM = null; break; }
             }
         }
@@ -154,14 +154,14 @@ namespace BelbeVio
         /// </summary>
         public void UpdateSensorParametersInList()
         {
-            _linear8x4TransmitterItem.VisibleByLogic = _config.ConnectionConfiguration.IsType8x4 && _config.ArrayMode.Mode == ArrayModeEnum.Linear;
-            _linear8x4ReceiverItem.VisibleByLogic = _config.ConnectionConfiguration.IsType8x4 && _config.ArrayMode.Mode == ArrayModeEnum.Linear;
-            _matrix8x4TransmitterItem.VisibleByLogic = _config.ConnectionConfiguration.IsType8x4 && _config.ArrayMode.Mode == ArrayModeEnum.Matrix;
-            _matrix8x4ReceiverItem.VisibleByLogic = _config.ConnectionConfiguration.IsType8x4 && _config.ArrayMode.Mode == ArrayModeEnum.Matrix;
-            _linear16x4TransmitterItem.VisibleByLogic = _config.ConnectionConfiguration.IsType16x4 && _config.ArrayMode.Mode == ArrayModeEnum.Linear;
-            _linear16x4ReceiverItem.VisibleByLogic = _config.ConnectionConfiguration.IsType16x4 && _config.ArrayMode.Mode == ArrayModeEnum.Linear;
-            _matrix16x4TransmitterItem.VisibleByLogic = _config.ConnectionConfiguration.IsType16x4 && _config.ArrayMode.Mode == ArrayModeEnum.Matrix;
-            _matrix16x4ReceiverItem.VisibleByLogic = _config.ConnectionConfiguration.IsType16x4 && _config.ArrayMode.Mode == ArrayModeEnum.Matrix;
+            _linear8x4TransmitterItem.VisibleByLogic = _config.ConnectionConfiguration.IsType8x4 && _config.ArrayMode.Mode == ArrayModeEnum.LINEAR;
+            _linear8x4ReceiverItem.VisibleByLogic = _config.ConnectionConfiguration.IsType8x4 && _config.ArrayMode.Mode == ArrayModeEnum.LINEAR;
+            _matrix8x4TransmitterItem.VisibleByLogic = _config.ConnectionConfiguration.IsType8x4 && _config.ArrayMode.Mode == ArrayModeEnum.MATRIX;
+            _matrix8x4ReceiverItem.VisibleByLogic = _config.ConnectionConfiguration.IsType8x4 && _config.ArrayMode.Mode == ArrayModeEnum.MATRIX;
+            _linear16x4TransmitterItem.VisibleByLogic = _config.ConnectionConfiguration.IsType16x4 && _config.ArrayMode.Mode == ArrayModeEnum.LINEAR;
+            _linear16x4ReceiverItem.VisibleByLogic = _config.ConnectionConfiguration.IsType16x4 && _config.ArrayMode.Mode == ArrayModeEnum.LINEAR;
+            _matrix16x4TransmitterItem.VisibleByLogic = _config.ConnectionConfiguration.IsType16x4 && _config.ArrayMode.Mode == ArrayModeEnum.MATRIX;
+            _matrix16x4ReceiverItem.VisibleByLogic = _config.ConnectionConfiguration.IsType16x4 && _config.ArrayMode.Mode == ArrayModeEnum.MATRIX;
         }
 
         private void InitializeReportingPanel()

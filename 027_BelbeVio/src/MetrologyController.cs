@@ -184,7 +184,7 @@ namespace BelbeVio
                 BackwardImageVM = _ascanBackwardViewController.ViewModel,
             };
             _infoViewModel = new MetrologyInfoViewModel(_config);
-            _menuViewModel = new MetrologyMenuViewModel(MetrologyPanelEnum.Preload);
+            _menuViewModel = new MetrologyMenuViewModel(MetrologyPanelEnum.OFF);
             _menuViewModel.MetrologyPanelChangedEvent += MenuViewModel_MetrologyPanelChangedEvent;
             _menuViewModel.CommandAddToReport = new RelayCommand(() => AddCurrentViewToScreenshot(), null);
         }

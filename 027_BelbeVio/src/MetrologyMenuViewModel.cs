@@ -21,35 +21,35 @@ namespace BelbeVio
 
         public bool IsCheckedConfig
         {
-            get => _metrologyPanelState == MetrologyPanelEnum.ConfigPanel;
+            get => _metrologyPanelState == MetrologyPanelEnum.CONFIG;
             set
             {
 
                 // Clearing this toggle sets the state to None even if another panel is shown, so a
                 // late "false" from a different control could close the panel just opened.
-                _metrologyPanelState = value ? MetrologyPanelEnum.ConfigPanel : MetrologyPanelEnum.None;
+                _metrologyPanelState = value ? MetrologyPanelEnum.CONFIG : MetrologyPanelEnum.OFF;
                 OnPanelChanged();
             }
         }
 
         public bool IsCheckedProtocol
         {
-            get => _metrologyPanelState == MetrologyPanelEnum.ProtocolPanel;
+            get => _metrologyPanelState == MetrologyPanelEnum.PROTOCOL;
             set
             {
 
-                _metrologyPanelState = value ? MetrologyPanelEnum.ProtocolPanel : MetrologyPanelEnum.None;
+                _metrologyPanelState = value ? MetrologyPanelEnum.PROTOCOL : MetrologyPanelEnum.OFF;
                 OnPanelChanged();
             }
         }
 
         public bool IsCheckedReporting
         {
-            get => _metrologyPanelState == MetrologyPanelEnum.ReportPanel;
+            get => _metrologyPanelState == MetrologyPanelEnum.REPORTING;
             set
             {
 
-                _metrologyPanelState = value ? MetrologyPanelEnum.ReportPanel : MetrologyPanelEnum.None;
+                _metrologyPanelState = value ? MetrologyPanelEnum.REPORTING : MetrologyPanelEnum.OFF;
                 OnPanelChanged();
             }
         }
