@@ -178,7 +178,7 @@ namespace MiraNeoMapMode
 			};
 			_panelViewController.CreateViewModel();
 
-			_menuViewModel = new MapMenuViewModel(MapPanelEnum.CurrentShot);
+			_menuViewModel = new MapMenuViewModel(MapPanelEnum.OFF);
 			_menuViewModel.MapPanelChangedEvent += MenuViewModel_MapPanelChangedEvent;
 			_menuViewModel.CommandAddToReport = new RelayCommand(() => AddCurrentViewToScreenshot());
 		}
@@ -282,7 +282,7 @@ namespace MiraNeoMapMode
 		/// </summary>
 		private void MapCursorPosition_PositionXChangedEvent()
 		{
-			if (_config.MapCompound.Compound == MapCompoundEnum.MaxAmp || _config.MapCompound.Compound == MapCompoundEnum.Range)
+			if (_config.MapCompound.Compound == MapCompoundEnum.SINGLE || _config.MapCompound.Compound == MapCompoundEnum.DEEP)
 			{
 				_mainViewController.SetVolumeSizes();
 				UpdateControllersData();
@@ -294,7 +294,7 @@ namespace MiraNeoMapMode
 		/// </summary>
 		private void MapCursorPosition_PositionYChangedEvent()
 		{
-			if (_config.MapCompound.Compound == MapCompoundEnum.MaxAmp || _config.MapCompound.Compound == MapCompoundEnum.Profile)
+			if (_config.MapCompound.Compound == MapCompoundEnum.SINGLE || _config.MapCompound.Compound == MapCompoundEnum.WIDE)
 			{
 				_mainViewController.SetVolumeSizes();
 				UpdateControllersData();
@@ -307,7 +307,7 @@ namespace MiraNeoMapMode
 		/// </summary>
 		private void MapShots_ParameterChangedEvent()
 		{
-			if (_config.MapCompound.Compound == MapCompoundEnum.Accumulation)
+			if (_config.MapCompound.Compound == MapCompoundEnum.ALL)
 			{
 				_mainViewController.SetVolumeSizes();
 			}

@@ -77,10 +77,10 @@ namespace MiraNeoMapMode
                 case VolumeViewEnum.D:
                     _infoViewModel.ContentVM = _infoDViewModel;
                     break;
-                case VolumeViewEnum.Visualisation:
+                case VolumeViewEnum.V:
                     _infoViewModel.ContentVM = _infoVViewModel;
                     break;
-                case VolumeViewEnum.BCD:
+                case VolumeViewEnum.BCDV:
                     _infoViewModel.ContentVM = _infoBCDViewModel;
                     break;
                 default:

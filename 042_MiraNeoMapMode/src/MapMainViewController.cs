@@ -94,7 +94,7 @@ namespace MiraNeoMapMode
         /// </summary>
         protected void RefreshSlider()
         {
-            if (_config.MapRenderingType.Type == RenderingTypeEnum.Slice)
+            if (_config.MapRenderingType.Type == RenderingTypeEnum.SLICE)
             {
                 _mainViewModel.SliderXVM = _slider.ViewModelSliceX;
                 _mainViewModel.SliderYVM = _slider.ViewModelSliceY;
@@ -212,7 +212,7 @@ namespace MiraNeoMapMode
 
             _ascanViewController.SetRuleVisible(false, false, false, false);
             _ascanViewController.SetHorizontalTickSpaceMinimum(29);
-            _ascanViewController.SetSignalFilling(_config.AscanView.AscanView == AscanViewEnum.Filled, 20);
+            _ascanViewController.SetSignalFilling(_config.AscanView.AscanView == AscanViewEnum.FILLED, 20);
 
             _ascanViewController.SetGain(_config.ColorGain.Gain);
 
@@ -223,7 +223,7 @@ namespace MiraNeoMapMode
 
             SetAscanSizes();
             _ascanViewController.SetB();
-            _ascanViewController.ShowAscan(_config.AscanView.AscanView != AscanViewEnum.Off);
+            _ascanViewController.ShowAscan(_config.AscanView.AscanView != AscanViewEnum.OFF);
         }
         #endregion // Ascan View
 
@@ -473,7 +473,7 @@ namespace MiraNeoMapMode
         private void UpdateOpacityChangable()
         {
             // Opacity can only be edited in transparent rendering.
-            _config.MapOpacity.IsChangable = _config.MapRenderingType.Type == RenderingTypeEnum.Transparent;
+            _config.MapOpacity.IsChangable = _config.MapRenderingType.Type == RenderingTypeEnum.TEXTURE;
         }
 
         protected void UpdateViewModeVolume()
@@ -482,16 +482,16 @@ namespace MiraNeoMapMode
 
             switch (_config.MapRenderingType.Type)
             {
-                case RenderingTypeEnum.MaximumIntensity:
+                case RenderingTypeEnum.MIP:
                     _volumeViewController.SetMipView();
                     break;
-                case RenderingTypeEnum.Transparent:
+                case RenderingTypeEnum.TEXTURE:
                     _volumeViewController.SetTextureView();
                     break;
-                case RenderingTypeEnum.Slice:
+                case RenderingTypeEnum.SLICE:
                     _volumeViewController.SetSlicedView();
                     break;
-                case RenderingTypeEnum.Iso:
+                case RenderingTypeEnum.ISO:
                     _volumeViewController.SetIsoView();
                     break;
             }
@@ -522,7 +522,7 @@ namespace MiraNeoMapMode
                     _volumeViewController.SetD();
                     _ascanViewController.SetD();
                     break;
-                case VolumeViewEnum.Volume:
+                case VolumeViewEnum.V:
                     _volumeViewController.SetV();
                     _ascanViewController.SetNone();
                     break;
@@ -548,13 +548,13 @@ namespace MiraNeoMapMode
         {
             switch (_config.MapProjectionScaling.Scaling)
             {
-                case ProjectionScalingEnum.Scrolling:
+                case ProjectionScalingEnum.SCROLLING:
                     _volumeViewController.SetScrolling();
                     break;
-                case ProjectionScalingEnum.KeepingProportion:
+                case ProjectionScalingEnum.PROPORTIONAL:
                     _volumeViewController.SetKeepProportion();
                     break;
-                case ProjectionScalingEnum.FitToScreen:
+                case ProjectionScalingEnum.STRETCHING:
                     _volumeViewController.SetFitToScreen();
                     break;
             }
@@ -580,14 +580,14 @@ namespace MiraNeoMapMode
         {
             switch (_config.AscanView.AscanView)
             {
-                case AscanViewEnum.Off:
+                case AscanViewEnum.OFF:
                     _ascanViewController.ShowAscan(false);
                     break;
-                case AscanViewEnum.OutlineOnly:
+                case AscanViewEnum.EMPTY:
                     _ascanViewController.ShowAscan(true);
                     _ascanViewController.SetSignalFilling(false, 0);
                     break;
-                case AscanViewEnum.Filled:
+                case AscanViewEnum.FILLED:
                     _ascanViewController.ShowAscan(true);
                     _ascanViewController.SetSignalFilling(true, 20);
                     break;
@@ -597,13 +597,13 @@ namespace MiraNeoMapMode
         {
             switch (_config.AxisPosition.Position)
             {
-                case AxisPositionEnum.MinAndMax:
+                case AxisPositionEnum.TOP:
                     _volumeViewController.SetRuleVisible(true, false, true, false);
                     break;
-                case AxisPositionEnum.ExtendedMinAndMax:
+                case AxisPositionEnum.BOTTOM:
                     _volumeViewController.SetRuleVisible(true, false, false, true);
                     break;
-                case AxisPositionEnum.Off:
+                case AxisPositionEnum.HIDDEN:
                     _volumeViewController.SetRuleVisible(true, false, false, false);
                     break;
             }
@@ -612,13 +612,13 @@ namespace MiraNeoMapMode
         {
             switch (_config.CursorType.CursorType)
             {
-                case CursorTypeEnum.FullCrossCursor:
+                case CursorTypeEnum.CROSS_FULL:
                     _volumeViewController.SetFullCrossCursor();
                     break;
-                case CursorTypeEnum.LoppedCrossCursor:
+                case CursorTypeEnum.CROSS_LOPPED:
                     _volumeViewController.SetLoppedCrossCursor();
                     break;
-                case CursorTypeEnum.Area:
+                case CursorTypeEnum.AREA:
                     _volumeViewController.SetAreaCursor();
                     break;
             }
@@ -1245,7 +1245,7 @@ namespace MiraNeoMapMode
             {
                 // With an area cursor, the A-scan marker follows the found position when there is
                 // one, otherwise the cross cursor.
-                _ascanViewController.BCursorPosition = _config.CursorType.CursorType == CursorTypeEnum.Area && BscanCursorFoundPosition_mm != null
+                _ascanViewController.BCursorPosition = _config.CursorType.CursorType == CursorTypeEnum.AREA && BscanCursorFoundPosition_mm != null
                                                         ? BscanCursorFoundPosition_mm.Value.Y
                                                         : BscanCrossCursorPosition_mm.Y;
 
@@ -1262,7 +1262,7 @@ namespace MiraNeoMapMode
             }
             _config.CursorAmplitude.SetNewValue(_dataAmplitudeCalculator.GetBscanAmplitude());
             // Found positions are only passed back for the area cursor type.
-            if (_config.CursorType.CursorType == CursorTypeEnum.Area)
+            if (_config.CursorType.CursorType == CursorTypeEnum.AREA)
             {
                 _volumeViewController.BscanCursorFoundPosition_sample = _dataAmplitudeCalculator.Parameters.BscanFoundPosition_sample;
             }
@@ -1284,7 +1284,7 @@ namespace MiraNeoMapMode
         {
             if (_ascanViewController != null && _isAscanViewInitialized)
             {
-                _ascanViewController.CCursorPosition = _config.CursorType.CursorType == CursorTypeEnum.Area && CscanCursorFoundPosition_mm != null
+                _ascanViewController.CCursorPosition = _config.CursorType.CursorType == CursorTypeEnum.AREA && CscanCursorFoundPosition_mm != null
                                                         ? CscanCursorFoundPosition_mm.Value.Y
                                                         : CscanCrossCursorPosition_mm.Y;
 
@@ -1299,7 +1299,7 @@ namespace MiraNeoMapMode
                 return;
             }
             _config.CursorAmplitude.SetNewValue(_dataAmplitudeCalculator.GetCscanAmlitude());
-            if (_config.CursorType.CursorType == CursorTypeEnum.Area)
+            if (_config.CursorType.CursorType == CursorTypeEnum.AREA)
             {
                 _volumeViewController.CscanCursorFoundPosition_sample = _dataAmplitudeCalculator.Parameters.CscanFoundPosition_sample;
             }
@@ -1321,7 +1321,7 @@ namespace MiraNeoMapMode
         {
             if (_ascanViewController != null && _isAscanViewInitialized)
             {
-                _ascanViewController.DCursorPosition = _config.CursorType.CursorType == CursorTypeEnum.Area && DscanCursorFoundPosition_mm != null
+                _ascanViewController.DCursorPosition = _config.CursorType.CursorType == CursorTypeEnum.AREA && DscanCursorFoundPosition_mm != null
                                                         ? DscanCursorFoundPosition_mm.Value.Y
                                                         : DscanCrossCursorPosition_mm.Y;
 
@@ -1336,7 +1336,7 @@ namespace MiraNeoMapMode
                 return;
             }
             _config.CursorAmplitude.SetNewValue(_dataAmplitudeCalculator.GetDscanAmplitude());
-            if (_config.CursorType.CursorType == CursorTypeEnum.Area)
+            if (_config.CursorType.CursorType == CursorTypeEnum.AREA)
             {
                 _volumeViewController.DscanCursorFoundPosition_sample = _dataAmplitudeCalculator.Parameters.DscanFoundPosition_sample;
             }
@@ -1349,7 +1349,7 @@ namespace MiraNeoMapMode
                 return;
             }
             _config.CursorAmplitude.SetNewValue(_dataAmplitudeCalculator.GetBCDAmplitude());
-            if (_config.CursorType.CursorType == CursorTypeEnum.Area)
+            if (_config.CursorType.CursorType == CursorTypeEnum.AREA)
             {
                 _volumeViewController.BscanCursorFoundPosition_sample = _dataAmplitudeCalculator.Parameters.BscanFoundPosition_sample;
                 _volumeViewController.CscanCursorFoundPosition_sample = _dataAmplitudeCalculator.Parameters.CscanFoundPosition_sample;
@@ -1374,9 +1374,9 @@ namespace MiraNeoMapMode
                         CscanSize_sample = _volumeViewController.CscanCursorSize_sample,
                         DscanSize_sample = _volumeViewController.DscanCursorSize_sample,
 
-                        IsSlice       = _config.MapRenderingType.Type == RenderingTypeEnum.Slice,
+                        IsSlice       = _config.MapRenderingType.Type == RenderingTypeEnum.SLICE,
                         IsTruncate    = _config.MapTruncateProjection.State,
-                        IsArea        = _config.CursorType.CursorType == CursorTypeEnum.Area,
+                        IsArea        = _config.CursorType.CursorType == CursorTypeEnum.AREA,
 
                         XSlice        = _config.MapSliceX.Index,
                         XGateBegin    = _config.MapGateXBegin.Index,

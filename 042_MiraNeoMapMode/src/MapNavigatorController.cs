@@ -116,17 +116,17 @@ namespace MiraNeoMapMode
             // Compound values not listed here leave the cursor mode unchanged.
             switch (_config.MapCompound.Compound)
             {
-                case MapCompoundEnum.Cross:
-                    _gridController.CursorMode = CursorModeEnum.Cross;
+                case MapCompoundEnum.SINGLE:
+                    _gridController.CursorMode = CursorModeEnum.VLineHLine;
                     break;
-                case MapCompoundEnum.XAxis:
-                    _gridController.CursorMode = CursorModeEnum.XAxis;
+                case MapCompoundEnum.WIDE:
+                    _gridController.CursorMode = CursorModeEnum.VlineHArea;
                     break;
-                case MapCompoundEnum.YAxis:
-                    _gridController.CursorMode = CursorModeEnum.YAxis;
+                case MapCompoundEnum.DEEP:
+                    _gridController.CursorMode = CursorModeEnum.VAreaHLine;
                     break;
-                case MapCompoundEnum.Area:
-                    _gridController.CursorMode = CursorModeEnum.Area;
+                case MapCompoundEnum.ALL:
+                    _gridController.CursorMode = CursorModeEnum.BLineBArea;
                     break;
             }
         }

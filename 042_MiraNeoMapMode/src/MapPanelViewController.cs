@@ -61,8 +61,8 @@ namespace MiraNeoMapMode
         public MapPanelViewController(MiraNeoParameters.ParameterSetExt config)
         {
             _config = config;
-            _bEBoosting = _config.FeaturesContainer.HasFeature(LicensingEngine.FeatureType.FEATURE_ENERGY_BOOSTING);
-            _bDeveloper = _config.FeaturesContainer.HasFeature(LicensingEngine.FeatureType.FEATURE_DEVELOPER);
+            _bEBoosting = _config.FeaturesContainer.HasFeature(LicensingEngine.FeatureType.EBoosting);
+            _bDeveloper = _config.FeaturesContainer.HasFeature(LicensingEngine.FeatureType.Developer);
         }
 
         public void Dispose()
@@ -145,19 +145,19 @@ namespace MiraNeoMapMode
                 default:
                     _panelViewModel.ContentVM = null;
                     break;
-                case MapPanelEnum.PANEL_MEASUREMENTS:
+                case MapPanelEnum.DATA:
                     _panelViewModel.ContentVM = _panelDataViewModel;
                     break;
-                case MapPanelEnum.PANEL_NAVIGATOR:
+                case MapPanelEnum.GRID:
                     _panelViewModel.ContentVM = _navigatorController.ViewModel;
                     break;
-                case MapPanelEnum.PANEL_CONFIGURATION:
+                case MapPanelEnum.CONFIG:
                     _panelViewModel.ContentVM = _panelConfigViewModel;
                     break;
-                case MapPanelEnum.PANEL_SETTINGS:
+                case MapPanelEnum.SETTINGS:
                     _panelViewModel.ContentVM = _panelSettingsViewModel;
                     break;
-                case MapPanelEnum.PANEL_REPORTING:
+                case MapPanelEnum.REPORTING:
                     _panelViewModel.ContentVM = _panelReportingViewModel;
                     break;
             }
@@ -306,14 +306,14 @@ namespace MiraNeoMapMode
 
         /// <summary>
         /// Items bound to one array mode are hidden in the others: image quality appears only in
-        /// IMAGE mode; smoothing, linear averaging and energy boosting only in MAP mode.
+        /// MATRIX mode; smoothing, linear averaging and energy boosting only in LINEAR mode.
         /// </summary>
         protected virtual void UpdatePanelConfigList()
         {
-            _imageQualityItemVM.VisibleByLogic = _config.ArrayMode.Mode == ArrayModeEnum.IMAGE;
-            _imageSmoothingItemVM.VisibleByLogic = _config.ArrayMode.Mode == ArrayModeEnum.MAP;
-            _linearAveragingItemVM.VisibleByLogic = _config.ArrayMode.Mode == ArrayModeEnum.MAP;
-            _energyBoostingItemVM.VisibleByLogic = _config.ArrayMode.Mode == ArrayModeEnum.MAP;
+            _imageQualityItemVM.VisibleByLogic = _config.ArrayMode.Mode == ArrayModeEnum.MATRIX;
+            _imageSmoothingItemVM.VisibleByLogic = _config.ArrayMode.Mode == ArrayModeEnum.LINEAR;
+            _linearAveragingItemVM.VisibleByLogic = _config.ArrayMode.Mode == ArrayModeEnum.LINEAR;
+            _energyBoostingItemVM.VisibleByLogic = _config.ArrayMode.Mode == ArrayModeEnum.LINEAR;
         }
 
         protected void CreateSettingsParameterItems()
@@ -338,38 +338,38 @@ namespace MiraNeoMapMode
         }
 
         /// <summary>
-        /// Threshold appears for ISO_VOLUME and VOLUME_RENDERING, opacity only for
-        /// VOLUME_RENDERING, and iso level only for TRANSPARENT_VOLUME. Slices and gates exclude
-        /// each other: the three slice items appear only with PALM_SLIDE, and the six gate items
+        /// Threshold appears for MIP and TEXTURE, opacity only for
+        /// TEXTURE, and iso level only for ISO. Slices and gates exclude
+        /// each other: the three slice items appear only with SLICE, and the six gate items
         /// with every other rendering type.
         /// </summary>
         private void UpdatePanelSettingsList()
         {
-            _thresholdItemVM.VisibleByLogic = _config.MapRenderingType.Type == RenderingTypeEnum.ISO_VOLUME || _config.MapRenderingType.Type == RenderingTypeEnum.VOLUME_RENDERING;
-            _opacityItemVM.VisibleByLogic = _config.MapRenderingType.Type == RenderingTypeEnum.VOLUME_RENDERING;
-            _isoLevelItemVM.VisibleByLogic = _config.MapRenderingType.Type == RenderingTypeEnum.TRANSPARENT_VOLUME;
+            _thresholdItemVM.VisibleByLogic = _config.MapRenderingType.Type == RenderingTypeEnum.MIP || _config.MapRenderingType.Type == RenderingTypeEnum.TEXTURE;
+            _opacityItemVM.VisibleByLogic = _config.MapRenderingType.Type == RenderingTypeEnum.TEXTURE;
+            _isoLevelItemVM.VisibleByLogic = _config.MapRenderingType.Type == RenderingTypeEnum.ISO;
 
             // The volume view is read once, so all five items below are judged against the same
-            // value. Bounding box and navigator appear only for the SR views. Projection scaling
+            // value. Bounding box and navigator appear only for the V and BCDV views. Projection scaling
             // and truncation appear for every view that gets the helped-view item, and also for
-            // SR_VL_VOLUME.
+            // BCDV.
             var view = _config.MapVolumeView.VolumeView;
-            _volumeHelpedViewItemVM.VisibleByLogic = view == VolumeViewEnum.VOLUME_VOLUME_TOP  || view == VolumeViewEnum.VOLUME_FRONT  || view == VolumeViewEnum.VL_VOLUME;
-            _boundingBoxVisibilityItemVM.VisibleByLogic = view == VolumeViewEnum.SR_VOLUME_TOP || view == VolumeViewEnum.SR_VL_VOLUME;
-            _navigatorVisibilityItemVM.VisibleByLogic = view == VolumeViewEnum.SR_VOLUME_TOP || view == VolumeViewEnum.SR_VL_VOLUME;
-            _projectionScalingItemVM.VisibleByLogic = view == VolumeViewEnum.VOLUME_VOLUME_TOP  || view == VolumeViewEnum.VOLUME_FRONT || view == VolumeViewEnum.VL_VOLUME || view == VolumeViewEnum.SR_VL_VOLUME;
-            _truncateProjectionItemVM.VisibleByLogic = view == VolumeViewEnum.VOLUME_VOLUME_TOP || view == VolumeViewEnum.VOLUME_FRONT || view == VolumeViewEnum.VL_VOLUME || view == VolumeViewEnum.SR_VL_VOLUME;
+            _volumeHelpedViewItemVM.VisibleByLogic = view == VolumeViewEnum.C  || view == VolumeViewEnum.B  || view == VolumeViewEnum.D;
+            _boundingBoxVisibilityItemVM.VisibleByLogic = view == VolumeViewEnum.V || view == VolumeViewEnum.BCDV;
+            _navigatorVisibilityItemVM.VisibleByLogic = view == VolumeViewEnum.V || view == VolumeViewEnum.BCDV;
+            _projectionScalingItemVM.VisibleByLogic = view == VolumeViewEnum.C  || view == VolumeViewEnum.B || view == VolumeViewEnum.D || view == VolumeViewEnum.BCDV;
+            _truncateProjectionItemVM.VisibleByLogic = view == VolumeViewEnum.C || view == VolumeViewEnum.B || view == VolumeViewEnum.D || view == VolumeViewEnum.BCDV;
 
-            _sliceYItemVM.VisibleByLogic = _config.MapRenderingType.Type == RenderingTypeEnum.PALM_SLIDE;
-            _sliceXItemVM.VisibleByLogic = _config.MapRenderingType.Type == RenderingTypeEnum.PALM_SLIDE;
-            _sliceZItemVM.VisibleByLogic = _config.MapRenderingType.Type == RenderingTypeEnum.PALM_SLIDE;
+            _sliceYItemVM.VisibleByLogic = _config.MapRenderingType.Type == RenderingTypeEnum.SLICE;
+            _sliceXItemVM.VisibleByLogic = _config.MapRenderingType.Type == RenderingTypeEnum.SLICE;
+            _sliceZItemVM.VisibleByLogic = _config.MapRenderingType.Type == RenderingTypeEnum.SLICE;
 
-            _gateYBeginItemVM.VisibleByLogic = _config.MapRenderingType.Type != RenderingTypeEnum.PALM_SLIDE;
-            _gateYEndItemVM.VisibleByLogic = _config.MapRenderingType.Type != RenderingTypeEnum.PALM_SLIDE;
-            _gateXBeginItemVM.VisibleByLogic = _config.MapRenderingType.Type != RenderingTypeEnum.PALM_SLIDE;
-            _gateXEndItemVM.VisibleByLogic = _config.MapRenderingType.Type != RenderingTypeEnum.PALM_SLIDE;
-            _gateZBeginItemVM.VisibleByLogic = _config.MapRenderingType.Type != RenderingTypeEnum.PALM_SLIDE;
-            _gateZEndItemVM.VisibleByLogic = _config.MapRenderingType.Type != RenderingTypeEnum.PALM_SLIDE;
+            _gateYBeginItemVM.VisibleByLogic = _config.MapRenderingType.Type != RenderingTypeEnum.SLICE;
+            _gateYEndItemVM.VisibleByLogic = _config.MapRenderingType.Type != RenderingTypeEnum.SLICE;
+            _gateXBeginItemVM.VisibleByLogic = _config.MapRenderingType.Type != RenderingTypeEnum.SLICE;
+            _gateXEndItemVM.VisibleByLogic = _config.MapRenderingType.Type != RenderingTypeEnum.SLICE;
+            _gateZBeginItemVM.VisibleByLogic = _config.MapRenderingType.Type != RenderingTypeEnum.SLICE;
+            _gateZEndItemVM.VisibleByLogic = _config.MapRenderingType.Type != RenderingTypeEnum.SLICE;
         }
 
         private void InitializeReportingPanel()
@@ -516,20 +516,20 @@ namespace MiraNeoMapMode
             {
                 default:
                     break;
-                case ScanDirectionEnum.LEFT_UP_MAIN_DIRECTION:
-                    // Left-up steps back along X, limited by the X size of the map.
+                case ScanDirectionEnum.LEFT:
+                    // Left steps back along X, limited by the X size of the map.
                     _config.MapCursorPosition.DecrementPositionX(_config.MapSizeX.Size);
                     break;
-                case ScanDirectionEnum.LEFT_DOWN_MAIN_DIRECTION:
-                    // Left-down steps forward along X, limited by the X size of the map.
+                case ScanDirectionEnum.RIGHT:
+                    // Right steps forward along X, limited by the X size of the map.
                     _config.MapCursorPosition.IncrementPositionX(_config.MapSizeX.Size);
                     break;
-                case ScanDirectionEnum.DOWN_LEFT_MAIN_DIRECTION:
-                    // Down-left steps back along Y, limited by the Y size of the map.
+                case ScanDirectionEnum.UP:
+                    // Up steps back along Y, limited by the Y size of the map.
                     _config.MapCursorPosition.DecrementPositionY(_config.MapSizeY.Size);
                     break;
-                case ScanDirectionEnum.DOWN_RIGHT_MAIN_DIRECTION:
-                    // Down-right steps forward along Y, limited by the Y size of the map.
+                case ScanDirectionEnum.DOWN:
+                    // Down steps forward along Y, limited by the Y size of the map.
                     _config.MapCursorPosition.IncrementPositionY(_config.MapSizeY.Size);
                     break;
             }
