@@ -26,9 +26,6 @@ namespace BelbeVio
         private PanelReportingViewModelFactory _reportingViewModelFactory;
         protected ContainerViewModel _panelViewModel;
 
-        protected ParameterItemViewModel _windowBeginItem;
-        protected ParameterItemViewModel _windowLengthItem;
-
         public MetrologyPanelViewController(ParameterSet config)
         {
             _config = config;
@@ -51,12 +48,15 @@ namespace BelbeVio
             _panelConfigViewModel.SetAdornerLayer(controller);
         }
 
+        /// <summary>
+        /// Valid only after CreateViewModel; each item shows or hides itself by its own expert flag.
+        /// </summary>
         public bool ShowExpert
         {
             set
             {
-                _windowBeginItem.VisibleByRights = value;
-                _windowLengthItem.VisibleByRights = value;
+                foreach (var item in _panelConfigViewModel.ListParameters)
+                    item.VisibleByRights = value;
             }
         }
 
@@ -82,16 +82,13 @@ namespace BelbeVio
 
         public void CreateViewModel()
         {
-            _windowBeginItem = new ParameterItemViewModel(_config.MetrologyWindowBegin, new ParameterValueEditViewModel(_config.MetrologyWindowBegin));
-            _windowLengthItem = new ParameterItemViewModel(_config.MetrologyWindowLength, new ParameterValueEditViewModel(_config.MetrologyWindowLength));
-
             var list = new List<ParameterItemViewModel>()
             {
                 new ParameterItemViewModel(_config.Pair8x4Sensor, new PairSensor8x4SelectionViewModel(_config.Pair8x4Sensor)),
                 new ParameterItemViewModel(_config.MetrologyBaseGain, new ParameterValueEditViewModel(_config.MetrologyBaseGain)),
                 new ParameterItemViewModel(_config.MetrologyTolerance, new ParameterValueEditViewModel(_config.MetrologyTolerance)),
-                _windowBeginItem,
-                _windowLengthItem,
+                new ParameterItemViewModel(_config.MetrologyWindowBegin, new ParameterValueEditViewModel(_config.MetrologyWindowBegin)),
+                new ParameterItemViewModel(_config.MetrologyWindowLength, new ParameterValueEditViewModel(_config.MetrologyWindowLength)),
                 new ParameterItemViewModel(_config.MetrologyGateInteraction, new MetrologyGateInteractionSelectionViewModel(_config.MetrologyGateInteraction)),
                 new ParameterItemViewModel(_config.MetrologyAlgorithm, new AscanAlgorithmSelectionViewModel(_config.MetrologyAlgorithm)),
             };

@@ -50,6 +50,19 @@ namespace MiraNeo.Tests
                 _analysis.DoAnalysis();
                 return (_validity1, _validity2);
             }
+
+            // The protocol panel as CreateViewModel makes it, then SetData's protocol.
+            public MetrologyPairItem[] Protocol(short[] data, short[] gain)
+            {
+                _panelViewController = new MetrologyPanelViewController(_config);
+                _panelViewController.CreateViewModel();
+                _panelViewController.ChangePanelState(MetrologyPanelEnum.PROTOCOL);
+                _deviceData = data;
+                _hwGains = gain;
+                _windowResult = _examination.DoFullExamination(_deviceData);
+                CreateProtocol();
+                return ((MetrologyProtocolViewModel)((MiraNeoGuiBasic.ContainerViewModel)_panelViewController.ViewModel).ContentVM).Items;
+            }
         }
 
         static void Echo(short[] data, int vector, int from, int to, short value)
@@ -121,6 +134,26 @@ namespace MiraNeo.Tests
 
             Assert.Equal(new[] { true, false, false, false }, new[] { result[0], result[1], result[2], result[3] });
             Assert.Null(examination.DoFullExamination(null));
+        }
+
+        [Fact]
+        public void ProtocolNamesEachPairAndChecksItsGainsAgainstTheClampedTolerance()
+        {
+            var config = CreateConfig();
+            var metrology = new Metrology();
+            metrology.Initialize(config);
+            config.MetrologyBaseGain.SetNewValue(30);
+            config.MetrologyTolerance.SetNewValue(10);   // 20..36 dB, the top clamped at 36
+            var gain = new short[32];
+            gain[10] = 36;
+            gain[11] = 19;
+
+            var items = metrology.Protocol(new short[32 * Length], gain);
+
+            Assert.Equal(16, items.Length);
+            Assert.Equal("3.2 - 4.2", items[5].PairName);
+            Assert.Equal((true, false), (items[5].GainValidity1, items[5].GainValidity2));
+            Assert.False(items[5].WindowValidity1);
         }
 
         static AscanAnalysisConfiguration Analysis(ParameterSet config, AscanAlgorithmEnum algorithm)
