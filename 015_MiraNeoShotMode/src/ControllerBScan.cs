@@ -245,10 +245,10 @@ namespace MiraNeoShotMode
     /// </summary>
     protected override void UpdatePanelConfigList()
     {
-      _imageQualityItemVM.VisibleByLogic = _config.ArrayMode.Mode == ArrayModeEnum.ArrayElectronicScanning;
-      _imageSmoothingItemVM.VisibleByLogic = _config.ArrayMode.Mode == ArrayModeEnum.ArrayImageScanning;
-      _linearAveragingItemVM.VisibleByLogic = _config.ArrayMode.Mode == ArrayModeEnum.ArrayImageScanning;
-      _energyBoostingItemVM.VisibleByLogic = _config.ArrayMode.Mode == ArrayModeEnum.ArrayImageScanning;
+      _imageQualityItemVM.VisibleByLogic = _config.ArrayMode.Mode == ArrayModeEnum.MATRIX;
+      _imageSmoothingItemVM.VisibleByLogic = _config.ArrayMode.Mode == ArrayModeEnum.LINEAR;
+      _linearAveragingItemVM.VisibleByLogic = _config.ArrayMode.Mode == ArrayModeEnum.LINEAR;
+      _energyBoostingItemVM.VisibleByLogic = _config.ArrayMode.Mode == ArrayModeEnum.LINEAR;
     }
 
     /// <summary>

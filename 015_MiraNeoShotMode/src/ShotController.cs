@@ -250,7 +250,7 @@ namespace MiraNeoShotMode
 
             _panelViewController.CreateViewModel();
 
-            _menuViewModel = new ShotMenuViewModel(ShotPanelEnum.Hardware);
+            _menuViewModel = new ShotMenuViewModel(ShotPanelEnum.OFF);
             _menuViewModel.ShotPanelChangedEvent += MenuViewModel_ShotPanelChangedEvent;
             _menuViewModel.CommandAddToReport = new WPFShared.RelayCommand(AddCurrentViewToScreenshot);
 

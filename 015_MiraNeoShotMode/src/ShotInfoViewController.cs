@@ -74,7 +74,7 @@ namespace MiraNeoShotMode
                 case VolumeViewEnum.V:
                     _infoViewModel.ContentVM = _infoVViewModel;
                     break;
-                case VolumeViewEnum.BCD:
+                case VolumeViewEnum.BCDV:
                     _infoViewModel.ContentVM = _infoBCDViewModel;
                     break;
 

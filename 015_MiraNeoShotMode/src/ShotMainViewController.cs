@@ -154,12 +154,12 @@ namespace MiraNeoShotMode
         protected DataAscanGetter _dataAscanGetter = new DataAscanGetter();
 
         /// <summary>
-        /// With RANGE rendering the sliders drive the single slice indices; with every other type
+        /// With SLICE rendering the sliders drive the single slice indices; with every other type
         /// they drive the gate pairs. This is why a rendering-type change calls it again.
         /// </summary>
         protected void RefreshSlider()
         {
-            if (_config.BscanRenderingType.Type == RenderingTypeEnum.RANGE)
+            if (_config.BscanRenderingType.Type == RenderingTypeEnum.SLICE)
             {
                 _mainViewModel.SliderXVM = _slider.ViewModelSliceX;
                 _mainViewModel.SliderYVM = _slider.ViewModelSliceY;
@@ -250,15 +250,15 @@ namespace MiraNeoShotMode
             });
             _ascanViewController.SetRuleVisible(false, false, false, false);
             _ascanViewController.SetHorizontalTickSpaceMinimum(29);
-            // The filling matches AscanView_ParameterChangedEvent: level 20 only for ASCAN_BOTH.
-            _ascanViewController.SetSignalFilling(_config.AscanView.AscanView == AscanViewEnum.ASCAN_BOTH, 20);
+            // The filling matches AscanView_ParameterChangedEvent: level 20 only for FILLED.
+            _ascanViewController.SetSignalFilling(_config.AscanView.AscanView == AscanViewEnum.FILLED, 20);
             _ascanViewController.SetGain(_config.ColorGain.Gain);
             UpdateTGC();
             // The flag is set before SetAscanSizes, which returns early while it is false.
             _isAscanViewInitialized = true;
             SetAscanSizes();
             _ascanViewController.SetB();
-            _ascanViewController.ShowAscan(_config.AscanView.AscanView != AscanViewEnum.NONE);
+            _ascanViewController.ShowAscan(_config.AscanView.AscanView != AscanViewEnum.OFF);
         }
 
         /// <summary>
@@ -476,34 +476,32 @@ namespace MiraNeoShotMode
         }
 
         /// <summary>
-        /// Opacity can be edited only with SLICED rendering, for both the B-scan and crack
+        /// Opacity can be edited only with TEXTURE rendering, for both the B-scan and crack
         /// settings.
         /// </summary>
         private void UpdateOpacityChangable()
         {
-            _config.BscanOpacity.IsChangable = (_config.BscanRenderingType.Type == RenderingTypeEnum.SLICED);
-            _config.CrackOpacity.IsChangable = (_config.CrackRenderingType.Type == RenderingTypeEnum.SLICED);
+            _config.BscanOpacity.IsChangable = (_config.BscanRenderingType.Type == RenderingTypeEnum.TEXTURE);
+            _config.CrackOpacity.IsChangable = (_config.CrackRenderingType.Type == RenderingTypeEnum.TEXTURE);
         }
 
         protected void UpdateViewModeVolume()
         {
             UpdateOpacityChangable();
 
-            // The enum names do not match the view method names: SLICED selects the texture view
-            // and RANGE selects the sliced view. IsSlice in SetDataProcessingParameters also keys
-            // on RANGE.
+            // IsSlice in SetDataProcessingParameters also keys on SLICE.
             switch (ShotRenderingType.Type)
             {
                 case RenderingTypeEnum.MIP:
                     _volumeViewController.SetMipView();
                     break;
-                case RenderingTypeEnum.SLICED:
+                case RenderingTypeEnum.TEXTURE:
                     _volumeViewController.SetTextureView();
                     break;
-                case RenderingTypeEnum.RANGE:
+                case RenderingTypeEnum.SLICE:
                     _volumeViewController.SetSlicedView();
                     break;
-                case RenderingTypeEnum.ISOSURFACE:
+                case RenderingTypeEnum.ISO:
                     _volumeViewController.SetIsoView();
                     break;
                 default:
@@ -525,35 +523,35 @@ namespace MiraNeoShotMode
             var type = ShotVolumeView.VolumeView;
             switch (type)
             {
-                case VolumeViewEnum.Bscan:
+                case VolumeViewEnum.B:
                     _volumeViewController.SetB();
                     _ascanViewController.SetB();
                     break;
-                case VolumeViewEnum.Cscan:
+                case VolumeViewEnum.C:
                     _volumeViewController.SetC();
                     _ascanViewController.SetC();
                     break;
-                case VolumeViewEnum.Dscan:
+                case VolumeViewEnum.D:
                     _volumeViewController.SetD();
                     _ascanViewController.SetD();
                     break;
-                // In both BCDV and Helped the A-scan panel is cleared. Only the B, C and D single
+                // In both V and BCDV the A-scan panel is cleared. Only the B, C and D single
                 // views have an A-scan.
-                case VolumeViewEnum.BCDV:
+                case VolumeViewEnum.V:
                     _volumeViewController.SetV();
                     _ascanViewController.SetNone();
                     break;
-                case VolumeViewEnum.Helped:
+                case VolumeViewEnum.BCDV:
                     _volumeViewController.SetBCDV();
                     _ascanViewController.SetNone();
                     break;
                 default:
                     break;
             }
-            // Only Helped is the multi-panel layout, and only Helped gets UpdateBCDCursor in
+            // Only BCDV is the multi-panel layout, and only BCDV gets UpdateBCDCursor in
             // OnCursorChanged.
-            _mainViewModel.IsSingle = (type != VolumeViewEnum.Helped);
-            _mainViewModel.IsAscanApplicable = (type == VolumeViewEnum.Bscan || type == VolumeViewEnum.Cscan || type == VolumeViewEnum.Dscan);
+            _mainViewModel.IsSingle = (type != VolumeViewEnum.BCDV);
+            _mainViewModel.IsAscanApplicable = (type == VolumeViewEnum.B || type == VolumeViewEnum.C || type == VolumeViewEnum.D);
             OnCursorChanged();
         }
 
@@ -569,10 +567,10 @@ namespace MiraNeoShotMode
                 case ProjectionScalingEnum.SCROLLING:
                     _volumeViewController.SetScrolling();
                     break;
-                case ProjectionScalingEnum.KEEP_PROPORTION:
+                case ProjectionScalingEnum.PROPORTIONAL:
                     _volumeViewController.SetKeepProportion();
                     break;
-                case ProjectionScalingEnum.FIT_TO_SCREEN:
+                case ProjectionScalingEnum.STRETCHING:
                     _volumeViewController.SetFitToScreen();
                     break;
                 default:
@@ -605,14 +603,14 @@ namespace MiraNeoShotMode
         {
             switch (_config.AscanView.AscanView)
             {
-                case AscanViewEnum.NONE:
+                case AscanViewEnum.OFF:
                     _ascanViewController.ShowAscan(false);
                     break;
-                case AscanViewEnum.SIGNAL_ONLY:
+                case AscanViewEnum.EMPTY:
                     _ascanViewController.ShowAscan(true);
                     _ascanViewController.SetSignalFilling(false, 0);
                     break;
-                case AscanViewEnum.ASCAN_BOTH:
+                case AscanViewEnum.FILLED:
                     _ascanViewController.ShowAscan(true);
                     _ascanViewController.SetSignalFilling(true, 20);
                     break;
@@ -629,13 +627,13 @@ namespace MiraNeoShotMode
         {
             switch (_config.AxisPosition.Position)
             {
-                case AxisPositionEnum.BOTH:
+                case AxisPositionEnum.TOP:
                     _volumeViewController.SetRuleVisible(true, false, true, false);
                     break;
-                case AxisPositionEnum.TOP:
+                case AxisPositionEnum.BOTTOM:
                     _volumeViewController.SetRuleVisible(true, false, false, true);
                     break;
-                case AxisPositionEnum.LEFT:
+                case AxisPositionEnum.HIDDEN:
                     _volumeViewController.SetRuleVisible(true, false, false, false);
                     break;
                 default:
@@ -647,13 +645,13 @@ namespace MiraNeoShotMode
         {
             switch (_config.CursorType.CursorType)
             {
-                case CursorTypeEnum.Full:
+                case CursorTypeEnum.CROSS_FULL:
                     _volumeViewController.SetFullCrossCursor();
                     break;
-                case CursorTypeEnum.Lopped:
+                case CursorTypeEnum.CROSS_LOPPED:
                     _volumeViewController.SetLoppedCrossCursor();
                     break;
-                case CursorTypeEnum.Area:
+                case CursorTypeEnum.AREA:
                     _volumeViewController.SetAreaCursor();
                     break;
                 default:
@@ -1096,21 +1094,21 @@ namespace MiraNeoShotMode
 
         protected void OnCursorChanged()
         {
-            // The parameters must be current before any amplitude or A-scan is computed. BCDV and
+            // The parameters must be current before any amplitude or A-scan is computed. V and
             // other views update nothing beyond the parameters.
             SetDataProcessingParameters();
             switch (ShotVolumeView.VolumeView)
             {
-                case VolumeViewEnum.Bscan:
+                case VolumeViewEnum.B:
                     UpdateBscanCursor();
                     break;
-                case VolumeViewEnum.Cscan:
+                case VolumeViewEnum.C:
                     UpdateCscanCursor();
                     break;
-                case VolumeViewEnum.Dscan:
+                case VolumeViewEnum.D:
                     UpdateDscanCursor();
                     break;
-                case VolumeViewEnum.Helped:
+                case VolumeViewEnum.BCDV:
                     UpdateBCDCursor();
                     break;
                 default:
@@ -1129,14 +1127,14 @@ namespace MiraNeoShotMode
             ShotCursorSizeZ.SetNewValue((float)BscanCursorSize_mm.Height);
 
             // The parameters are refreshed first so the amplitude and A-scan use the cursor just
-            // moved. Only the matching single view or the Helped layout is updated.
+            // moved. Only the matching single view or the BCDV layout is updated.
             SetDataProcessingParameters();
             switch (ShotVolumeView.VolumeView)
             {
-                case VolumeViewEnum.Bscan:
+                case VolumeViewEnum.B:
                     UpdateBscanCursor();
                     break;
-                case VolumeViewEnum.Helped:
+                case VolumeViewEnum.BCDV:
                     UpdateBCDCursor();
                     break;
                 default:
@@ -1156,10 +1154,10 @@ namespace MiraNeoShotMode
             SetDataProcessingParameters();
             switch (ShotVolumeView.VolumeView)
             {
-                case VolumeViewEnum.Cscan:
+                case VolumeViewEnum.C:
                     UpdateCscanCursor();
                     break;
-                case VolumeViewEnum.Helped:
+                case VolumeViewEnum.BCDV:
                     UpdateBCDCursor();
                     break;
                 default:
@@ -1179,10 +1177,10 @@ namespace MiraNeoShotMode
             SetDataProcessingParameters();
             switch (ShotVolumeView.VolumeView)
             {
-                case VolumeViewEnum.Dscan:
+                case VolumeViewEnum.D:
                     UpdateDscanCursor();
                     break;
-                case VolumeViewEnum.Helped:
+                case VolumeViewEnum.BCDV:
                     UpdateBCDCursor();
                     break;
                 default:
@@ -1221,7 +1219,7 @@ namespace MiraNeoShotMode
         {
             UpdateBCDCursorInformation();
 
-            // In the Helped layout Y comes from the D-scan found X, while X and Z come from the
+            // In the BCDV layout Y comes from the D-scan found X, while X and Z come from the
             // B-scan.
             ShotFoundPositionX.SetNewValue(BscanCursorFoundPosition_mm?.X == null ? (float?)null : (float)BscanCursorFoundPosition_mm.Value.X);
             ShotFoundPositionY.SetNewValue(DscanCursorFoundPosition_mm?.X == null ? (float?)null : (float)DscanCursorFoundPosition_mm.Value.X);
@@ -1239,7 +1237,7 @@ namespace MiraNeoShotMode
                 {
                     // With an area cursor and a found position, the A-scan follows the found
                     // depth; otherwise it follows the cross cursor.
-                    if (_config.CursorType.CursorType == CursorTypeEnum.Area && BscanCursorFoundPosition_mm.HasValue)
+                    if (_config.CursorType.CursorType == CursorTypeEnum.AREA && BscanCursorFoundPosition_mm.HasValue)
                     {
                         _ascanViewController.BCursorPosition = BscanCursorFoundPosition_mm.Value.Y;
                     }
@@ -1264,7 +1262,7 @@ namespace MiraNeoShotMode
                 _config.CursorAmplitude.SetNewValue(_dataAmplitudeCalculator.GetBscanAmplitude());
                 // The found position is written back only for area cursors. Otherwise the view
                 // keeps whatever it had.
-                if (_config.CursorType.CursorType == CursorTypeEnum.Area)
+                if (_config.CursorType.CursorType == CursorTypeEnum.AREA)
                     _volumeViewController.BscanCursorFoundPosition_sample = _dataAmplitudeCalculator.Parameters.BscanFoundPosition_sample;
             }
         }
@@ -1278,7 +1276,7 @@ namespace MiraNeoShotMode
             {
                 if (_isAscanViewInitialized)
                 {
-                    if (_config.CursorType.CursorType == CursorTypeEnum.Area && CscanCursorFoundPosition_mm.HasValue)
+                    if (_config.CursorType.CursorType == CursorTypeEnum.AREA && CscanCursorFoundPosition_mm.HasValue)
                     {
                         _ascanViewController.CCursorPosition = CscanCursorFoundPosition_mm.Value.Y;
                     }
@@ -1300,7 +1298,7 @@ namespace MiraNeoShotMode
             else
             {
                 _config.CursorAmplitude.SetNewValue(_dataAmplitudeCalculator.GetCscanAmlitude());
-                if (_config.CursorType.CursorType == CursorTypeEnum.Area)
+                if (_config.CursorType.CursorType == CursorTypeEnum.AREA)
                     _volumeViewController.CscanCursorFoundPosition_sample = _dataAmplitudeCalculator.Parameters.CscanFoundPosition_sample;
             }
         }
@@ -1314,7 +1312,7 @@ namespace MiraNeoShotMode
             {
                 if (_isAscanViewInitialized)
                 {
-                    if (_config.CursorType.CursorType == CursorTypeEnum.Area && DscanCursorFoundPosition_mm.HasValue)
+                    if (_config.CursorType.CursorType == CursorTypeEnum.AREA && DscanCursorFoundPosition_mm.HasValue)
                     {
                         _ascanViewController.DCursorPosition = DscanCursorFoundPosition_mm.Value.Y;
                     }
@@ -1336,7 +1334,7 @@ namespace MiraNeoShotMode
             else
             {
                 _config.CursorAmplitude.SetNewValue(_dataAmplitudeCalculator.GetDscanAmplitude());
-                if (_config.CursorType.CursorType == CursorTypeEnum.Area)
+                if (_config.CursorType.CursorType == CursorTypeEnum.AREA)
                     _volumeViewController.DscanCursorFoundPosition_sample = _dataAmplitudeCalculator.Parameters.DscanFoundPosition_sample;
             }
         }
@@ -1350,7 +1348,7 @@ namespace MiraNeoShotMode
             else
             {
                 _config.CursorAmplitude.SetNewValue(_dataAmplitudeCalculator.GetBCDAmplitude());
-                if (_config.CursorType.CursorType == CursorTypeEnum.Area)
+                if (_config.CursorType.CursorType == CursorTypeEnum.AREA)
                 {
                     _volumeViewController.BscanCursorFoundPosition_sample = _dataAmplitudeCalculator.Parameters.BscanFoundPosition_sample;
                     _volumeViewController.CscanCursorFoundPosition_sample = _dataAmplitudeCalculator.Parameters.CscanFoundPosition_sample;
@@ -1376,10 +1374,10 @@ namespace MiraNeoShotMode
                 CscanSize_sample = _volumeViewController.CscanCursorSize_sample,
                 DscanSize_sample = _volumeViewController.DscanCursorSize_sample,
 
-                IsSlice = (ShotRenderingType.Type == RenderingTypeEnum.RANGE),
+                IsSlice = (ShotRenderingType.Type == RenderingTypeEnum.SLICE),
                 IsTruncate = ShotTruncateProjection.State,
 
-                IsArea = (_config.CursorType.CursorType == CursorTypeEnum.Area),
+                IsArea = (_config.CursorType.CursorType == CursorTypeEnum.AREA),
 
                 XSlice = ShotSliceX.Index,
                 XGateBegin = ShotGateXBegin.Index,

@@ -37,11 +37,11 @@ namespace MiraNeoShotMode
         public bool IsCheckedConfig { 
             get 
             { 
-                return _shotPanelState == ShotPanelEnum.Config;
+                return _shotPanelState == ShotPanelEnum.CONFIG;
             } 
             set 
             {
-                _shotPanelState = (value) ? ShotPanelEnum.Config : ShotPanelEnum.Undefined;
+                _shotPanelState = (value) ? ShotPanelEnum.CONFIG : ShotPanelEnum.OFF;
                 OnPanelChanged();
             }        
         }
@@ -49,11 +49,11 @@ namespace MiraNeoShotMode
         {
             get
             {
-                return _shotPanelState == ShotPanelEnum.Data;
+                return _shotPanelState == ShotPanelEnum.DATA;
             }
             set
             {
-                _shotPanelState = (value) ? ShotPanelEnum.Data : ShotPanelEnum.Undefined;
+                _shotPanelState = (value) ? ShotPanelEnum.DATA : ShotPanelEnum.OFF;
                 OnPanelChanged();
             }
         }
@@ -61,11 +61,11 @@ namespace MiraNeoShotMode
         {
             get
             {
-                return _shotPanelState == ShotPanelEnum.Settings;
+                return _shotPanelState == ShotPanelEnum.SETTINGS;
             }
             set
             {
-                _shotPanelState = (value) ? ShotPanelEnum.Settings : ShotPanelEnum.Undefined;
+                _shotPanelState = (value) ? ShotPanelEnum.SETTINGS : ShotPanelEnum.OFF;
                 OnPanelChanged();
             }
         }
@@ -73,11 +73,11 @@ namespace MiraNeoShotMode
         {
             get
             {
-                return _shotPanelState == ShotPanelEnum.Reporting;
+                return _shotPanelState == ShotPanelEnum.REPORTING;
             }
             set
             {
-                _shotPanelState = (value) ? ShotPanelEnum.Reporting : ShotPanelEnum.Undefined;
+                _shotPanelState = (value) ? ShotPanelEnum.REPORTING : ShotPanelEnum.OFF;
                 OnPanelChanged();
             }
         }

@@ -70,8 +70,8 @@ namespace MiraNeoShotMode
         {
             _config = config;
 
-            _bEBoosting = _config.FeaturesContainer.HasFeature(LicensingEngine.FeatureType.FEAT_e_BOOSTING);
-            _bDeveloper = _config.FeaturesContainer.HasFeature(LicensingEngine.FeatureType.FEAT_DEVELOPER);
+            _bEBoosting = _config.FeaturesContainer.HasFeature(LicensingEngine.FeatureType.EBoosting);
+            _bDeveloper = _config.FeaturesContainer.HasFeature(LicensingEngine.FeatureType.Developer);
         }
 
         /// <summary>
@@ -150,19 +150,19 @@ namespace MiraNeoShotMode
         {
             switch (_panelState)
             {
-                case ShotPanelEnum.None:
+                case ShotPanelEnum.OFF:
                     _panelViewModel.ContentVM = null;
                     break;
-                case ShotPanelEnum.Data:
+                case ShotPanelEnum.DATA:
                     _panelViewModel.ContentVM = _panelDataViewModel;
                     break;
-                case ShotPanelEnum.Config:
+                case ShotPanelEnum.CONFIG:
                     _panelViewModel.ContentVM = _panelConfigViewModel;
                     break;
-                case ShotPanelEnum.Settings:
+                case ShotPanelEnum.SETTINGS:
                     _panelViewModel.ContentVM = _panelSettingsViewModel;
                     break;
-                case ShotPanelEnum.Reporting:
+                case ShotPanelEnum.REPORTING:
                     _panelViewModel.ContentVM = _panelReportingViewModel;
                     break;
                 default:
@@ -220,37 +220,37 @@ namespace MiraNeoShotMode
         /// </summary>
         protected virtual void UpdatePanelSettingsList()
         {
-            // Primary, Secondary and Compare count as primary views; Volume and Volume2D count as
-            // volume views. Volume2D is in both groups for projection scaling and truncation, so
-            // those two items show for it, while the helped-view item does not.
-            bool IsPrimary(VolumeViewEnum volView) => volView == VolumeViewEnum.Primary || volView == VolumeViewEnum.Secondary || volView == VolumeViewEnum.Compare;
-            bool IsVolume(VolumeViewEnum volView) => volView == VolumeViewEnum.Volume || volView == VolumeViewEnum.Volume2D;
+            // B, C and D count as primary views; V and BCDV count as volume views. BCDV is in
+            // both groups for projection scaling and truncation, so those two items show for it,
+            // while the helped-view item does not.
+            bool IsPrimary(VolumeViewEnum volView) => volView == VolumeViewEnum.B || volView == VolumeViewEnum.C || volView == VolumeViewEnum.D;
+            bool IsVolume(VolumeViewEnum volView) => volView == VolumeViewEnum.V || volView == VolumeViewEnum.BCDV;
 
-            _thresholdItemVM.VisibleByLogic = RenderingType.Type == RenderingTypeEnum.MaximumImageProjection
-                                           || RenderingType.Type == RenderingTypeEnum.MaximumVolumeRendering;
-            _opacityItemVM.VisibleByLogic = RenderingType.Type == RenderingTypeEnum.MaximumVolumeRendering;
-            _isoLevelItemVM.VisibleByLogic = RenderingType.Type == RenderingTypeEnum.IsoVolumeRendering;
+            _thresholdItemVM.VisibleByLogic = RenderingType.Type == RenderingTypeEnum.MIP
+                                           || RenderingType.Type == RenderingTypeEnum.TEXTURE;
+            _opacityItemVM.VisibleByLogic = RenderingType.Type == RenderingTypeEnum.TEXTURE;
+            _isoLevelItemVM.VisibleByLogic = RenderingType.Type == RenderingTypeEnum.ISO;
             
             _volumeHelpedViewItemVM.VisibleByLogic = IsPrimary(VolumeView.VolumeView);
             _boundingBoxVisibilityItemVM.VisibleByLogic = IsVolume(VolumeView.VolumeView);
             _navigatorVisibilityItemVM.VisibleByLogic = IsVolume(VolumeView.VolumeView);
             _projectionScalingItemVM.VisibleByLogic = IsPrimary(VolumeView.VolumeView)
-                                                   || VolumeView.VolumeView == VolumeViewEnum.Volume2D;
+                                                   || VolumeView.VolumeView == VolumeViewEnum.BCDV;
             _truncateProjectionItemVM.VisibleByLogic = IsPrimary(VolumeView.VolumeView)
-                                                    || VolumeView.VolumeView == VolumeViewEnum.Volume2D;
+                                                    || VolumeView.VolumeView == VolumeViewEnum.BCDV;
 
             // Slice positions and gates swap: with Slice rendering only the three slice items
             // show, and with any other type only the six gate items show. VisibleByLogic is
             // separate from VisibleByRights, which ShowExpert sets on the same items.
-            _sliceYItemVM.VisibleByLogic = RenderingType.Type == RenderingTypeEnum.Slice;
-            _sliceXItemVM.VisibleByLogic = RenderingType.Type == RenderingTypeEnum.Slice;
-            _sliceZItemVM.VisibleByLogic = RenderingType.Type == RenderingTypeEnum.Slice;
-            _gateYBeginItemVM.VisibleByLogic = RenderingType.Type != RenderingTypeEnum.Slice;
-            _gateYEndItemVM.VisibleByLogic = RenderingType.Type != RenderingTypeEnum.Slice;
-            _gateXBeginItemVM.VisibleByLogic = RenderingType.Type != RenderingTypeEnum.Slice;
-            _gateXEndItemVM.VisibleByLogic = RenderingType.Type != RenderingTypeEnum.Slice;
-            _gateZBeginItemVM.VisibleByLogic = RenderingType.Type != RenderingTypeEnum.Slice;
-            _gateZEndItemVM.VisibleByLogic = RenderingType.Type != RenderingTypeEnum.Slice;
+            _sliceYItemVM.VisibleByLogic = RenderingType.Type == RenderingTypeEnum.SLICE;
+            _sliceXItemVM.VisibleByLogic = RenderingType.Type == RenderingTypeEnum.SLICE;
+            _sliceZItemVM.VisibleByLogic = RenderingType.Type == RenderingTypeEnum.SLICE;
+            _gateYBeginItemVM.VisibleByLogic = RenderingType.Type != RenderingTypeEnum.SLICE;
+            _gateYEndItemVM.VisibleByLogic = RenderingType.Type != RenderingTypeEnum.SLICE;
+            _gateXBeginItemVM.VisibleByLogic = RenderingType.Type != RenderingTypeEnum.SLICE;
+            _gateXEndItemVM.VisibleByLogic = RenderingType.Type != RenderingTypeEnum.SLICE;
+            _gateZBeginItemVM.VisibleByLogic = RenderingType.Type != RenderingTypeEnum.SLICE;
+            _gateZEndItemVM.VisibleByLogic = RenderingType.Type != RenderingTypeEnum.SLICE;
         }
 
         /// <summary>
