@@ -39,7 +39,7 @@ namespace MiraNeoDesktop
             var licStatus = await licensingController.CheckLicense();
 
             // check license
-            if (licStatus == ELicenseStatus.Okay || licStatus == ELicenseStatus.TrialActive)
+            if (licStatus == ELicenseStatus.LicenseOk)
             {
                 System.Diagnostics.Trace.TraceInformation($"Saved license is valid.");
                 return true;
@@ -73,9 +73,9 @@ namespace MiraNeoDesktop
             {
                 switch ((LanguageEnum)configuration.language)
                 {
-                    case LanguageEnum.English:
+                    case LanguageEnum.ENGLISH:
                         culture = "en-GB"; break;
-                    case LanguageEnum.Russian:
+                    case LanguageEnum.RUSSIAN:
                         culture = "ru-RU"; break;
                     default:
                         culture = "en-GB";  break;

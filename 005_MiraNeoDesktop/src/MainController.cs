@@ -593,7 +593,7 @@ namespace MiraNeoDesktop
     private async Task<AccessPoint> CreateAccessPointController()
     {
       IDevicesPinger devicesPinger;
-      if (_config.AccessPointType.APType == AccessPointTypeEnum.Wifi)
+      if (_config.AccessPointType.APType == AccessPointTypeEnum.WIFI)
       {
         devicesPinger = new DevicesPingerHotspot();
       }
@@ -759,7 +759,7 @@ namespace MiraNeoDesktop
 
     protected void SetInitialExpertState()
     {
-      IsExpert = _config.FeaturesContainer.HasFeature(FeatureType.Expert);
+      IsExpert = _config.FeaturesContainer.HasFeature(FeatureType.Developer);
     }
 
     /// <summary>
@@ -1196,14 +1196,14 @@ namespace MiraNeoDesktop
       ConnectorHelper connectorHelper;
       switch (_config.ConnectionConfiguration.ConfigurationType)
       {
-        case ConfigurationTypeEnum.Type8x4:
+        case ConfigurationTypeEnum.TYPE_8x4:
           connectorHelper =
             new ConnectorHelper8x4
             {
               Devices = { _config.ConnectionConfiguration.DeviceMaster }
             };
           break;
-        case ConfigurationTypeEnum.Type16x4:
+        case ConfigurationTypeEnum.TYPE_16x4:
           connectorHelper =
             new ConnectorHelper16x4
             {
@@ -1214,7 +1214,7 @@ namespace MiraNeoDesktop
                               }
             };
           break;
-        case ConfigurationTypeEnum.Type8x8:
+        case ConfigurationTypeEnum.TYPE_8x8:
           connectorHelper =
             new ConnectorHelper8x8
             {
@@ -1273,19 +1273,19 @@ namespace MiraNeoDesktop
     private bool ConnectionConfiguration_CheckDevicesLicensing(ConfigurationTypeEnum configurationType, string master, string slave)
     {
       var serialsCheckResult = new LicensingEngineBootStrapperMiraNeoDesktop().
-        GetLicensingEngine().CheckDevicesSerials(master, slave, configurationType != ConfigurationTypeEnum.Type8x4);
+        GetLicensingEngine().CheckDevicesSerials(master, slave, configurationType != ConfigurationTypeEnum.TYPE_8x4);
 
       string message = null;
 
       switch (serialsCheckResult)
       {
-        case LicensingEngine.LicensingEngine.SerialsCheckResult.LicenseCantbeRead:
+        case LicensingEngine.LicensingEngine.SerialsCheckResult.LicenseLoadingError:
           message = GuiTranslation.Languages.GuiResource.MessageDevicesSerialsLicenseError;
           break;
-        case LicensingEngine.LicensingEngine.SerialsCheckResult.Empty:
+        case LicensingEngine.LicensingEngine.SerialsCheckResult.LicenseSerialsEmpty:
           message = GuiTranslation.Languages.GuiResource.MessageDevicesSerialsLicenseEmpty;
           break;
-        case LicensingEngine.LicensingEngine.SerialsCheckResult.SerialsNotMatch:
+        case LicensingEngine.LicensingEngine.SerialsCheckResult.PairDeviceSerialsNotMatch:
           message = GuiTranslation.Languages.GuiResource.MessageLicenseDevicesSerialsNotMatch;
           break;
       }
@@ -1295,7 +1295,7 @@ namespace MiraNeoDesktop
         ShowWarningMessage(GuiTranslation.Languages.GuiResource.MessageLicenseDevicesConfigurationNotAllowed + Environment.NewLine + message);
       }
 
-      return serialsCheckResult == LicensingEngine.LicensingEngine.SerialsCheckResult.Ok;
+      return serialsCheckResult == LicensingEngine.LicensingEngine.SerialsCheckResult.Valid;
     }
 
     private void ConnectionConfiguration_DevicesChangedEvent()
@@ -1546,10 +1546,10 @@ namespace MiraNeoDesktop
       string strCulture = "en-GB";
       switch (_config.Language.Language)
       {
-        case LanguageEnum.EN:
+        case LanguageEnum.ENGLISH:
           strCulture = "en-GB";
           break;
-        case LanguageEnum.RU:
+        case LanguageEnum.RUSSIAN:
           strCulture = "ru-RU";
           break;
       }
@@ -1627,39 +1627,39 @@ namespace MiraNeoDesktop
       _config.SetInternalParameters();
       switch (_config.MainViewMode.Mode)
       {
-        case MainViewModeEnum.Setup:
+        case MainViewModeEnum.SETUP:
           _currentViewModelsController =
             _currentMeasuringModeController = _setupController;
           break;
-        case MainViewModeEnum.SignalMap:
+        case MainViewModeEnum.BSCAN:
           _currentViewModelsController =
             _currentMeasuringModeController = _bscanController;
           _reportingHelper?.Init(_dataPathHelper.GetBscanPath());
           SwitchSectorProcessingToController(_bscanController);
           break;
-        case MainViewModeEnum.ResultMap:
+        case MainViewModeEnum.MAP:
           _currentViewModelsController =
             _currentMeasuringModeController = _mapController;
           _reportingHelper?.Init(_dataPathHelper.GetMapPath());
           SwitchSectorProcessingToController(_mapController);
           break;
-        case MainViewModeEnum.Crack:
+        case MainViewModeEnum.CRACK:
           _currentViewModelsController =
            _currentMeasuringModeController = _crackController;
           _reportingHelper?.Init(_dataPathHelper.GetCrackPath());
           SwitchSectorProcessingToController(_crackController);
           break;
-        case MainViewModeEnum.Ascan:
+        case MainViewModeEnum.ASCAN:
           _reportingHelper?.Init(_dataPathHelper.GetAscanPath());
           _currentViewModelsController =
             _currentMeasuringModeController = _ascanCntroller;
           break;
-        case MainViewModeEnum.Metrology:
+        case MainViewModeEnum.METROLOGY:
           _reportingHelper?.Init(_dataPathHelper.GetMetrologyPath());
           _currentViewModelsController =
             _currentMeasuringModeController = _metrologyController;
           break;
-        case MainViewModeEnum.Experimental:
+        case MainViewModeEnum.EXPERIMENTAL:
           _currentViewModelsController =
             _currentMeasuringModeController = _expController;
           break;
@@ -1700,49 +1700,49 @@ namespace MiraNeoDesktop
 
       switch (_config.MainViewMode.Mode)
       {
-        case MainViewModeEnum.Setup:
+        case MainViewModeEnum.SETUP:
           nMes = 0;
           break;
-        case MainViewModeEnum.Experimental:
+        case MainViewModeEnum.EXPERIMENTAL:
           nMes = GetExperimentalMeasuringState();
           break;
-        case MainViewModeEnum.Ascan:
+        case MainViewModeEnum.ASCAN:
           switch (_config.ArrayMode.Mode)
           {
-            case ArrayModeEnum.Sequential:
+            case ArrayModeEnum.LINEAR:
               nMes = 2;
               break;
-            case ArrayModeEnum.Simultaneous:
+            case ArrayModeEnum.MATRIX:
               nMes = 1;
               break;
           }
           break;
-        case MainViewModeEnum.Metrology:
+        case MainViewModeEnum.METROLOGY:
           nMes = 13;
           break;
-        case MainViewModeEnum.SignalMap:
-        case MainViewModeEnum.ResultMap:
+        case MainViewModeEnum.BSCAN:
+        case MainViewModeEnum.MAP:
           switch (_config.ArrayMode.Mode)
           {
-            case ArrayModeEnum.Sequential:
+            case ArrayModeEnum.LINEAR:
               switch (_config.EnergyBoosting.EBoosting)
               {
-                case EnergyBoostingEnum.Off:
+                case EnergyBoostingEnum.OFF:
                   nMes = 5;
                   break;
-                case EnergyBoostingEnum.x16:
-                case EnergyBoostingEnum.x26:
-                case EnergyBoostingEnum.x32:
+                case EnergyBoostingEnum.WEAK:
+                case EnergyBoostingEnum.MEDIUM:
+                case EnergyBoostingEnum.STRONG:
                   nMes = 6;
                   break;
               }
               break;
-            case ArrayModeEnum.Simultaneous:
+            case ArrayModeEnum.MATRIX:
               nMes = 7;
               break;
           }
           break;
-        case MainViewModeEnum.Crack:
+        case MainViewModeEnum.CRACK:
           nMes = 7;
           break;
       }
@@ -1760,7 +1760,7 @@ namespace MiraNeoDesktop
 
       switch (_config.EnergyBoosting.EBoosting)
       {
-        case EnergyBoostingEnum.Off:
+        case EnergyBoostingEnum.OFF:
           if (_expController.IsTFM)
           {
             nMes = 21;
@@ -1771,9 +1771,9 @@ namespace MiraNeoDesktop
             nMes = 23;
           }
           break;
-        case EnergyBoostingEnum.x16:
-        case EnergyBoostingEnum.x26:
-        case EnergyBoostingEnum.x32:
+        case EnergyBoostingEnum.WEAK:
+        case EnergyBoostingEnum.MEDIUM:
+        case EnergyBoostingEnum.STRONG:
           if (_expController.IsTFM)
           {
             nMes = 22;
@@ -2048,16 +2048,16 @@ namespace MiraNeoDesktop
         if (buffer != null)
           _arraySelfcheckController.SetData(buffer);
       }
-      else if (_config.MainViewMode.Mode == MainViewModeEnum.SignalMap)
+      else if (_config.MainViewMode.Mode == MainViewModeEnum.BSCAN)
       {
         PlaySound();
         var deviceCase = default(DataCaseEnum);
-        if (_config.ConnectionConfiguration.IsType8x4) deviceCase = DataCaseEnum.Type8x4;
-        if (_config.ConnectionConfiguration.IsType16x4) deviceCase = DataCaseEnum.Type16x4;
+        if (_config.ConnectionConfiguration.IsType8x4) deviceCase = DataCaseEnum.S8x4;
+        if (_config.ConnectionConfiguration.IsType16x4) deviceCase = DataCaseEnum.D16x4;
 
         var arrayMode = default(DataCaseEnum);
-        if (_config.ArrayMode.Mode == ArrayModeEnum.Sequential) arrayMode = DataCaseEnum.SequentialMode;
-        if (_config.ArrayMode.Mode == ArrayModeEnum.Simultaneous) arrayMode = DataCaseEnum.SimultaneousMode;
+        if (_config.ArrayMode.Mode == ArrayModeEnum.LINEAR) arrayMode = DataCaseEnum.Linear;
+        if (_config.ArrayMode.Mode == ArrayModeEnum.MATRIX) arrayMode = DataCaseEnum.Matrix;
 
         var speedBuffer = _debugDataController.GetBscanSpeedData(deviceCase, arrayMode);
         if (speedBuffer != null)
@@ -2069,14 +2069,14 @@ namespace MiraNeoDesktop
           }
         }
       }
-      else if (_config.MainViewMode.Mode == MainViewModeEnum.Crack)
+      else if (_config.MainViewMode.Mode == MainViewModeEnum.CRACK)
       {
         PlaySound();
         var deviceCase = default(DataCaseEnum);
-        if (_config.ConnectionConfiguration.IsType8x4) deviceCase = DataCaseEnum.Type8x4;
-        if (_config.ConnectionConfiguration.IsType16x4) deviceCase = DataCaseEnum.Type16x4;
+        if (_config.ConnectionConfiguration.IsType8x4) deviceCase = DataCaseEnum.S8x4;
+        if (_config.ConnectionConfiguration.IsType16x4) deviceCase = DataCaseEnum.D16x4;
 
-        var arrayMode = DataCaseEnum.SimultaneousMode;
+        var arrayMode = DataCaseEnum.Matrix;
 
         var speedBuffer = _debugDataController.GetBscanSpeedData(deviceCase, arrayMode);
         if (speedBuffer != null)
@@ -2088,16 +2088,16 @@ namespace MiraNeoDesktop
           }
         }
       }
-      else if (_config.MainViewMode.Mode == MainViewModeEnum.ResultMap)
+      else if (_config.MainViewMode.Mode == MainViewModeEnum.MAP)
       {
         PlaySound();
         var deviceCase = default(DataCaseEnum);
-        if (_config.ConnectionConfiguration.IsType8x4) deviceCase = DataCaseEnum.Type8x4;
-        if (_config.ConnectionConfiguration.IsType16x4) deviceCase = DataCaseEnum.Type16x4;
+        if (_config.ConnectionConfiguration.IsType8x4) deviceCase = DataCaseEnum.S8x4;
+        if (_config.ConnectionConfiguration.IsType16x4) deviceCase = DataCaseEnum.D16x4;
 
         var arrayMode = default(DataCaseEnum);
-        if (_config.ArrayMode.Mode == ArrayModeEnum.Sequential) arrayMode = DataCaseEnum.SequentialMode;
-        if (_config.ArrayMode.Mode == ArrayModeEnum.Simultaneous) arrayMode = DataCaseEnum.SimultaneousMode;
+        if (_config.ArrayMode.Mode == ArrayModeEnum.LINEAR) arrayMode = DataCaseEnum.Linear;
+        if (_config.ArrayMode.Mode == ArrayModeEnum.MATRIX) arrayMode = DataCaseEnum.Matrix;
 
         var positionX = _config.MapCursorPosition.PositionX;
         var positionY = _config.MapCursorPosition.PositionY;
@@ -2112,7 +2112,7 @@ namespace MiraNeoDesktop
           }
         }
       }
-      else if (_config.MainViewMode.Mode == MainViewModeEnum.Metrology)
+      else if (_config.MainViewMode.Mode == MainViewModeEnum.METROLOGY)
       {
         var speedBuffer = _debugDataController.GetMetrologyAscanData();
         var gainBuffer = _debugDataController.GetMetrologyGainData();

@@ -10,10 +10,7 @@ using MiraNeoPopupControls;
 using MiraNeoSectorProcessing;
 using MiraNeoSetupMode;
 using MiraNeoShotMode;
-using MiraNeoSignal;
-using Reports;
 using WPFShared;
-using XRayLightGUI;
 
 namespace MiraNeoDesktop
 {
