@@ -33,6 +33,7 @@ namespace MiraNeo.Tests
         public void SaveLicensingInfo(string textToSave) => File.WriteAllText(Path, textToSave);
     }
 
+    [Collection("Licence server")]
     public class LicensingTests : IClassFixture<LicenceServerFixture>, IDisposable
     {
         private const string Key = "ab12-cd34-ef56-gh78";
