@@ -62,6 +62,10 @@ namespace DeviceEmulator
                 case DeviceMeasurementStates.BSCAN_LINEAR:
                     return Speed(mainState, columns).Concat(Linear(mainState, columns, DeviceMeasurementStates.BSCAN_LINEAR, SpeedShots(mainState)));
 
+                case DeviceMeasurementStates.LAUS_TFM_BASIC:
+                    // One shot per transmitter, laid out as the linear B-scan shots.
+                    return Linear(mainState, columns, DeviceMeasurementStates.LAUS_TFM_BASIC, 0);
+
                 case DeviceMeasurementStates.BSCAN_GOLAY:
                     int speed = SpeedShots(mainState);
                     int linear = mainState == MASTER_8x4 ? 7 : 15;

@@ -67,8 +67,8 @@ namespace DeviceEmulator
             Listen(Ports.BUTTON_PORT, client => { lock (_lock) _buttonStream = client.GetStream(); });
         }
 
-        /// <summary>A short press of the device's button, sent on the button port.</summary>
-        public void PressButton()
+        /// <summary>A short press of the device's button (or of its test button), sent on the button port.</summary>
+        public void PressButton(bool test = false)
         {
             NetworkStream stream = null;
             // The program may still be connecting its button port.
@@ -77,7 +77,7 @@ namespace DeviceEmulator
                 lock (_lock) stream = _buttonStream;
                 if (stream == null) Thread.Sleep(10);
             }
-            var bytes = Encoding.ASCII.GetBytes(MainButtonCommands.SET_BUTTON_SHORT_PRESS);
+            var bytes = Encoding.ASCII.GetBytes(test ? MainButtonCommands.SET_BUTTON_TEST_PRESS : MainButtonCommands.SET_BUTTON_SHORT_PRESS);
             stream?.Write(bytes, 0, bytes.Length);
         }
 
