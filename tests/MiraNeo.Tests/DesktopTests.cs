@@ -181,8 +181,8 @@ namespace MiraNeo.Tests
     /// </summary>
     public class DesktopConnectionTests : IDisposable
     {
-        private const string MasterAddress = "127.0.7.2";
-        private const string SlaveAddress = "127.0.7.3";
+        private const string MasterAddress = "127.0.8.2";
+        private const string SlaveAddress = "127.0.8.3";
 
         private readonly ProbePair _pair;
         private readonly MiraNeoCommunicationEngine _engine = new MiraNeoCommunicationEngine();
@@ -216,7 +216,7 @@ namespace MiraNeo.Tests
                 Devices =
                 {
                     new DeviceDescription { IP = MasterAddress, SN = "00000009", MAC = "02:00:00:00:00:02" },
-                    new DeviceDescription { IP = "127.0.7.9", SN = "00000002", MAC = "02:00:00:00:00:03" }
+                    new DeviceDescription { IP = "127.0.8.9", SN = "00000002", MAC = "02:00:00:00:00:03" }
                 },
                 MiraNeoCommunicationEngine = _engine,
                 PubSubHub = _hub,
@@ -224,7 +224,7 @@ namespace MiraNeo.Tests
             };
 
             Assert.False(connector.Connect());
-            Assert.Equal(new[] { MasterAddress, "127.0.7.9" }, statuses.Select(s => s.IP));
+            Assert.Equal(new[] { MasterAddress, "127.0.8.9" }, statuses.Select(s => s.IP));
             Assert.All(statuses, s => Assert.Equal(EDeviceValidStatus.UnexpectedError, s.IsValid));
             Thread.Sleep(1500);
             Assert.False(connectAsked);
