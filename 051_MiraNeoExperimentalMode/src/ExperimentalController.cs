@@ -52,11 +52,12 @@ namespace MiraNeoExperimentalMode
 
         /// <summary>
         /// The host joins the flat wave, chirp and LAUS folders with '#'; LAUS data goes to the
-        /// third.
+        /// third, which is made here.
         /// </summary>
         public void SetDataPath(string dataPath)
         {
             _lausPath = dataPath.Split('#')[2];
+            Directory.CreateDirectory(_lausPath);
         }
 
         protected void CreateViewModels()
