@@ -21,11 +21,11 @@ namespace MiraNeo.Tests
     /// <summary>
     /// The start of MiraNeoDesktop as far as it runs without WPF: App.Application_Startup asks
     /// LicenseChecker, which builds LicensingGUIController on LicensingEngineBootStrapperMiraNeoDesktop
-    /// and lets the program go on only for LicenseOk. Runs in one collection with LicensingTests,
-    /// which starts the licence server stand-in on the same address.
+    /// and lets the program go on only for LicenseOk. The licence server stand-in is the one
+    /// LicensingTests use.
     /// </summary>
     [Collection("Licence server")]
-    public class DesktopStartTests : IClassFixture<LicenceServerFixture>
+    public class DesktopStartTests
     {
         private readonly LicenceServerFixture _fixture;
 

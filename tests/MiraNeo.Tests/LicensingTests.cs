@@ -33,8 +33,16 @@ namespace MiraNeo.Tests
         public void SaveLicensingInfo(string textToSave) => File.WriteAllText(Path, textToSave);
     }
 
+    /// <summary>
+    /// The test classes that need the licence server stand-in share one, as its address is fixed.
+    /// </summary>
+    [CollectionDefinition("Licence server")]
+    public class LicenceServerCollection : ICollectionFixture<LicenceServerFixture>
+    {
+    }
+
     [Collection("Licence server")]
-    public class LicensingTests : IClassFixture<LicenceServerFixture>, IDisposable
+    public class LicensingTests : IDisposable
     {
         private const string Key = "ab12-cd34-ef56-gh78";
 
