@@ -71,7 +71,8 @@ namespace MiraNeo.Tests
             var controller = new T();
             controller.InvokeActionInMainThread += action => action();
             controller.ActivateBusy = (on, text) => { lock (busy) busy.Add(on + " " + text); };
-            Assert.ThrowsAny<TypeLoadException>(() => controller.Initialize(config));
+            try { controller.Initialize(config); }
+            catch (TypeLoadException) { }   // the views' view models: PresentationCore, which Mono lacks
             controller.SetDataPath(Path.Combine(_root, "data"));
             processing.InitializeSaft().Wait();
             controller.SetSectorProcessing(processing);
@@ -121,6 +122,135 @@ namespace MiraNeo.Tests
                 Assert.Equal((0, 927), (config.BscanGateXBegin.Index, config.BscanGateXEnd.Index));
                 Assert.Equal((0, 415), (config.BscanGateZBegin.Index, config.BscanGateZEnd.Index));
             }
+        }
+
+        // Surface wave along an 8-sensor row: the pair k < l hears it after (l - k) steps of 25 mm.
+        private static short[] SurfaceWave(double speed_m_s, double delay_us)
+        {
+            const int length = 4096;
+            var data = new short[length * 28];
+            int v = 0;
+            for (int k = 0; k < 7; k++)
+                for (int l = k + 1; l < 8; l++, v++)
+                {
+                    double t0 = 25.0 * (l - k) / (speed_m_s / 1000.0) + delay_us;
+                    for (int j = Math.Max(0, (int)t0 - 80); j < (int)t0 + 80; j++)
+                    {
+                        double t = j - t0;
+                        data[v * length + j] = (short)(800 * Math.Exp(-t * t / 288) * Math.Cos(2 * Math.PI * 0.05 * t));
+                    }
+                }
+            return data;
+        }
+
+        [Fact]
+        public void CrackAnalysisTakesTheMatrixWithoutSpeedPassWhateverTheArrayModeAndSizesTheCrackSlices()
+        {
+            var config = CreateConfig(ConfigurationTypeEnum.TYPE_8x4);
+            config.ArrayMode.SetNewValue(ArrayModeEnum.LINEAR);
+            config.MatrixStep.SetNewValue(MatrixSliceStepEnum.ZERO);      // one slice keeps the CPU run short
+            config.UseComputedVelocity.SetNewValue(true);
+            var busy = new System.Collections.Generic.List<string>();
+            using (var processing = new CpuSectorProcessing(config, 58, 26))
+            using (var finished = new ManualResetEventSlim())
+            {
+                var controller = CreateController<Crack>(config, processing, busy);
+                processing.OnProcessingFinished += finished.Set;
+                int kept = processing.Velocity;
+
+                // A surface wave at 2500 m/s that the linear B-scan would measure: the crack takes the
+                // matrix without the speed pass and keeps the velocity it had.
+                controller.SetData(SurfaceWave(2500, 20), new short[4096 * 32 * 32]);
+
+                Assert.True(finished.Wait(TimeSpan.FromSeconds(30)), "no reconstruction");
+                Assert.True(controller.Data.HasSaftData);
+                Assert.NotEqual(2500, kept);
+                Assert.Equal(kept, config.ProcessingVelocity.Velocity);
+                Assert.Equal((463, 0, 207), (config.CrackSliceX.Index, config.CrackSliceY.Index, config.CrackSliceZ.Index));
+                Assert.Equal((0, 415), (config.CrackGateZBegin.Index, config.CrackGateZEnd.Index));
+                Assert.NotEqual(463, config.BscanSliceX.Index);
+            }
+        }
+
+        private class Panel : BscanPanelViewController
+        {
+            public Panel(ParameterSet config) : base(config) { }
+            public bool Visible(string item)
+            {
+                var field = typeof(ShotPanelViewController).GetField(item, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                            ?? typeof(BscanPanelViewController).GetField(item, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                return ((MiraNeoGuiBasic.ParameterItemViewModel)field.GetValue(this)).ValueHeight > 0;
+            }
+        }
+
+        [Fact]
+        public void MenuSwitchesTheShotPanelAndUncheckingClosesIt()
+        {
+            var panel = new Panel(CreateConfig(ConfigurationTypeEnum.TYPE_8x4));
+            panel.CreateViewModel();
+            var container = (MiraNeoGuiBasic.ContainerViewModel)panel.ViewModel;
+            var menu = new ShotMenuViewModel(ShotPanelEnum.OFF);
+            menu.ShotPanelChangedEvent += panel.ChangePanelState;   // ShotController.MenuViewModel_ShotPanelChangedEvent
+
+            menu.IsCheckedData = true;
+            Assert.IsType<MiraNeoGuiBasic.PanelDataViewModel>(container.ContentVM);
+            var data = container.ContentVM;
+            menu.IsCheckedSettings = true;
+            Assert.False(menu.IsCheckedData);
+            Assert.NotNull(container.ContentVM);
+            Assert.NotSame(data, container.ContentVM);
+            menu.IsCheckedSettings = false;
+            Assert.Null(container.ContentVM);
+        }
+
+        [Fact]
+        public void PanelShowsTheSettingsThatTheArrayModeViewAndRenderingTypeUse()
+        {
+            var config = CreateConfig(ConfigurationTypeEnum.TYPE_8x4);
+            var panel = new Panel(config);
+            panel.CreateViewModel();
+            panel.RegisterEvents();
+
+            // Linear: one slice, drawn as planes; smoothing and averaging belong to linear SAFT.
+            Assert.Equal(RenderingTypeEnum.SLICE, config.BscanRenderingType.Type);
+            Assert.True(panel.Visible("_sliceXItemVM") && panel.Visible("_imageSmoothingItemVM"));
+            Assert.False(panel.Visible("_gateXBeginItemVM") || panel.Visible("_imageQualityItemVM") || panel.Visible("_thresholdItemVM"));
+
+            // Matrix, the volume drawn as texture: threshold and opacity, gates, the volume's box.
+            config.ArrayMode.SetNewValue(ArrayModeEnum.MATRIX);
+            config.BscanRenderingType.SetNewValue(RenderingTypeEnum.TEXTURE);
+            config.BscanVolumeView.SetNewValue(VolumeViewEnum.V);
+            Assert.True(panel.Visible("_imageQualityItemVM") && panel.Visible("_thresholdItemVM") && panel.Visible("_opacityItemVM"));
+            Assert.True(panel.Visible("_gateXBeginItemVM") && panel.Visible("_boundingBoxVisibilityItemVM"));
+            Assert.False(panel.Visible("_imageSmoothingItemVM") || panel.Visible("_isoLevelItemVM") || panel.Visible("_sliceXItemVM"));
+            Assert.False(panel.Visible("_volumeHelpedViewItemVM") || panel.Visible("_projectionScalingItemVM"));
+
+            // A single B view may add the volume beside it; the B, C, D and volume layout scales its projections.
+            config.BscanVolumeView.SetNewValue(VolumeViewEnum.B);
+            Assert.True(panel.Visible("_volumeHelpedViewItemVM") && !panel.Visible("_boundingBoxVisibilityItemVM"));
+            config.BscanVolumeView.SetNewValue(VolumeViewEnum.BCDV);
+            Assert.True(panel.Visible("_projectionScalingItemVM") && panel.Visible("_navigatorVisibilityItemVM"));
+            Assert.False(panel.Visible("_volumeHelpedViewItemVM"));
+        }
+
+        private class Main : BscanMainViewController
+        {
+            public Main(ParameterSetExt config) : base(config) { }
+            public int Scale(ushort[] volume) { CalculateVolumeGain(volume); return _dataScalePower; }
+        }
+
+        [Fact]
+        public void VolumeIsScaledByPowersOfTwoToJustUnder32767()
+        {
+            var main = new Main(CreateConfig(ConfigurationTypeEnum.TYPE_8x4));
+            var weak = new ushort[] { 1000, 3 };
+            Assert.Equal(5, main.Scale(weak));
+            Assert.Equal(new ushort[] { 32000, 96 }, weak);
+            var strong = new ushort[] { 20000 };
+            Assert.Equal(1, main.Scale(strong));       // no step back below one doubling
+            Assert.Equal(40000, strong[0]);
+            Assert.Equal(0, main.Scale(new ushort[] { 0, 0 }));
+            Assert.Equal(0, main.Scale(new ushort[] { 40000 }));
         }
     }
 }
