@@ -22,8 +22,8 @@ namespace MiraNeo.Tests
     /// </summary>
     public class ExperimentalModeTests : IDisposable
     {
-        private const string MasterAddress = "127.0.8.2";
-        private const string SlaveAddress = "127.0.8.3";
+        private const string MasterAddress = "127.0.9.2";
+        private const string SlaveAddress = "127.0.9.3";
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(10);
 
         private readonly string _root = Path.Combine(Path.GetTempPath(), "miraneo-laus-" + Guid.NewGuid().ToString("N"));
