@@ -57,7 +57,7 @@ namespace MiraNeoExperimentalMode
         public void SetDataPath(string dataPath)
         {
             _lausPath = dataPath.Split('#')[2];
-            Directory.CreateDirectory(_lausPath);
+            FileSystemHelper.CreateDirectoryIfNotExists(_lausPath);
         }
 
         protected void CreateViewModels()
