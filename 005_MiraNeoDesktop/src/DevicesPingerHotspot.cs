@@ -41,7 +41,7 @@ namespace MiraNeoDesktop
         /// <summary>
         /// Default narrows the scan to 16..47 of the HotspotSubnet app setting, i.e. 32 addresses.
         /// </summary>
-        public DevicesPingerHotspot() :this(System.Configuration.ConfigurationManager.AppSettings["HotspotSubnet"] ?? "192.168.1.")
+        public DevicesPingerHotspot() :this(System.Configuration.ConfigurationManager.AppSettings["HotspotSubnet"])
         {
             _ipBegin = 16;
             _ipEnd = 47;
