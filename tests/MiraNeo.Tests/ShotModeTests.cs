@@ -1,10 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Threading;
-using CommunicationShared;
 using DataManagement;
-using DeviceEmulator;
 using GuiTranslation.Languages;
 using LicensingEngine;
 using MiraNeoParameters;
@@ -24,17 +22,14 @@ namespace MiraNeo.Tests
     public class ShotModeTests : IDisposable
     {
         private readonly string _root = Path.Combine(Path.GetTempPath(), "miraneo-shot-" + Guid.NewGuid().ToString("N"));
-        private readonly string _previousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
 
         public ShotModeTests()
         {
             Directory.CreateDirectory(_root);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_root, "appdata"));
         }
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _previousDataHome);
             Directory.Delete(_root, true);
         }
 
@@ -65,7 +60,7 @@ namespace MiraNeo.Tests
         /// As ControllersCreator.CreateController and SwitchSectorProcessingToController do it; the
         /// busy calls are recorded.
         /// </summary>
-        private T CreateController<T>(ParameterConfig config, SectorProcessing processing, System.Collections.Generic.List<string> busy)
+        private T CreateController<T>(ParameterConfig config, SectorProcessing processing, List<string> busy)
             where T : ShotController, new()
         {
             var controller = new T();
@@ -79,44 +74,30 @@ namespace MiraNeo.Tests
             return controller;
         }
 
+        /// <summary>
+        /// A 16x4 linear shot as the engine's LinearDataReceivedEvent hands it on (the engine's own
+        /// sorting is CommunicationTests'), given to the controller as
+        /// MainController.CommunicationEngine_LinearDataReceivedEvent does.
+        /// </summary>
         [Fact]
-        public void BscanShotFromTheProbePairIsReconstructedAndSizesTheShotSlicesAndGates()
+        public void BscanShotIsReconstructedWithItsMeasuredVelocityAndSizesTheShotSlicesAndGates()
         {
-            ThreadPool.SetMinThreads(32, 32);
             var config = CreateConfig(ConfigurationTypeEnum.TYPE_16x4);
-            var busy = new System.Collections.Generic.List<string>();
-            using (var pair = new ProbePair(IPAddress.Parse("127.0.6.12"), "00000001", "02:00:00:00:00:12",
-                                            IPAddress.Parse("127.0.6.13"), "00000002", "02:00:00:00:00:13"))
+            config.ArrayMode.SetNewValue(ArrayModeEnum.LINEAR);
+            config.UseComputedVelocity.SetNewValue(true);
+            var busy = new List<string>();
             using (var processing = new CpuSectorProcessing(config, 232, 104))
             using (var finished = new ManualResetEventSlim())
             {
-                var engine = new MiraNeoCommunicationEngine();
                 var controller = CreateController<Bscan>(config, processing, busy);
                 processing.OnProcessingFinished += finished.Set;
-                // MainController.CommunicationEngine_LinearDataReceivedEvent for a 16x4 pair.
-                engine.LinearDataReceivedEvent += (speed, raw, size, time) => controller.SetData(speed, raw);
 
-                pair.Start();
-                new Thread(engine.Start) { IsBackground = true }.Start();
-                // The engine gives each port 1 s to connect; a loaded machine may need another try.
-                bool connected = false;
-                var reported = new AutoResetEvent(false);
-                engine.NetworkConnectedEvent += ok => { connected = ok; reported.Set(); };
-                for (int attempt = 0; attempt < 3 && !connected; attempt++)
-                {
-                    engine.PushMessage(StartPairCommunicationMessage.New16x4("127.0.6.12", "127.0.6.13"));
-                    reported.WaitOne(TimeSpan.FromSeconds(10));
-                }
-                Assert.True(connected, "pair not connected");
-                engine.PushMessage(new SetMeasuringStateMessage(5));   // linear B-scan
-                engine.PushMessage(new SetButtonMessage(true, true));
+                controller.SetData(SurfaceWave(16, 2500, 20), new short[4096 * 120]);
 
-                bool done = finished.Wait(TimeSpan.FromSeconds(30));
-                engine.Dispose();
-                Assert.True(done, "no reconstruction");
+                Assert.True(finished.Wait(TimeSpan.FromSeconds(30)), "no reconstruction");
                 Assert.True(controller.Data.HasSaftData);
                 Assert.Equal(new[] { "True " + GuiResource.InfoProcessing, "False " }, busy);
-                Assert.Equal(processing.Velocity, config.ProcessingVelocity.Velocity);
+                Assert.Equal(2500, config.ProcessingVelocity.Velocity);
                 // The linear shot is one slice deep: slices in the middle, gates over the whole image.
                 Assert.Equal((463, 0, 207), (config.BscanSliceX.Index, config.BscanSliceY.Index, config.BscanSliceZ.Index));
                 Assert.Equal((0, 927), (config.BscanGateXBegin.Index, config.BscanGateXEnd.Index));
@@ -124,14 +105,14 @@ namespace MiraNeo.Tests
             }
         }
 
-        // Surface wave along an 8-sensor row: the pair k < l hears it after (l - k) steps of 25 mm.
-        private static short[] SurfaceWave(double speed_m_s, double delay_us)
+        // Surface wave along a sensor row: the pair k < l hears it after (l - k) steps of 25 mm.
+        private static short[] SurfaceWave(int sensors, double speed_m_s, double delay_us)
         {
             const int length = 4096;
-            var data = new short[length * 28];
+            var data = new short[length * sensors * (sensors - 1) / 2];
             int v = 0;
-            for (int k = 0; k < 7; k++)
-                for (int l = k + 1; l < 8; l++, v++)
+            for (int k = 0; k < sensors - 1; k++)
+                for (int l = k + 1; l < sensors; l++, v++)
                 {
                     double t0 = 25.0 * (l - k) / (speed_m_s / 1000.0) + delay_us;
                     for (int j = Math.Max(0, (int)t0 - 80); j < (int)t0 + 80; j++)
@@ -150,7 +131,7 @@ namespace MiraNeo.Tests
             config.ArrayMode.SetNewValue(ArrayModeEnum.LINEAR);
             config.MatrixStep.SetNewValue(MatrixSliceStepEnum.ZERO);      // one slice keeps the CPU run short
             config.UseComputedVelocity.SetNewValue(true);
-            var busy = new System.Collections.Generic.List<string>();
+            var busy = new List<string>();
             using (var processing = new CpuSectorProcessing(config, 58, 26))
             using (var finished = new ManualResetEventSlim())
             {
@@ -160,7 +141,7 @@ namespace MiraNeo.Tests
 
                 // A surface wave at 2500 m/s that the linear B-scan would measure: the crack takes the
                 // matrix without the speed pass and keeps the velocity it had.
-                controller.SetData(SurfaceWave(2500, 20), new short[4096 * 32 * 32]);
+                controller.SetData(SurfaceWave(8, 2500, 20), new short[4096 * 32 * 32]);
 
                 Assert.True(finished.Wait(TimeSpan.FromSeconds(30)), "no reconstruction");
                 Assert.True(controller.Data.HasSaftData);
@@ -207,6 +188,8 @@ namespace MiraNeo.Tests
         public void PanelShowsTheSettingsThatTheArrayModeViewAndRenderingTypeUse()
         {
             var config = CreateConfig(ConfigurationTypeEnum.TYPE_8x4);
+            config.ArrayMode.SetNewValue(ArrayModeEnum.LINEAR);
+            config.BscanVolumeView.SetNewValue(VolumeViewEnum.B);
             var panel = new Panel(config);
             panel.CreateViewModel();
             panel.RegisterEvents();
