@@ -159,7 +159,7 @@ namespace MiraNeoShotMode
         /// </summary>
         protected void RefreshSlider()
         {
-            if (_config.BscanRenderingType.Type == RenderingTypeEnum.SLICE)
+            if (ShotRenderingType.Type == RenderingTypeEnum.SLICE)
             {
                 _mainViewModel.SliderXVM = _slider.ViewModelSliceX;
                 _mainViewModel.SliderYVM = _slider.ViewModelSliceY;
