@@ -199,12 +199,18 @@ namespace DeviceEmulator
             return "ERROR";
         }
 
+        /// <summary>
+        /// The device's long version string; the program reads the firmware version from its
+        /// fourth '|' field.
+        /// </summary>
+        public static readonly string LongVersion = "Prod|emulator|App " + SupportedDeviceVersion.Version + "|" + SupportedDeviceVersion.Version + "|";
+
         private string AnswerIdentity(Command c)
         {
             if (c.IsSet) return c.Name == IdentityCommands.SET_BLINK ? "OK" : "ERROR";
             if (c.Name == IdentityCommands.GET_SERIAL) return "OK " + SerialNumber;
             if (c.Name == IdentityCommands.GET_MAC) return "OK " + MacAddress;
-            if (c.Name == IdentityCommands.GET_VERSION) return "OK " + SupportedDeviceVersion.Version;
+            if (c.Name == IdentityCommands.GET_VERSION) return "OK " + LongVersion;
             return "ERROR";
         }
 

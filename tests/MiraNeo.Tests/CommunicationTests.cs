@@ -201,7 +201,7 @@ namespace MiraNeo.Tests
             Assert.True(identity.GetDeviceSignature(SlaveAddress, out string sn, out string mac, out string version));
             Assert.Equal("00000002", sn);
             Assert.Equal("02:00:00:00:00:03", mac);
-            Assert.Equal(SupportedDeviceVersion.Version, version);
+            Assert.Equal(ProbeEmulator.LongVersion, version);
 
             Assert.True(identity.Show(MasterAddress));
             WaitForCommand(_pair.Master, "SET BLINK");

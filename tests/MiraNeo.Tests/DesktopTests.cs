@@ -231,5 +231,30 @@ namespace MiraNeo.Tests
             lock (_pair.Master.ReceivedCommands)
                 Assert.DoesNotContain(_pair.Master.ReceivedCommands, c => c.StartsWith("SET MAIN STATE"));
         }
+
+        [Fact]
+        public void ConnectorConnectsThePairWhenBothProbesAreTheConfiguredOnes()
+        {
+            var statuses = new List<EventAccessPointStatus>();
+            _hub.Subscribe<EventAccessPointStatus>(this, s => statuses.Add(s));
+            var connected = new ManualResetEventSlim();
+            _engine.NetworkConnectedEvent += ok => { if (ok) connected.Set(); };
+
+            var connector = new ConnectorHelper16x4
+            {
+                Devices =
+                {
+                    new DeviceDescription { IP = MasterAddress, SN = "00000001", MAC = "02:00:00:00:00:02" },
+                    new DeviceDescription { IP = SlaveAddress, SN = "00000002", MAC = "02:00:00:00:00:03" }
+                },
+                MiraNeoCommunicationEngine = _engine,
+                PubSubHub = _hub,
+                MinimalSupportedFirmwareVersion = SupportedDeviceVersion.Version
+            };
+
+            Assert.True(connector.Connect());
+            Assert.All(statuses, s => Assert.Equal(EDeviceValidStatus.Valid, s.IsValid));
+            Assert.True(connected.Wait(30000));
+        }
     }
 }
