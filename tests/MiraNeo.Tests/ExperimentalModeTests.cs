@@ -27,7 +27,6 @@ namespace MiraNeo.Tests
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(10);
 
         private readonly string _root = Path.Combine(Path.GetTempPath(), "miraneo-laus-" + Guid.NewGuid().ToString("N"));
-        private readonly string _previousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
         private readonly ParameterConfig _config;
         private readonly ExperimentalController _controller = new ExperimentalController();
         private readonly AdornerLayerController _adorner = new AdornerLayerController();
@@ -36,10 +35,10 @@ namespace MiraNeo.Tests
         public ExperimentalModeTests()
         {
             Directory.CreateDirectory(_root);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_root, "appdata"));
             _config = new ParameterConfig { FeaturesContainer = new FeaturesContainer(FeatureType.None) };
+            // The parameters as MainController.CreateParameters makes them, with their defaults
+            // (Init would load and store them in the user's application data).
             _config.CreateParameters();
-            _config.Init();
 
             var paths = new DataFileSystemHelper(Path.Combine(_root, "data"));
             _lausPath = paths.GetLausPath();
@@ -52,7 +51,6 @@ namespace MiraNeo.Tests
         public void Dispose()
         {
             _controller.Dispose();
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _previousDataHome);
             Directory.Delete(_root, true);
         }
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Net;
 using System.Threading;
 using CommunicationShared;
@@ -26,8 +25,6 @@ namespace MiraNeo.Tests
         private const string SlaveAddress = "127.0.7.3";
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(10);
 
-        private readonly string _root = Path.Combine(Path.GetTempPath(), "miraneo-setup-" + Guid.NewGuid().ToString("N"));
-        private readonly string _previousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
         private readonly ParameterConfig _config;
         private readonly ProbePair _pair;
         private readonly MiraNeoCommunicationEngine _engine = new MiraNeoCommunicationEngine();
@@ -37,11 +34,10 @@ namespace MiraNeo.Tests
 
         public SetupModeTests()
         {
-            Directory.CreateDirectory(_root);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_root, "appdata"));
             _config = new ParameterConfig { FeaturesContainer = new FeaturesContainer(FeatureType.None) };
+            // The parameters as MainController.CreateParameters makes them, with their defaults
+            // (Init would load and store them in the user's application data).
             _config.CreateParameters();
-            _config.Init();
 
             ThreadPool.SetMinThreads(32, 32);
             _pair = new ProbePair(IPAddress.Parse(MasterAddress), "00000011", "02:00:00:00:00:12",
@@ -69,8 +65,6 @@ namespace MiraNeo.Tests
         {
             _engine.Dispose();
             _pair.Dispose();
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _previousDataHome);
-            Directory.Delete(_root, true);
         }
 
         private bool ConnectPair()
