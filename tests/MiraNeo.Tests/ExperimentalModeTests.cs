@@ -78,40 +78,46 @@ namespace MiraNeo.Tests
                                             IPAddress.Parse(SlaveAddress), "00000022", "02:00:00:00:00:23"))
             {
                 var engine = new MiraNeoCommunicationEngine();
-                pair.Start();
-                new Thread(engine.Start) { IsBackground = true }.Start();
-                // The engine gives each port 1 s to connect; a loaded machine may need another try.
-                bool connected = false;
-                var answered = new AutoResetEvent(false);
-                engine.NetworkConnectedEvent += ok => { connected = ok; answered.Set(); };
-                for (int attempt = 0; attempt < 3 && !connected; attempt++)
+                try
                 {
-                    engine.PushMessage(StartPairCommunicationMessage.New16x4(MasterAddress, SlaveAddress));
-                    Assert.True(answered.WaitOne(Timeout), "no NetworkConnectedEvent");
+                    pair.Start();
+                    new Thread(engine.Start) { IsBackground = true }.Start();
+                    // The engine gives each port 1 s to connect; a loaded machine may need another try.
+                    bool connected = false;
+                    var answered = new AutoResetEvent(false);
+                    engine.NetworkConnectedEvent += ok => { connected = ok; answered.Set(); };
+                    for (int attempt = 0; attempt < 3 && !connected; attempt++)
+                    {
+                        engine.PushMessage(StartPairCommunicationMessage.New16x4(MasterAddress, SlaveAddress));
+                        Assert.True(answered.WaitOne(Timeout), "no NetworkConnectedEvent");
+                    }
+                    Assert.True(connected, "pair not connected");
+
+                    // MainController: LausFunctionChangedEvent sends the measuring state, LAUS data
+                    // goes to SetLausData.
+                    _controller.LausFunctionChangedEvent += () => engine.PushMessage(new SetMeasuringStateMessage(
+                        _config.EnergyBoosting.EBoosting == EnergyBoostingEnum.OFF
+                            ? (_controller.IsPlain ? 23 : _controller.IsTFM ? 21 : 0)
+                            : (_controller.IsPlain ? 24 : _controller.IsTFM ? 22 : 0)));
+                    engine.LausDataReadyEvent += _controller.SetLausData;
+
+                    Laus.CommandLaus.Execute(null);
+                    Assert.True(_controller.IsTFM);
+                    WaitForCommand(pair.Master, "SET MEASURING STATE 63");
+                    WaitForCommand(pair.Slave, "SET MEASURING STATE 63");
+
+                    var saved = new ManualResetEventSlim();
+                    engine.LausDataReadyEvent += (a, b, c, d) => saved.Set();
+                    var changed = new List<string>();
+                    Laus.PositionsVM.Positions[0].Row[1].PropertyChanged += (o, e) => changed.Add(e.PropertyName);
+                    pair.Master.PressButton();
+                    Assert.True(saved.Wait(Timeout), "no LAUS data");
+                    Assert.Contains("ColorInside", changed);
                 }
-                Assert.True(connected, "pair not connected");
-
-                // MainController: LausFunctionChangedEvent sends the measuring state, LAUS data
-                // goes to SetLausData.
-                _controller.LausFunctionChangedEvent += () => engine.PushMessage(new SetMeasuringStateMessage(
-                    _config.EnergyBoosting.EBoosting == EnergyBoostingEnum.OFF
-                        ? (_controller.IsPlain ? 23 : _controller.IsTFM ? 21 : 0)
-                        : (_controller.IsPlain ? 24 : _controller.IsTFM ? 22 : 0)));
-                engine.LausDataReadyEvent += _controller.SetLausData;
-
-                Laus.CommandLaus.Execute(null);
-                Assert.True(_controller.IsTFM);
-                WaitForCommand(pair.Master, "SET MEASURING STATE 63");
-                WaitForCommand(pair.Slave, "SET MEASURING STATE 63");
-
-                var saved = new ManualResetEventSlim();
-                engine.LausDataReadyEvent += (a, b, c, d) => saved.Set();
-                var changed = new List<string>();
-                Laus.PositionsVM.Positions[0].Row[1].PropertyChanged += (o, e) => changed.Add(e.PropertyName);
-                pair.Master.PressButton();
-                Assert.True(saved.Wait(Timeout), "no LAUS data");
-                engine.Dispose();
-                Assert.Contains("ColorInside", changed);
+                finally
+                {
+                    engine.Dispose();
+                }
             }
 
             // The TFM block is the third; the pair T=1 R=2 was marked measured, the next is chosen.
