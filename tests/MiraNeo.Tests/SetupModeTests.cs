@@ -42,7 +42,6 @@ namespace MiraNeo.Tests
             ThreadPool.SetMinThreads(32, 32);
             _pair = new ProbePair(IPAddress.Parse(MasterAddress), "00000011", "02:00:00:00:00:12",
                                   IPAddress.Parse(SlaveAddress), "00000012", "02:00:00:00:00:13");
-            _pair.Start();
             new Thread(_engine.Start) { IsBackground = true }.Start();
 
             _view = new SetupViewConnectionViewModel(_config.ConnectionConfiguration, _selfcheckVM);
@@ -58,7 +57,18 @@ namespace MiraNeo.Tests
             _engine.DiagnosticInfoEvent += _view.ShowDiagnosticInfo;
             _engine.ButtonTestPressEvent += _view.ButtonTestPress;
 
-            Assert.True(ConnectPair());
+            // xunit does not dispose a test class whose constructor throws; the probes are let go
+            // here so that the next test can take their addresses.
+            try
+            {
+                _pair.Start();
+                Assert.True(ConnectPair(), "pair not connected");
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
         }
 
         public void Dispose()
