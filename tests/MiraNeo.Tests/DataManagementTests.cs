@@ -15,6 +15,7 @@ namespace MiraNeo.Tests
     /// ParameterConfig keeps its files under the user's local application data, which Mono takes
     /// from XDG_DATA_HOME, so each test points that at its own folder.
     /// </summary>
+    [Collection("Application data folder")]
     public class DataManagementTests : IDisposable
     {
         private readonly string _root = Path.Combine(Path.GetTempPath(), "miraneo-data-" + Guid.NewGuid().ToString("N"));

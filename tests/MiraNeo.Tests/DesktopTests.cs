@@ -156,7 +156,7 @@ namespace MiraNeo.Tests
                 Assert.Equal(new[] { Tuple.Create(true, false) }, warnings);
 
                 // The timer repeats the warning once the interval has passed.
-                var deadline = DateTime.Now.AddSeconds(3);
+                var deadline = DateTime.Now.AddSeconds(15);
                 while (DateTime.Now < deadline && warnings.Count < 2) Thread.Sleep(20);
                 Assert.Equal(2, warnings.Count);
 

@@ -16,7 +16,7 @@ namespace MiraNeo.Tests
     /// user's local application data, which Mono takes from XDG_DATA_HOME: each test points that at
     /// its own folder, alone, as DataManagementTests sets it too.
     /// </summary>
-    [Collection(nameof(FeedbackTests))]
+    [Collection("Application data folder")]
     public class FeedbackTests : IDisposable
     {
         private readonly string _root = Path.Combine(Path.GetTempPath(), "miraneo-feedback-" + Guid.NewGuid().ToString("N"));
@@ -95,7 +95,7 @@ namespace MiraNeo.Tests
         }
     }
 
-    [CollectionDefinition(nameof(FeedbackTests), DisableParallelization = true)]
+    [CollectionDefinition("Application data folder", DisableParallelization = true)]
     public class FeedbackTestsCollection
     {
     }

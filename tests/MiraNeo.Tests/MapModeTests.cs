@@ -16,6 +16,7 @@ namespace MiraNeo.Tests
     /// and the sector processing as the program joins them, and fed shots as SetData, the
     /// processing and the screenshot timer feed them.
     /// </summary>
+    [Collection("Application data folder")]
     public class MapModeTests : IDisposable
     {
         private readonly string _root = Path.Combine(Path.GetTempPath(), "miraneo-map-" + Guid.NewGuid().ToString("N"));
