@@ -54,7 +54,9 @@ namespace MiraNeoProcessing
 
         public override void CalculateSaft()
         {
-            float[] afSignals = SelectTrianglePairs(m_pConfig.m_psRawData);
+            float[] afSignals = ConvertShortToFloat(m_pConfig.m_psRawData);
+            // The receiver packs the pairs s1 < s2 row by row at the front: the engine takes those.
+            Array.Resize(ref afSignals, m_pConstants.INPUT_DATA_SIZE);
 
             m_pSaft.LoadData(afSignals);
             m_pSaft.Do();
@@ -69,7 +71,8 @@ namespace MiraNeoProcessing
         /// </summary>
         public override void CalculateSaft_Time(out float[] times)
         {
-            float[] afSignals = SelectTrianglePairs(m_pConfig.m_psRawData);
+            float[] afSignals = ConvertShortToFloat(m_pConfig.m_psRawData);
+            Array.Resize(ref afSignals, m_pConstants.INPUT_DATA_SIZE);
 
             m_pSaft.LoadData(afSignals);
             m_pSaft.Do_Time();
@@ -83,31 +86,6 @@ namespace MiraNeoProcessing
             {
                 timeLog["PREP"], timeLog["NORM"], timeLog["WAVE"], timeLog["GAUS"], timeLog["SAFT"]
             };
-        }
-
-        /// <summary>
-        /// The raw data hold every ordered sensor pair (vector s1 * n + s2); the triangle engine
-        /// takes the pairs s1 &lt; s2, row by row.
-        /// </summary>
-        protected float[] SelectTrianglePairs(Int16[] input)
-        {
-            int count = m_pConstants.SENSOR_COUNT;
-            int length = m_pConstants.VECTOR_LENGTH;
-            float[] output = new float[m_pConstants.INPUT_DATA_SIZE];
-
-            int pair = 0;
-            for (int s1 = 0; s1 < count; s1++)
-            {
-                for (int s2 = s1 + 1; s2 < count; s2++, pair++)
-                {
-                    for (int i = 0; i < length; i++)
-                    {
-                        output[pair * length + i] = input[(s1 * count + s2) * length + i];
-                    }
-                }
-            }
-
-            return output;
         }
 
         /// <summary>

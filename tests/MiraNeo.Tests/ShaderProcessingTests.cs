@@ -285,15 +285,15 @@ namespace MiraNeo.Tests
 
         /// <summary>
         /// Raw shot as the probe sends it at the default settings (1 MHz, 50 kHz bursts, 2600 m/s,
-        /// 35 us): the matrix holds every ordered pair s1 * 32 + s2, the linear array the pairs
-        /// k &lt; l of its 8 sensors. The reflector is at x 10 mm, 150 mm deep.
+        /// 35 us): the pairs s1 &lt; s2 of the matrix's 32 or the linear array's 8 sensors, row by
+        /// row, as the receiver delivers them. The reflector is at x 10 mm, 150 mm deep.
         /// </summary>
         static short[] SectorShot(bool matrix)
         {
             float[][] sensors = matrix ? MatrixSensors() : LinearSensors();
             int count = sensors.Length;
             var pairs = Enumerable.Range(0, count).SelectMany(s1 => Enumerable.Range(0, count)
-                .Where(s2 => matrix || s1 < s2).Select(s2 => (s1, s2))).ToArray();
+                .Where(s2 => s1 < s2).Select(s2 => (s1, s2))).ToArray();
             var data = new short[pairs.Length * 4096];
             int amplitude = matrix ? 4 : 20;
             for (int v = 0; v < pairs.Length; v++)
