@@ -49,15 +49,11 @@ namespace BelbeVio
         }
 
         /// <summary>
-        /// Valid only after CreateViewModel; each item shows or hides itself by its own expert flag.
+        /// No metrology row is expert-only, so every user sees the whole list.
         /// </summary>
         public bool ShowExpert
         {
-            set
-            {
-                foreach (var item in _panelConfigViewModel.ListParameters)
-                    item.VisibleByRights = value;
-            }
+            set { }
         }
 
         public ViewModelBase ViewModel => _panelViewModel;

@@ -51,17 +51,24 @@ namespace MiraNeo.Tests
                 return (_validity1, _validity2);
             }
 
-            // The protocol panel as CreateViewModel makes it, then SetData's protocol.
-            public MetrologyPairItem[] Protocol(short[] data, short[] gain)
+            // The panel as CreateViewModel makes it, showing the given content.
+            public WPFShared.ViewModelBase Panel(MetrologyPanelEnum state)
             {
                 _panelViewController = new MetrologyPanelViewController(_config);
                 _panelViewController.CreateViewModel();
-                _panelViewController.ChangePanelState(MetrologyPanelEnum.PROTOCOL);
+                _panelViewController.ChangePanelState(state);
+                return ((MiraNeoGuiBasic.ContainerViewModel)_panelViewController.ViewModel).ContentVM;
+            }
+
+            // The protocol panel, then SetData's protocol.
+            public MetrologyPairItem[] Protocol(short[] data, short[] gain)
+            {
+                var protocol = (MetrologyProtocolViewModel)Panel(MetrologyPanelEnum.PROTOCOL);
                 _deviceData = data;
                 _hwGains = gain;
                 _windowResult = _examination.DoFullExamination(_deviceData);
                 CreateProtocol();
-                return ((MetrologyProtocolViewModel)((MiraNeoGuiBasic.ContainerViewModel)_panelViewController.ViewModel).ContentVM).Items;
+                return protocol.Items;
             }
         }
 
@@ -154,6 +161,19 @@ namespace MiraNeo.Tests
             Assert.Equal("3.2 - 4.2", items[5].PairName);
             Assert.Equal((true, false), (items[5].GainValidity1, items[5].GainValidity2));
             Assert.False(items[5].WindowValidity1);
+        }
+
+        [Fact]
+        public void MetrologyParametersStayVisibleToAUserWithoutTheDeveloperFeature()
+        {
+            var metrology = new Metrology();
+            metrology.Initialize(CreateConfig());
+            var parameters = (MiraNeoGuiBasic.PanelParametersViewModel)metrology.Panel(MetrologyPanelEnum.CONFIG);
+
+            metrology.SetExpert(false);     // MainController.ShowExpertState without FeatureType.Developer
+
+            Assert.Equal(7, parameters.ListParameters.Count);
+            Assert.All(parameters.ListParameters, item => Assert.Equal(50, item.ValueHeight));
         }
 
         static AscanAnalysisConfiguration Analysis(ParameterSet config, AscanAlgorithmEnum algorithm)
