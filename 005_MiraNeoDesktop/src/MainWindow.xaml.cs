@@ -13,6 +13,8 @@ namespace MiraNeoDesktop
            
             // Loads the XAML, which defines only the empty ControlToRender grid.
             InitializeComponent();
+            // Once loaded, the grid is handed to the program as the control that screenshots render.
+            Loaded += (sender, e) => (DataContext as MainViewModel)?.LoadedCommand?.Execute(ControlToRender);
          }
     }
 }
