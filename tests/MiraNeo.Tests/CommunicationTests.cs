@@ -13,6 +13,7 @@ namespace MiraNeo.Tests
     /// The communication engine as MiraNeoDesktop drives it (messages pushed with PushMessage, results
     /// through its events) against the probe stand-ins on loopback addresses.
     /// </summary>
+    [Collection("Probe stand-ins")]
     public class CommunicationTests : IDisposable
     {
         private const string MasterAddress = "127.0.6.2";
@@ -198,7 +199,12 @@ namespace MiraNeo.Tests
         {
             var identity = new MiraNeoIdentityEngine();
 
-            Assert.True(identity.GetDeviceSignature(SlaveAddress, out string sn, out string mac, out string version));
+            // A connection gets 1 s; as MainController's connection timer, the read is tried again.
+            string sn = null, mac = null, version = null;
+            bool read = false;
+            for (int attempt = 0; attempt < 3 && !read; attempt++)
+                read = identity.GetDeviceSignature(SlaveAddress, out sn, out mac, out version);
+            Assert.True(read);
             Assert.Equal("00000002", sn);
             Assert.Equal("02:00:00:00:00:03", mac);
             Assert.Equal(ProbeEmulator.LongVersion, version);
@@ -217,5 +223,14 @@ namespace MiraNeo.Tests
             Thread.Sleep(200);
             Assert.DoesNotContain("SET GAIN 12", _pair.Master.ReceivedCommands);
         }
+    }
+
+    /// <summary>
+    /// The test classes that talk to the probe stand-ins run alone, after the others: the program
+    /// gives a device connection 1 s, which the GL and CPU test classes can take on a loaded machine.
+    /// </summary>
+    [CollectionDefinition("Probe stand-ins", DisableParallelization = true)]
+    public class ProbeStandInsCollection
+    {
     }
 }

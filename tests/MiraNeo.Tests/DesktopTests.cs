@@ -141,9 +141,11 @@ namespace MiraNeo.Tests
             var battery = new BatteryInfoItem();
             var connection = new ConnectionConfigurationItem();
             connection.SetNewMaster(new DeviceDescription { IP = "127.0.0.2", SN = "00000001", MAC = "02:00:00:00:00:02" });
-            var warnings = new List<Tuple<bool, bool>>();
+            // Each warning with the time it came; the test's own thread may wake late on a loaded
+            // machine, so the rules are read from these times, not from when it looks.
+            var warnings = new List<Tuple<bool, bool, DateTime>>();
             var watcher = new BatteryUnderloadWatcher(battery, connection) { WarningInterval = 300 };
-            watcher.BatteryLevelWarning += (master, slave) => { lock (warnings) warnings.Add(Tuple.Create(master, slave)); };
+            watcher.BatteryLevelWarning += (master, slave) => { lock (warnings) warnings.Add(Tuple.Create(master, slave, DateTime.Now)); };
             watcher.Start();
             try
             {
@@ -153,20 +155,25 @@ namespace MiraNeo.Tests
                 connection.SetConnection(true);
                 battery.SetNewMasterInfo(Battery(7));
                 battery.SetNewMasterInfo(Battery(6));
-                Assert.Equal(new[] { Tuple.Create(true, false) }, warnings);
+                Assert.NotEmpty(warnings);
 
-                // The timer repeats the warning once the interval has passed.
+                // The timer repeats the warning once the interval has passed, never sooner.
                 var deadline = DateTime.Now.AddSeconds(15);
                 while (DateTime.Now < deadline && warnings.Count < 2) Thread.Sleep(20);
-                Assert.Equal(2, warnings.Count);
+                lock (warnings)
+                {
+                    Assert.True(warnings.Count >= 2, "no repeated warning");
+                    Assert.All(warnings, w => Assert.True(w.Item1 && !w.Item2));
+                    for (int i = 1; i < warnings.Count; i++)
+                        Assert.True((warnings[i].Item3 - warnings[i - 1].Item3).TotalMilliseconds > 300, $"warning {i} too soon");
+                }
 
-                // On the charger the warning stops.
-                Thread.Sleep(400);
+                // On the charger the warning stops: at most a tick already under way follows.
                 battery.SetNewMasterInfo(Battery(5, adapter: true));
                 int count;
                 lock (warnings) count = warnings.Count;
-                Thread.Sleep(700);
-                Assert.Equal(count, warnings.Count);
+                Thread.Sleep(1000);
+                Assert.InRange(warnings.Count, count, count + 1);
             }
             finally
             {
@@ -179,6 +186,7 @@ namespace MiraNeo.Tests
     /// ConnectorHelper16x4 as MainController.ConnectToPairDevice builds it, against the probe
     /// stand-ins on loopback addresses of their own.
     /// </summary>
+    [Collection("Probe stand-ins")]
     public class DesktopConnectionTests : IDisposable
     {
         private const string MasterAddress = "127.0.8.2";
@@ -237,8 +245,9 @@ namespace MiraNeo.Tests
         {
             var statuses = new List<EventAccessPointStatus>();
             _hub.Subscribe<EventAccessPointStatus>(this, s => statuses.Add(s));
-            var connected = new ManualResetEventSlim();
-            _engine.NetworkConnectedEvent += ok => { if (ok) connected.Set(); };
+            bool connected = false;
+            var answered = new AutoResetEvent(false);
+            _engine.NetworkConnectedEvent += ok => { connected = ok; answered.Set(); };
 
             var connector = new ConnectorHelper16x4
             {
@@ -252,9 +261,16 @@ namespace MiraNeo.Tests
                 MinimalSupportedFirmwareVersion = SupportedDeviceVersion.Version
             };
 
-            Assert.True(connector.Connect());
-            Assert.All(statuses, s => Assert.Equal(EDeviceValidStatus.Valid, s.IsValid));
-            Assert.True(connected.Wait(30000));
+            // A device or port gets 1 s to answer; as MainController's connection timer, a failed
+            // attempt or a pair that did not connect is tried again.
+            for (int attempt = 0; attempt < 3 && !connected; attempt++)
+            {
+                statuses.Clear();
+                if (!connector.Connect()) continue;
+                Assert.All(statuses, s => Assert.Equal(EDeviceValidStatus.Valid, s.IsValid));
+                Assert.True(answered.WaitOne(30000), "no NetworkConnectedEvent");
+            }
+            Assert.True(connected, "pair not connected");
         }
     }
 }

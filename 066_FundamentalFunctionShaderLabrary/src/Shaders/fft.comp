@@ -16,7 +16,7 @@ void main()
     int j = int(gl_GlobalInvocationID.x);
     int offset = int(gl_GlobalInvocationID.y) * LENGTH;
 
-    int k = j % u_span;
+    int k = j & (u_span - 1);
     float angle = u_sign * PI * float(k) / float(u_span);
     vec2 twiddle = vec2(cos(angle), sin(angle));
 
@@ -24,7 +24,7 @@ void main()
     vec2 v1 = inputData[offset + j + LENGTH / 2];
     v1 = vec2(v1.x * twiddle.x - v1.y * twiddle.y, v1.x * twiddle.y + v1.y * twiddle.x);
 
-    int index = (j / u_span) * u_span * 2 + k;
+    int index = ((j - k) << 1) + k;
     outputData[offset + index] = v0 + v1;
     outputData[offset + index + u_span] = v0 - v1;
 }
