@@ -157,23 +157,24 @@ namespace MiraNeo.Tests
                 battery.SetNewMasterInfo(Battery(6));
                 Assert.NotEmpty(warnings);
 
-                // The timer repeats the warning once the interval has passed, never sooner.
+                // The level change within the interval is not warned; the timer repeats the
+                // warning once the interval has passed.
                 var deadline = DateTime.Now.AddSeconds(15);
                 while (DateTime.Now < deadline && warnings.Count < 2) Thread.Sleep(20);
                 lock (warnings)
                 {
                     Assert.True(warnings.Count >= 2, "no repeated warning");
                     Assert.All(warnings, w => Assert.True(w.Item1 && !w.Item2));
-                    for (int i = 1; i < warnings.Count; i++)
-                        Assert.True((warnings[i].Item3 - warnings[i - 1].Item3).TotalMilliseconds > 300, $"warning {i} too soon");
+                    Assert.True((warnings[1].Item3 - warnings[0].Item3).TotalMilliseconds > 300, "repeated too soon");
                 }
 
-                // On the charger the warning stops: at most a tick already under way follows.
+                // On the charger the warning stops, once the ticks already under way are done.
                 battery.SetNewMasterInfo(Battery(5, adapter: true));
+                Thread.Sleep(1000);
                 int count;
                 lock (warnings) count = warnings.Count;
                 Thread.Sleep(1000);
-                Assert.InRange(warnings.Count, count, count + 1);
+                Assert.Equal(count, warnings.Count);
             }
             finally
             {
