@@ -7,13 +7,16 @@ using DeviceEmulator;
 using MiraNeoParameters;
 using Xunit;
 
+// The test classes run one after another: Mono's JIT on Arm crashes now and then when several
+// test threads compile at once, and the program gives a device connection only 1 s.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace MiraNeo.Tests
 {
     /// <summary>
     /// The communication engine as MiraNeoDesktop drives it (messages pushed with PushMessage, results
     /// through its events) against the probe stand-ins on loopback addresses.
     /// </summary>
-    [Collection("Probe stand-ins")]
     public class CommunicationTests : IDisposable
     {
         private const string MasterAddress = "127.0.6.2";
@@ -223,14 +226,5 @@ namespace MiraNeo.Tests
             Thread.Sleep(200);
             Assert.DoesNotContain("SET GAIN 12", _pair.Master.ReceivedCommands);
         }
-    }
-
-    /// <summary>
-    /// The test classes that talk to the probe stand-ins run alone, after the others: the program
-    /// gives a device connection 1 s, which the GL and CPU test classes can take on a loaded machine.
-    /// </summary>
-    [CollectionDefinition("Probe stand-ins", DisableParallelization = true)]
-    public class ProbeStandInsCollection
-    {
     }
 }

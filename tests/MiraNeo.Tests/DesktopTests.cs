@@ -187,7 +187,6 @@ namespace MiraNeo.Tests
     /// ConnectorHelper16x4 as MainController.ConnectToPairDevice builds it, against the probe
     /// stand-ins on loopback addresses of their own.
     /// </summary>
-    [Collection("Probe stand-ins")]
     public class DesktopConnectionTests : IDisposable
     {
         private const string MasterAddress = "127.0.8.2";

@@ -20,7 +20,6 @@ namespace MiraNeo.Tests
     /// ControllersCreator does it, its LAUS function turned into the measuring state as
     /// MainController.GetExperimentalMeasuringState does, against the probe stand-ins on loopback.
     /// </summary>
-    [Collection("Probe stand-ins")]
     public class ExperimentalModeTests : IDisposable
     {
         private const string MasterAddress = "127.0.9.2";

@@ -19,7 +19,6 @@ namespace MiraNeo.Tests
     /// load under Mono; the tests start one step below it, at the pair view it hands its events
     /// from, and handle those events as MainController's SetupController_* handlers do.
     /// </summary>
-    [Collection("Probe stand-ins")]
     public class SetupModeTests : IDisposable
     {
         private const string MasterAddress = "127.0.7.2";
