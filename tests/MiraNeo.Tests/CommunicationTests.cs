@@ -28,8 +28,8 @@ namespace MiraNeo.Tests
 
         public CommunicationTests()
         {
-            // The engine connects each port on a pool thread within 1 s; other tests running in
-            // parallel must not starve the pool.
+            // The engine connects each port on a pool thread within 1 s; threads that earlier
+            // tests left running must not starve the pool.
             ThreadPool.SetMinThreads(32, 32);
             _pair = new ProbePair(IPAddress.Parse(MasterAddress), "00000001", "02:00:00:00:00:02",
                                   IPAddress.Parse(SlaveAddress), "00000002", "02:00:00:00:00:03");
