@@ -220,6 +220,10 @@ namespace GraphicTypes
             // Two rectangles compare equal when they have the same top left corner and the same
             // size, which means the same four edges. This uses exact double comparison, so values
             // that differ only by rounding compare unequal.
+            if (ReferenceEquals(rect1, rect2))
+                return true;
+            if (ReferenceEquals(rect1, null) || ReferenceEquals(rect2, null))
+                return false;
             return (rect1.Location == rect2.Location && rect1.Size == rect2.Size);
         }
 
@@ -247,8 +251,8 @@ namespace GraphicTypes
         /// </returns>
         public static bool operator ==(RectS rect1, RectS rect2)
         {
-            // Equals with two arguments reads Location and Size from both arguments, so the
-            // operator dereferences both operands.
+            // Equals with two arguments handles null operands before reading Location and Size
+            // from both arguments.
             return Equals(rect1, rect2);
         }
 
