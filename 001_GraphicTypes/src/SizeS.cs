@@ -56,8 +56,12 @@ namespace GraphicTypes
         /// </returns>
         public static bool Equals(SizeS size1, SizeS size2)
         {
-            // Widths and heights are compared with exact double equality. Both arguments are
-            // dereferenced, including when the operators call this method.
+            // Widths and heights are compared with exact double equality. Two null arguments are
+            // equal, and a null argument is never equal to a non-null one.
+            if (ReferenceEquals(size1, size2))
+                return true;
+            if (ReferenceEquals(size1, null) || ReferenceEquals(size2, null))
+                return false;
             return (size1.Width == size2.Width && size1.Height == size2.Height);
         }
 
