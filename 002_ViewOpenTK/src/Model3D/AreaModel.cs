@@ -19,6 +19,8 @@ namespace ViewOpenTK.Model3D
         protected int _vertexVbo = -1;
         protected int _idVbo = -1;
         protected Color _colorHighlighted = Color.Gold;
+        private Color _colorBeforeHighlight;
+        private bool _isHighlighted;
 
         private float _LineWidth = 3;
 
@@ -41,9 +43,13 @@ namespace ViewOpenTK.Model3D
         {
             set
             {
-                // Turning highlight off keeps the current colour, so the gold stays until Color is
-                // set again.
-                Color = value ? _colorHighlighted : Color;
+                // Turning highlight off restores the colour held before the highlight was applied.
+                if (value && !_isHighlighted)
+                {
+                    _colorBeforeHighlight = Color;
+                }
+                Color = value ? _colorHighlighted : (_isHighlighted ? _colorBeforeHighlight : Color);
+                _isHighlighted = value;
             }
         }
 
