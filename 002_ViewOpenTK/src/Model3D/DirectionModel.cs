@@ -104,7 +104,7 @@ namespace ViewOpenTK.Model3D
 
             GL.Color3(_color);
             GL.LineWidth(3.0f);
-            GL.DrawArrays(PrimitiveType.Lines, 0, _verticesData.Length / 3);
+            GL.DrawArrays(PrimitiveType.LineStrip, 0, _verticesData.Length / 3);
             GL.LineWidth(1.0f);
             GL.Enable(EnableCap.Lighting);
             GL.Enable(EnableCap.CullFace);
