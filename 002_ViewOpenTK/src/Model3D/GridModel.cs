@@ -33,6 +33,7 @@ namespace ViewOpenTK.Model3D
             {
                 if(_GridSize == value) return;
                 _GridSize = value;
+                ComputeDeltas();
                 ComputeRatio();
             }
         }
