@@ -129,7 +129,7 @@ namespace ViewOpenTK.Model3D
 
         private Bitmap ComputeBmp()
         {
-            return ConvertTextToImage(Label, _Font,
+            return ConvertTextToImage(Label, (Font) _Font.Clone(),
                 Color.Transparent, Color);
         }
 
@@ -191,8 +191,8 @@ namespace ViewOpenTK.Model3D
                         graphics.FillRectangle(new SolidBrush(bgcolor), 0, 0, bmp.Width, bmp.Height);
                         graphics.DrawString(txt, font, new SolidBrush(fcolor), 0, 0);
                         graphics.Flush();
-                        // The font is disposed here, so the texture can only be built once per
-                        // label; calling this again after Clean would reach a disposed font.
+                        // The font passed in is disposed here, so callers pass a copy and the
+                        // texture can be built again after Clean.
                         font.Dispose();
                         graphics.Dispose();
                     }
