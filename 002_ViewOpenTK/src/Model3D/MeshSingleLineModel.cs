@@ -128,11 +128,11 @@ namespace ViewOpenTK.Model3D
         private void InitVertexArray(List<Tuple<Point3, Vector3, Vector3, List<Point3>>> mesh)
         {
             _meshPositionsCount = mesh.Count;
-            // Counts are kept per entry, but the vertex arrays are sized from the first entry's
-            // count. An entry with more points than the first overflows its array.
+            // Counts are kept per entry, and the vertex arrays are sized from the largest entry's
+            // count, so every entry fits in its array.
             _shotPointsCount = mesh.Select(o=>o.Item4.Count).ToList();
-            // An empty mesh throws here, because mesh[0] is read.
-            _vertexArray = new MeshVertexArrayObject(mesh.Count, mesh[0].Item4.Count);
+            // An empty mesh throws here, because Max needs at least one entry.
+            _vertexArray = new MeshVertexArrayObject(mesh.Count, _shotPointsCount.Max());
             for (int i = 0; i < mesh.Count; ++i)
             {
                 var item = mesh[i];
