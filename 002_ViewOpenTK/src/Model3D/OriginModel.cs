@@ -84,10 +84,13 @@ namespace ViewOpenTK.Model3D
         protected override BoundingBox GetBoundingBox()
         {
             var list = new List<ArrowModel>() {_ArrowX, _ArrowY, _ArrowZ};
-            // Min and Max over vectors rely on how Vector3 orders values, not on a per-axis
-            // minimum.
-            Vector3 min = list.Min(a => a.BoundingBox.Min);
-            Vector3 max = list.Max(a => a.BoundingBox.Max);
+            // Min and Max are taken per axis over the three arrow boxes.
+            Vector3 min = new Vector3(list.Min(a => a.BoundingBox.Min.X),
+                                      list.Min(a => a.BoundingBox.Min.Y),
+                                      list.Min(a => a.BoundingBox.Min.Z));
+            Vector3 max = new Vector3(list.Max(a => a.BoundingBox.Max.X),
+                                      list.Max(a => a.BoundingBox.Max.Y),
+                                      list.Max(a => a.BoundingBox.Max.Z));
             return new BoundingBox(min, max);
         }
 
