@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
+using System.Globalization;
 using System.Text;
 using ViewOpenTK.Utils;
 
@@ -557,9 +558,9 @@ namespace ViewOpenTK.Model3D
                     byte red = colors[0];
                     byte green = colors[1];
                     byte blue = colors[2];
-                    // Uses the current culture's number format, so a comma decimal separator can
-                    // appear in the output.
-                    stringBuilder.AppendLine(string.Format("{0} {1} {2} {3} {4} {5}", p.X, p.Y, p.Z, red, green, blue));
+                    // Uses the invariant culture's number format, so the decimal separator is
+                    // always a period.
+                    stringBuilder.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4} {5}", p.X, p.Y, p.Z, red, green, blue));
                 }
             }
 
