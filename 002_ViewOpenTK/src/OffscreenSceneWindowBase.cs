@@ -523,7 +523,7 @@ namespace ViewOpenTK
             Vector4d p1 = Vector4d.Transform(p, modelViewMatrix);
             Vector4d p2 = Vector4d.Transform(p1, projectionMatrix);
             
-            Vector2d p3 = new Vector2d(p2.X / p2.Z, p2.Y / p2.Z);
+            Vector2d p3 = new Vector2d(p2.X / p2.W, p2.Y / p2.W);
 
             // Maps normalized coordinates from -1..1 into the viewport: -1 gives viewPort[0] and
             // +1 gives viewPort[0] + viewPort[2].
