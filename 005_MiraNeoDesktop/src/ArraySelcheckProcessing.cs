@@ -120,7 +120,7 @@ namespace MiraNeoDesktop
                         }
 
                     //Определение соотношения сигнал-шум в dB
-                    float snr = 20 * (float)Math.Log10(sumNss / sumNn);
+                    float snr = 10 * (float)Math.Log10(sumNss / sumNn);
                     // A sensor passes only with correlation at least 0.9 and SNR at least 14 dB.
                     if (maxb >= COSIM && snr >= SNRDB)
                     {

@@ -87,7 +87,7 @@ namespace MiraNeo.Tests
 
             double signal = 2 * burst.Sum(v => (double)v * v);
             double noise = 2 * 151 * 100;
-            expectedSnr = 20 * Math.Log10(signal / noise);
+            expectedSnr = 10 * Math.Log10(signal / noise);
             return frame;
         }
 
