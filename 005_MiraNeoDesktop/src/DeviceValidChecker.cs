@@ -1,5 +1,6 @@
 using MiraNeoDiagnostics;
 using CommunicationShared;
+using System.Linq;
 using System.Net.NetworkInformation;
 
 namespace MiraNeoDesktop
@@ -46,6 +47,15 @@ namespace MiraNeoDesktop
 
             // version
             var deviceFirmwareVersion = GetFirmwareVersion(deviceVersion);
+            var open = deviceFirmwareVersion?.IndexOf('(') ?? -1;
+            var close = deviceFirmwareVersion?.LastIndexOf(')') ?? -1;
+            if (open >= 0 && close > open)
+            {
+                // "Mod V. ( 3. 1. 7.78 )" gives "3.1.7": the numbers in the parentheses, as many
+                // as the minimal version has; the build number after them is not compared.
+                var parts = deviceFirmwareVersion.Substring(open + 1, close - open - 1).Split('.');
+                deviceFirmwareVersion = string.Join(".", parts.Take(MinimalSupportedFirmwareVersion?.Split('.').Length ?? parts.Length));
+            }
             if (!CheckVersion(deviceFirmwareVersion, MinimalSupportedFirmwareVersion))
             {
                 return EDeviceValidStatus.NotSupportedVersion;

@@ -200,10 +200,10 @@ namespace DeviceEmulator
         }
 
         /// <summary>
-        /// The device's long version string; the program reads the firmware version from its
-        /// fourth '|' field.
+        /// The device's long version string in the device's form, "Prod|batch|App V. ( ... )|Mod V.
+        /// ( 3. 1. 7.78 )|": the program reads the firmware version from its fourth '|' field.
         /// </summary>
-        public static readonly string LongVersion = "Prod|emulator|App " + SupportedDeviceVersion.Version + "|" + SupportedDeviceVersion.Version + "|";
+        public static readonly string LongVersion = "Prod|emulator|App V. ( 1. 0. 0.1 )|Mod V. ( " + SupportedDeviceVersion.Version.Replace(".", ". ") + ".1 )|";
 
         private string AnswerIdentity(Command c)
         {
