@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -179,6 +180,29 @@ namespace MiraNeo.Tests
             finally
             {
                 watcher.Dispose();
+            }
+        }
+
+        [Fact]
+        public void EventChannelGoesOnPublishingAfterASubscriberThrewAndAfterARestart()
+        {
+            // As MainController hands the engine's events on to the hub's subscribers.
+            var hub = new Hub();
+            var published = new BlockingCollection<string>();
+            hub.Subscribe<string>(this, s => { if (s == "bad") throw new InvalidOperationException(s); published.Add(s); });
+            using (var channel = new ChannelsPubSubHelper(hub))
+            {
+                channel.StartChannel();
+                channel.SetData("bad");
+                channel.SetData("good");
+                Assert.True(published.TryTake(out string first, 5000), "nothing published after the subscriber threw");
+                Assert.Equal("good", first);
+
+                channel.StopChannel();
+                channel.StartChannel();
+                channel.SetData("again");
+                Assert.True(published.TryTake(out string second, 5000), "nothing published after the restart");
+                Assert.Equal("again", second);
             }
         }
     }

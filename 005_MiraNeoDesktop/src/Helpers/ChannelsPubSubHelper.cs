@@ -16,7 +16,7 @@ namespace MiraNeoDesktop.Helpers
         private readonly Hub _pubSub;
         private ChannelWriter<Action> _chWriter;
         private ChannelReader<Action> _chReader;
-        private readonly CancellationTokenSource _tokenSource;
+        private CancellationTokenSource _tokenSource;
         private bool _channelStarted;
         private readonly AutoResetEvent _channelClosedWaitHandler = new AutoResetEvent(false);
 
@@ -46,6 +46,12 @@ namespace MiraNeoDesktop.Helpers
             _chWriter = channel.Writer;
             _chReader = channel.Reader;
 
+            if (_tokenSource.IsCancellationRequested)
+            {
+                _tokenSource.Dispose();
+                _tokenSource = new CancellationTokenSource();
+            }
+
             Task.Run(ReadChannel);
             _channelStarted = true;
         }
@@ -66,8 +72,8 @@ namespace MiraNeoDesktop.Helpers
         {
             try
             {
-                // An exception from any subscriber leaves this loop, and no later queued action
-                // runs.
+                // An exception from any subscriber is logged, and later queued actions still
+                // run.
                 while (true)
                 {
                     while (_chReader.TryRead(out var data))
@@ -75,7 +81,14 @@ namespace MiraNeoDesktop.Helpers
                         if (data == null)
                             continue;
 
-                        data();
+                        try
+                        {
+                            data();
+                        }
+                        catch (Exception e)
+                        {
+                            Trace.TraceWarning($"An exception occurred in ReadChannel: {e.Message}");
+                        }
                     }
 
                     // False means the writer was completed; cancellation throws instead.
