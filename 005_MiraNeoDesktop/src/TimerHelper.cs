@@ -37,6 +37,11 @@ namespace MiraNeoDesktop
 
         private void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
+            if (!_timer.AutoReset)
+            {
+                _timerWorking = false;
+            }
+
             OnTimerEvent();
         }
 
