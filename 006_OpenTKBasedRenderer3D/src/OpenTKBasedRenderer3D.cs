@@ -186,10 +186,10 @@ namespace OpenTKBasedRenderer3D
 
             if (!SceneObjects.ContainsKey(id))
                 return;
-            // The "as" cast yields null for a model that is not a TriangleSetModel, and the
-            // Visible check then throws. Only triangle-set models can be picked.
+            // The "as" cast yields null for a model that is not a TriangleSetModel, and such a
+            // model is then skipped. Only triangle-set models can be picked.
             var model = SceneObjects[id] as TriangleSetModel;
-            if (!model.Visible)
+            if (model == null || !model.Visible)
                 return;
 
             base.PickPoint(model, x, y, out p, out v);
@@ -207,7 +207,7 @@ namespace OpenTKBasedRenderer3D
             if (!SceneObjects.ContainsKey(id))
                 return;
             var model = SceneObjects[id] as TriangleSetModel;
-            if (!model.Visible)
+            if (model == null || !model.Visible)
                 return;
 
             uint tri_id_2 = default;
@@ -477,7 +477,7 @@ namespace OpenTKBasedRenderer3D
         }
 
         /// <summary>
-        /// Runs in a fixed order each pass: adds, then single removals, then remove-all, then
+        /// Runs in a fixed order each pass: single removals, then adds, then remove-all, then
         /// recolours, then picking. A model added and cleared in the same pass is therefore gone,
         /// while a recolour queued after a clear finds no model and does nothing.
         /// </summary>
@@ -486,15 +486,6 @@ namespace OpenTKBasedRenderer3D
             IMessageQueue messageQueue = this.messageQueue;
             List<Message> processedMessages = new List<Message>();
 
-            List<AddModelMessage> addModelMessages;
-            if (messageQueue.GetAllMessageOfType(out addModelMessages))
-            {
-                foreach (var m in addModelMessages)
-                {
-                    _contextOTK3D.AddModel(m.ID, m.Model);
-                }
-                processedMessages.AddRange(addModelMessages);
-            }
             List<RemoveModelMessage> removeModelMessages;
             if (messageQueue.GetAllMessageOfType(out removeModelMessages))
             {
@@ -503,6 +494,15 @@ namespace OpenTKBasedRenderer3D
                     _contextOTK3D.RemoveObject(m.ID);
                 }
                 processedMessages.AddRange(removeModelMessages);
+            }
+            List<AddModelMessage> addModelMessages;
+            if (messageQueue.GetAllMessageOfType(out addModelMessages))
+            {
+                foreach (var m in addModelMessages)
+                {
+                    _contextOTK3D.AddModel(m.ID, m.Model);
+                }
+                processedMessages.AddRange(addModelMessages);
             }
             // Only the last queued remove-all is taken, since several clears in one pass have the
             // same effect as one.
