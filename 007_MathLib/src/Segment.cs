@@ -20,7 +20,8 @@ namespace MathLib
             // Normalize throws when this.end equals b.start or start equals b.end; Triangulation
             // filters such pairs out with CommonFaces before calling.
             var a = Vector2.Normalize(b.end - b.start);
-            if (a == Vector2.Normalize(this.end - b.start) || a == Vector2.Normalize(start - b.end))
+            if ((a == Vector2.Normalize(this.end - b.start) && WithinSegment(this.end, b.start, b.end))
+                || (a == Vector2.Normalize(start - b.end) && WithinSegment(start, b.start, b.end)))
                 return true;
             // Line through this segment as A1*x + B1*y + C1 = 0; each check is a signed distance
             // scaled by the line's length.
@@ -37,10 +38,21 @@ namespace MathLib
 
             var check3 = A2 * this.start.X + B2 * this.start.Y + C2;
             var check4 = A2 * this.end.X + B2 * this.end.Y + C2;
-            
+
+            // Collinear segments meet only where they overlap.
+            if (check1 == 0 && check2 == 0 && check3 == 0 && check4 == 0)
+                return WithinSegment(start, b.start, b.end) || WithinSegment(end, b.start, b.end)
+                    || WithinSegment(b.start, start, end) || WithinSegment(b.end, start, end);
+
             // double.Epsilon is the smallest positive double, so each product must be zero or
             // negative: the endpoints straddle or touch the other line.
             return ( check1 * check2 < double.Epsilon) && (check3 * check4 < double.Epsilon) ;
+        }
+
+        private static bool WithinSegment(Vector2 p, Vector2 s, Vector2 e)
+        {
+            var t = (p.X - s.X) * (e.X - s.X) + (p.Y - s.Y) * (e.Y - s.Y);
+            return t >= 0 && t <= (e.X - s.X) * (e.X - s.X) + (e.Y - s.Y) * (e.Y - s.Y);
         }
         /// <summary>
         /// Endpoints match within double.Epsilon, which is practically exact equality.
