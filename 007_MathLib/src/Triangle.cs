@@ -58,7 +58,7 @@ namespace MathLib
         {
             get
             {
-                // Computed on first read and kept afterwards; changing Vertices does not clear it.
+                // Computed on first read and kept until Vertices is assigned a new list.
                 return this._normal ?? (this._normal = Triangle.CalcNormal(this));
             }
 
@@ -75,6 +75,7 @@ namespace MathLib
             set
             {
                 this._Vertices = value;
+                this._normal = null;
                 this._NeedRecomputeBB = true;
             }
         }
