@@ -30,24 +30,27 @@ namespace MathLib
             if (!Vector3.IsCodirectional(upAxis, baseUpAxis) && rotationA.Magnitude > double.Epsilon)
             {
                 rotationAxis = rotationA / rotationA.Magnitude;
-                // Math.Acos of the dot product gives the angle between the axes only when upAxis
-                // has length one.
-                angle = Math.Acos(Vector3.Dot(upAxis, baseUpAxis));
+                // Math.Acos of the dot product divided by the length of upAxis gives the angle
+                // between the axes.
+                angle = Math.Acos(Vector3.Dot(upAxis, baseUpAxis) / upAxis.Magnitude);
 
             }
             else
             {
-                // An up axis opposite to +Z also has a zero cross product and lands here, so it
-                // gets no rotation.
-                rotationAxis = upAxis;
-                angle = 0;
+                // An up axis opposite to +Z also has a zero cross product and lands here; it is
+                // turned half a circle about the X axis.
+                bool opposite = Vector3.Dot(upAxis, baseUpAxis) < 0;
+                rotationAxis = opposite ? new Vector3(1, 0, 0) : upAxis;
+                angle = opposite ? Math.PI : 0;
                 
                 
             }
 
-            // Only X and Y of the rotated points are triangulated; their Z is dropped.
-            var result =  GetResult(points.Select(v => Vector3.Rotate(v, rotationAxis, angle)).ToArray().Select(v => new Vector2(v.X, v.Y)).ToList(), out indices, clockwise);
-            var _toReturn = result.Select(v2 => new Vector3(v2)).Select(v => Vector3.Rotate(v, rotationAxis, -angle)).ToArray();
+            // Only X and Y of the rotated points are triangulated; their Z is restored afterwards.
+            var rotated = points.Select(v => Vector3.Rotate(v, rotationAxis, angle)).ToArray();
+            var result =  GetResult(rotated.Select(v => new Vector2(v.X, v.Y)).ToList(), out indices, clockwise);
+            var ids = indices;
+            var _toReturn = result.Select((v2, i) => new Vector3(v2.X, v2.Y, rotated[ids[i]].Z)).Select(v => Vector3.Rotate(v, rotationAxis, -angle)).ToArray();
 
             verticles = _toReturn;
             // UVs are the rotated-plane X and Y, in the same units as the input.
