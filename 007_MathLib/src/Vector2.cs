@@ -220,9 +220,9 @@ namespace MathLib
 
         public static double Projection(Vector2 vector, Point2 point)
         {
-            Vector2 v = vector;
+            Vector2 v = new Vector2(vector);
             v.Normalize();
-            Vector2 dist = new Vector2(point, new Point2(0));
+            Vector2 dist = new Vector2(new Point2(0), point);
             return Dot(v, dist);
         }
         public double Projection(Point2 point) => Projection(this, point);
