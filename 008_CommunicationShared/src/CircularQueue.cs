@@ -71,7 +71,7 @@ namespace CommunicationShared
         /// </summary>
         public int Free()
         {
-            return Capacity - Used();
+            return Capacity - Used() - 1;
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace CommunicationShared
             {
                 // When space is short the whole call fails with StackOverflowException. Nothing is
                 // written.
-                if (!CanEnqueue(data)) //Evaluated inside monitor
+                if (IsFull() || Free() < elementsCount) //Evaluated inside monitor
                 {
                     throw new StackOverflowException();
                 }
@@ -219,17 +219,18 @@ namespace CommunicationShared
             var read = from + count;
             var completely = read <= Used();
             result = new T[count];
+            var start = (from + _Begin) % _Data.Length;
 
             // Начало считываеммых данных меньше конца буффера
-            if (((from + _Begin + result.Length) * _SizeOf_T) < (_Data.Length * _SizeOf_T))
+            if (((start + result.Length) * _SizeOf_T) < (_Data.Length * _SizeOf_T))
             {
-                Buffer.BlockCopy(_Data, (from + _Begin) * _SizeOf_T, result, 0, (result.Length) * _SizeOf_T);
+                Buffer.BlockCopy(_Data, start * _SizeOf_T, result, 0, (result.Length) * _SizeOf_T);
             }
             // Начало считываеммых данных выходит за пределы массива
             else
             {
-                Buffer.BlockCopy(_Data, (from + _Begin) * _SizeOf_T, result, 0, (_Data.Length - from - _Begin) * _SizeOf_T);
-                Buffer.BlockCopy(_Data, 0, result, (_Data.Length - from - _Begin) * _SizeOf_T, (count - _Data.Length + from + _Begin) * _SizeOf_T);
+                Buffer.BlockCopy(_Data, start * _SizeOf_T, result, 0, (_Data.Length - start) * _SizeOf_T);
+                Buffer.BlockCopy(_Data, 0, result, (_Data.Length - start) * _SizeOf_T, (count - _Data.Length + start) * _SizeOf_T);
             }
 
             return completely;

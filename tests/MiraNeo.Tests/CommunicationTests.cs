@@ -163,6 +163,18 @@ namespace MiraNeo.Tests
         }
 
         [Fact]
+        public void ReceiveQueueFilledToCapacityIsNotTakenForEmpty()
+        {
+            // As MiraNeoDataReceiver queues the bytes that came in: one cell stays free.
+            var queue = new CircularQueue<byte>(8);
+            Assert.False(queue.CanEnqueue(new byte[8]));
+            queue.Enqueue(new byte[] { 1, 2, 3, 4, 5, 6, 7 });
+            Assert.False(queue.IsEmpty());
+            Assert.True(queue.Read(0, 7, out byte[] read));
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7 }, read);
+        }
+
+        [Fact]
         public void ShortPressOnTheProbeButtonStartsAShotOnBothProbes()
         {
             Assert.True(ConnectPair());
