@@ -246,9 +246,8 @@ namespace CommunicationShared
 
     public void SetPeriods(float periods)
     {
-      // Always formats with one decimal in the current culture, e.g. 2.45 becomes "2.5" (or "2,5"
-      // under a comma culture).
-      PerformSetCommand(CommandCommands.SET_ZONDER_PERIODS, periods.ToString("F1"));
+      // Always formats with one decimal in the invariant culture, e.g. 2.45 becomes "2.5".
+      PerformSetCommand(CommandCommands.SET_ZONDER_PERIODS, periods.ToString("F1", System.Globalization.CultureInfo.InvariantCulture));
     }
 
     public void SetAmplificationOff()
