@@ -667,9 +667,9 @@ namespace CommunicationShared
                 return;
             }
 
-            // Every other state leaves autorepeat off.
+            // Every other state leaves autorepeat off and follows the continuous setting.
             _bAscanMeasurement = false;
-            _bShotContiniousMeasurement = false;
+            _bShotContiniousMeasurement = IsShotContinious;
         }
         #endregion
 
@@ -678,6 +678,9 @@ namespace CommunicationShared
         protected void SetContinious(SetContiniousMessage msg)
         {
             IsShotContinious = msg.SwitchOn;
+            // Outside A-scan the change holds at once, so switching it off stops repeating shots.
+            if (!_bAscanMeasurement)
+                _bShotContiniousMeasurement = IsShotContinious;
         }
         #endregion
         #region SetLaser
@@ -1139,6 +1142,7 @@ namespace CommunicationShared
         protected void ActivateAscanMeasurement()
         {
             _deviceState.AscanAveraging = _deviceState.NextAscanAveraging;
+            StartAutorepeatInterval();
             SendButtonPressCommand(true, true);
         }
         #endregion

@@ -163,6 +163,30 @@ namespace MiraNeo.Tests
         }
 
         [Fact]
+        public void ContinuousMeasurementRepeatsTheShotUntilSwitchedOff()
+        {
+            Assert.True(ConnectPair());
+            int shots = 0;
+            _engine.LinearDataReceivedEvent += (s, d, n, t) => Interlocked.Increment(ref shots);
+
+            _engine.PushMessage(new SetVectorLengthMessage(1024));
+            _engine.PushMessage(new SetContiniousMessage(true));
+            _engine.PushMessage(new SetMeasuringStateMessage(5));
+            _engine.PushMessage(new SetButtonMessage(true, true));
+            var deadline = DateTime.Now + Timeout;
+            while (Volatile.Read(ref shots) < 3 && DateTime.Now < deadline)
+                Thread.Sleep(10);
+            Assert.True(shots >= 3, "the shot is not repeated");
+
+            // A shot under way when it is switched off still arrives; no further one is started.
+            _engine.PushMessage(new SetContiniousMessage(false));
+            Thread.Sleep(1000);
+            int afterSwitchOff = Volatile.Read(ref shots);
+            Thread.Sleep(1000);
+            Assert.Equal(afterSwitchOff, Volatile.Read(ref shots));
+        }
+
+        [Fact]
         public void ReceiveQueueFilledToCapacityIsNotTakenForEmpty()
         {
             // As MiraNeoDataReceiver queues the bytes that came in: one cell stays free.
