@@ -135,10 +135,11 @@ namespace PortClientShared
         {
             // Received data is dropped (only logged) when the queue is missing or its loop has
             // ended, for example after Dispose.
-            if (TcpRcvQueue == null || !TcpRcvQueue.IsStarted)
+            ProcessingQueue<byte[]> queue = TcpRcvQueue;
+            if (queue == null || !queue.IsStarted)
             {
-                Log.Debug($"{_ip}:{_port}: TcpRcvQueue == {TcpRcvQueue?.ToString() ?? "NULL"}");
-                if (TcpRcvQueue != null) { Log.Debug($"TcpRcvQueue.IsStarted == {TcpRcvQueue.IsStarted}"); }
+                Log.Debug($"{_ip}:{_port}: TcpRcvQueue == {queue?.ToString() ?? "NULL"}");
+                if (queue != null) { Log.Debug($"TcpRcvQueue.IsStarted == {queue.IsStarted}"); }
                 return;
             }
 
@@ -147,7 +148,7 @@ namespace PortClientShared
             byte[] buffer = new byte[size];
             Buffer.BlockCopy(data, 0, buffer, 0, size);
 
-            TcpRcvQueue.QueueData(buffer);
+            queue.QueueData(buffer);
         }
 
         /// <summary>
