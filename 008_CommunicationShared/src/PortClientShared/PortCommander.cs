@@ -53,6 +53,7 @@ namespace PortClientShared
 
             // The flag is set before Write so a fast reply is not dropped.
             _waitingForResponse = true;
+            _onResponse.Reset();
 
             try
             {
