@@ -68,7 +68,7 @@ namespace CommunicationShared
             {
             }
             // Any port that did connect before another failed is not assigned to a property here,
-            // so FinishConnection cannot close it.
+            // so it is closed and disposed in the else branch instead.
             if (result.Status != TaskStatus.Faulted)
             {
                 PortBattery = taskBatteryPort.Result;
@@ -80,6 +80,10 @@ namespace CommunicationShared
             }
             else
             {
+                CloseIfConnected(task1);
+                CloseIfConnected(task2);
+                CloseIfConnected(task3);
+                CloseIfConnected(taskBatteryPort);
                 return false;
             }
         }
@@ -99,6 +103,15 @@ namespace CommunicationShared
                 Trace.TraceWarning(String.Format("Connection to {0}:{1} failed, exception: {2}", deviceAddress, port,
                     e.Message));
                 throw;
+            }
+        }
+
+        private static void CloseIfConnected<T>(Task<T> task) where T : PortClient
+        {
+            if (task.Status == TaskStatus.RanToCompletion && task.Result != null)
+            {
+                task.Result.Close();
+                task.Result.Dispose();
             }
         }
 
