@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 
 namespace DataViewControlLayering
@@ -52,7 +53,7 @@ namespace DataViewControlLayering
 			// zero-width viewport gives an infinite or NaN size.
 			var w = (s_w.Width * window_pix.Width) / bounds.Width;
 			var h = (s_w.Height * window_pix.Height) / bounds.Height;
-			return new Size(w, h);
+			return new Size(Math.Abs(w), Math.Abs(h));
 		}
 
 		/// <summary>
@@ -61,8 +62,8 @@ namespace DataViewControlLayering
 		public static Rect ConvertRectWorld2Pixel(Viewport bounds, Size window_pix, Rect r_w)
 		{
 			var p = ConvertPositionWorld2Pixel(bounds, window_pix, r_w.TopLeft);
-			var sz = ConvertSizeWorld2Pixel(bounds, window_pix, r_w.Size);
-			return new Rect(p, sz);
+			var p2 = ConvertPositionWorld2Pixel(bounds, window_pix, r_w.BottomRight);
+			return new Rect(p, p2);
 		}
 
 	}
