@@ -223,9 +223,9 @@ namespace VolumeDataSimpleRenderer3D
 
         public void SetDirection (Vector3 direction)
         {
-            // Keeps the current distance to LookAt, but passes the scaled direction vector as the
-            // position.
-            Set (direction.Normalized () * Direction.Length);
+            // Keeps the current distance to LookAt and places the eye so that it looks along the
+            // given direction.
+            Set (LookAt - direction.Normalized () * Direction.Length);
         }
 
         public void Set (Vector3 position)
