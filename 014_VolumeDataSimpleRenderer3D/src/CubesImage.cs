@@ -58,32 +58,38 @@ namespace VolumeDataSimpleRenderer3D
 			// otherwise remain.
 			Array.Clear(_data, 0, _data.Length);
 
-			Parallel.For(0, _dimZ,
-				(z) =>
+			// Each task fills one stored z slice from the source slices that map to it, so no two
+			// tasks write the same cell.
+			Parallel.For(0, DimZ,
+				(tz) =>
 				{
-					// Maps a source index to the nearest stored index, clamped to the last cell.
-					// Example: scale 2.5, z=6 gives floor(2.4+0.5)=2.
-					int rz = (int)Math.Min(Math.Floor((z / _scaleZ) + 0.5f), DimZ - 1);
-					for (int y = 0; y < _dimY; y++)
+					for (int z = 0; z < _dimZ; z++)
 					{
-						int ry = (int)Math.Min(Math.Floor((y / _scaleY) + 0.5f), DimY - 1);
-						for (int x = 0; x < _dimX; x++)
+						// Maps a source index to the nearest stored index, clamped to the last cell.
+						// Example: scale 2.5, z=6 gives floor(2.4+0.5)=2.
+						int rz = (int)Math.Min(Math.Floor((z / _scaleZ) + 0.5f), DimZ - 1);
+						if (rz != tz)
+							continue;
+						for (int y = 0; y < _dimY; y++)
 						{
-							int rx = (int)Math.Min(Math.Floor((x / _scaleX) + 0.5f), DimX - 1);
-							int i = z * _dimY * _dimX + y * _dimX + x;
-							if (i < data.Length)
+							int ry = (int)Math.Min(Math.Floor((y / _scaleY) + 0.5f), DimY - 1);
+							for (int x = 0; x < _dimX; x++)
 							{
-								// The product is capped at 65535 so the cast to ushort cannot
-								// wrap.
-								int v = data[i] * scale;
-								if (v > ushort.MaxValue)
-									v = ushort.MaxValue;
-								int ri = rz * DimY * DimX + ry * DimX + rx;
-								// Several source voxels fall into one stored cell and the largest
-								// value is kept. Writes from parallel z slices can reach the same
-								// cell without locking.
-								if (_data[ri] < v)
-									_data[ri] = (ushort)v;
+								int rx = (int)Math.Min(Math.Floor((x / _scaleX) + 0.5f), DimX - 1);
+								int i = z * _dimY * _dimX + y * _dimX + x;
+								if (i < data.Length)
+								{
+									// The product is capped at 65535 so the cast to ushort cannot
+									// wrap.
+									int v = data[i] * scale;
+									if (v > ushort.MaxValue)
+										v = ushort.MaxValue;
+									int ri = rz * DimY * DimX + ry * DimX + rx;
+									// Several source voxels fall into one stored cell and the
+									// largest value is kept.
+									if (_data[ri] < v)
+										_data[ri] = (ushort)v;
+								}
 							}
 						}
 					}
