@@ -62,6 +62,9 @@ namespace VolumeDataSimpleRenderer3D
 
 			// Calling a Refresh method before this point would fail on null rectangles.
 			CreateGateShapes();
+			UpdateGateShapeX();
+			UpdateGateShapeY();
+			UpdateGateShapeZ();
 		}
 
 		public void RefreshX()
