@@ -30,9 +30,9 @@ namespace VolumeDataSimpleRenderer3D
 			// direction.
 			GL.Light(LightName.Light0, LightParameter.SpotCutoff, 180.0f);
 			GL.Light(LightName.Light0, LightParameter.SpotExponent, 1.0f);
-			// With both of these at 0, only the default quadratic term of 0 is left, so the light
-			// does not fade with distance.
-			GL.Light(LightName.Light0, LightParameter.ConstantAttenuation, (float)0);
+			// With the linear term and the default quadratic term at 0, only the constant term of 1
+			// is left, so the light does not fade with distance.
+			GL.Light(LightName.Light0, LightParameter.ConstantAttenuation, (float)1);
 			GL.Light(LightName.Light0, LightParameter.LinearAttenuation, (float)0);
 
 			GL.PopMatrix();
