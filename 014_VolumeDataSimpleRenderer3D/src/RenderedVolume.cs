@@ -40,6 +40,7 @@ namespace VolumeDataSimpleRenderer3D
         /// </summary>
         protected bool[]                              _gatesUsing;
         protected float                               _spacingX, _spacingY, _spacingZ;
+        private int                                   _dimX, _dimY, _dimZ;
 
         public GatesDescription GateValues { get{return _gateValues;} }
 
@@ -79,18 +80,21 @@ namespace VolumeDataSimpleRenderer3D
         /// <summary>
         /// Rebuilds the images, gates and all three renderers when the physical size changes. The
         /// volume is centred on the origin, so a size of 10 on X spans -5 to 5. If the new box
-        /// equals the current one, nothing is rebuilt and the existing box is returned, even when
-        /// the dimensions differ.
+        /// and the dimensions equal the current ones, nothing is rebuilt and the existing box is
+        /// returned.
         /// </summary>
         public BoundingBox SetVolumeSize(Camera camera, int dimX, int dimY, int dimZ, float sizeX, float sizeY, float sizeZ)
         {
             var volumeSize = new BoundingBox(new Vector3(-sizeX / 2, -sizeY / 2, -sizeZ / 2), new Vector3(sizeX / 2, sizeY / 2, sizeZ / 2));
-            if (_boundingBox?.Equals(volumeSize) == true)
+            if (_boundingBox?.Equals(volumeSize) == true && _dimX == dimX && _dimY == dimY && _dimZ == dimZ)
             {
                 return _boundingBox;
             }
 
             _boundingBox = volumeSize;
+            _dimX = dimX;
+            _dimY = dimY;
+            _dimZ = dimZ;
 
             _volume?.Dispose();
             _cubes?.Dispose();
