@@ -59,7 +59,7 @@ namespace VolumeDataSimpleRenderer3D
                     // The file name must follow the directive after a single space. Any quotes are
                     // stripped, so "a.glsl" and 'a.glsl' both work. A directive with no name is
                     // left in the source.
-                    var toks = line.Split(' ');
+                    var toks = line.Trim().Split(' ');
                     if (toks.Length > 1)
                     {
                         includefiles.Add(toks[1].Replace("\"", "").Replace("'", ""));
