@@ -322,9 +322,9 @@ namespace VolumeDataSimpleRenderer3D
             {
                 return;
             }
-            // Flattens the vectors into one array of doubles, two per element, before uploading.
+            // Flattens the vectors into one array of floats, two per element, before uploading.
             // For example, count 3 gives 6 values laid out as x0,y0,x1,y1,x2,y2.
-            double[] arr = new double[count * 2];
+            float[] arr = new float[count * 2];
 
             for (int i = 0; i < count; i++)
             {
@@ -348,8 +348,8 @@ namespace VolumeDataSimpleRenderer3D
             {
                 return;
             }
-            // Three doubles per vector, so count 2 fills 6 entries.
-            double[] arr = new double[count * 3];
+            // Three floats per vector, so count 2 fills 6 entries.
+            float[] arr = new float[count * 3];
 
             for (int i = 0; i < count; i++)
             {
@@ -373,8 +373,8 @@ namespace VolumeDataSimpleRenderer3D
             {
                 return;
             }
-            // Four doubles per vector, so count 2 fills 8 entries.
-            double[] arr = new double[count * 4];
+            // Four floats per vector, so count 2 fills 8 entries.
+            float[] arr = new float[count * 4];
 
             for (int i = 0; i < count; i++)
             {
