@@ -406,8 +406,8 @@ namespace VolumeDataSimpleRenderer3D
             GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
             GL.PolygonMode(MaterialFace.FrontAndBack, PolygonMode.Fill);
 
-            // Sorts slices so the farthest centre from the camera comes first. The draws below go
-            // in fixed X, Y, Z order, so this sort does not change the drawing order.
+            // Sorts slices so the farthest centre from the camera comes first. The draws below
+            // follow this order.
             _slices.Sort((x, y) =>
             {
                 Vector3 v1 = (x.Position - SceneCamera.Position);
@@ -423,17 +423,21 @@ namespace VolumeDataSimpleRenderer3D
                 return 0;
             });
 
-            if (0 <= _sliceIndX && _sliceIndX < _image.DimX)
+            foreach (TextureSlice slice in _slices)
             {
-                _sliceX.RenderTexture();
-            }
-            if (0 <= _sliceIndY && _sliceIndY < _image.DimY)
-            {
-                _sliceY.RenderTexture();
-            }
-            if (0 <= _sliceIndZ && _sliceIndZ < _image.DimZ)
-            {
-                _sliceZ.RenderTexture();
+                if (slice == _sliceX && !(0 <= _sliceIndX && _sliceIndX < _image.DimX))
+                {
+                    continue;
+                }
+                if (slice == _sliceY && !(0 <= _sliceIndY && _sliceIndY < _image.DimY))
+                {
+                    continue;
+                }
+                if (slice == _sliceZ && !(0 <= _sliceIndZ && _sliceIndZ < _image.DimZ))
+                {
+                    continue;
+                }
+                slice.RenderTexture();
             }
 
             GL.Disable(EnableCap.Blend);
