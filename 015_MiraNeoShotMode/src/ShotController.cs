@@ -569,10 +569,8 @@ namespace MiraNeoShotMode
             {
                 SubscribeEventProcessingRefresh();
 
-                // Together with the call above, this adds the refresh handler twice, and
-                // UnsubscribeProcessingFromEvents removes it twice to match. The load handlers add
-                // and remove only one copy, which leaves one active while loading.
-                _processing.RefreshRequestEvent += Processing_RefreshRequestEvent;
+                // The call above adds the refresh handler once, so the load handlers can remove
+                // and restore that single copy.
                 _processing.LinearSaftComputedEvent += Processing_LinearSaftComputedEvent;
                 _processing.MatrixSaftComputedEvent += Processing_MatrixSaftComputedEvent;
             }
@@ -584,7 +582,6 @@ namespace MiraNeoShotMode
             {
                 UnsubscribeEventProcessingRefresh();
 
-                _processing.RefreshRequestEvent -= Processing_RefreshRequestEvent;
                 _processing.LinearSaftComputedEvent -= Processing_LinearSaftComputedEvent;
                 _processing.MatrixSaftComputedEvent -= Processing_MatrixSaftComputedEvent;
             }
@@ -722,12 +719,14 @@ namespace MiraNeoShotMode
             // a later reconstruction is not half-built while this one is released.
             lock (_timerLocker)
             {
-                if (_screenshotTimer != null)
+                var timer = sender as Timer;
+                if (timer != null)
                 {
-                    _screenshotTimer.Stop();
-                    _screenshotTimer.Elapsed -= ScreenshotTimer_Elapsed;
-                    _screenshotTimer.Dispose();
-                    _screenshotTimer = null;
+                    timer.Stop();
+                    timer.Elapsed -= ScreenshotTimer_Elapsed;
+                    timer.Dispose();
+                    if (_screenshotTimer == timer)
+                        _screenshotTimer = null;
                 }
             }
         }
