@@ -256,6 +256,7 @@ namespace BitmapRenderer
             {
                 g.Clear(Color.Transparent);
             }
+            g.Dispose();
             BitmapHelper.UpdateColorDataInBitmap(bmp, (image) =>
                 {
                     if (_isGridOn)
