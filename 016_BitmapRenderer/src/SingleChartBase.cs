@@ -128,6 +128,7 @@ namespace BitmapRenderer
             {
                 g.Clear(Color.Transparent);
             }
+            g.Dispose();
             BitmapHelper.UpdateColorDataInBitmap(bmp, (image) =>
                 {
                     if (_isGridOn)
