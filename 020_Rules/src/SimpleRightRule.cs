@@ -20,7 +20,7 @@ namespace Rules
         {
             // After a 90 degree turn the text extends left of its origin, so x is set 5 pixels
             // inside the far edge.
-            return new Point(_RuleItem.Height - 5, (_RuleItem.Width - stringLength) / 2);
+            return new Point(_RuleItem.Width - 5, (_RuleItem.Height - stringLength) / 2);
         }
     }
 }
