@@ -575,7 +575,7 @@ public class SignalAnalysisGatesLayer: InteractiveObjectLayer
 		var p = pos.Item1;
 
 		int ind = -1;
-		for (int i = 0; i < _HitAreaActive.Length; ++i)
+		for (int i = 0; _HitAreaActive != null && i < _HitAreaActive.Length; ++i)
 		{
 			if (_HitAreaActive[i].Contains(p))
 			{
@@ -603,7 +603,7 @@ public class SignalAnalysisGatesLayer: InteractiveObjectLayer
 		var p = pos.Item2;
 
 		int ind = -1;
-		for (int i = 0; i < _Gates.Count; ++i)
+		for (int i = 0; _Gates != null && i < _Gates.Count; ++i)
 		{
 			if (_Gates[i].IsActive)
 			{
