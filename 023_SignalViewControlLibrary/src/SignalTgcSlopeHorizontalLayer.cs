@@ -50,7 +50,7 @@ namespace SignalViewControlLibrary
 			else
 			{
 				_Lines.Add(CreateLine(new Point(zero.X, signalVPoint), new Point(delayStart.X, signalVPoint)));
-				_Lines.Add(CreateLine(new Point(delayStart.X, signalVPoint), new Point(delayStart.X + delayStop.X, 0)));
+				_Lines.Add(CreateLine(new Point(delayStart.X, signalVPoint), new Point(delayStart.X + delayStop.X - zero.X, 0)));
 			}
 
 		}
