@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using MathLib;
 
@@ -17,7 +18,7 @@ namespace FramePoint
         public double B { get; set; }
         public double C { get; set; }
         /// <summary>
-        /// Orientation tolerance for Equals, compared against differences of sines, so one degree
+        /// Orientation tolerance for Equals, compared against differences of sines and cosines, so one degree
         /// becomes about 0.01745 in sine units.
         /// </summary>
         public static double DEVIATION_SIN = Math.Sin(MathConstant.DegreesToRadians(1));
@@ -188,8 +189,8 @@ namespace FramePoint
 
         /// <summary>
         /// Accepts any text with exactly six numbers, so labels are ignored; five or seven numbers
-        /// give null. Parsing uses the current culture, so dot decimals can fail or misread where
-        /// comma is the separator.
+        /// give null. Parsing uses the invariant culture, so dot decimals are read the same
+        /// everywhere.
         /// </summary>
         public static Frame Parse(string text)
         {
@@ -199,9 +200,9 @@ namespace FramePoint
             // changes the count.
             if (matches.Count == 6)
             {
-                return new Frame(double.Parse(matches[0].Value), double.Parse(matches[1].Value),
-                                double.Parse(matches[2].Value), double.Parse(matches[3].Value),
-                                double.Parse(matches[4].Value), double.Parse(matches[5].Value));
+                return new Frame(double.Parse(matches[0].Value, CultureInfo.InvariantCulture), double.Parse(matches[1].Value, CultureInfo.InvariantCulture),
+                                double.Parse(matches[2].Value, CultureInfo.InvariantCulture), double.Parse(matches[3].Value, CultureInfo.InvariantCulture),
+                                double.Parse(matches[4].Value, CultureInfo.InvariantCulture), double.Parse(matches[5].Value, CultureInfo.InvariantCulture));
             }
 
             return null;
@@ -245,7 +246,7 @@ namespace FramePoint
 
         private bool _isEqual(Frame f1, Frame f2)
         {
-            // Sines make 0 and 360 equal, but also 10 and 170, since both share one sine.
+            // Sines and cosines together make 0 and 360 equal while keeping 10 and 170 apart.
             double sinA1 = Math.Sin(MathConstant.DegreesToRadians(f1.A));
             double sinB1 = Math.Sin(MathConstant.DegreesToRadians(f1.B));
             double sinC1 = Math.Sin(MathConstant.DegreesToRadians(f1.C));
@@ -259,7 +260,10 @@ namespace FramePoint
                     && Math.Abs(f1.Z - f2.Z) <= DEVIATION_TRANSLATION
                     && Math.Abs(sinA1 - sinA2) <= DEVIATION_SIN
                     && Math.Abs(sinB1 - sinB2) <= DEVIATION_SIN
-                    && Math.Abs(sinC1 - sinC2) <= DEVIATION_SIN;
+                    && Math.Abs(sinC1 - sinC2) <= DEVIATION_SIN
+                    && Math.Abs(Math.Cos(MathConstant.DegreesToRadians(f1.A)) - Math.Cos(MathConstant.DegreesToRadians(f2.A))) <= DEVIATION_SIN
+                    && Math.Abs(Math.Cos(MathConstant.DegreesToRadians(f1.B)) - Math.Cos(MathConstant.DegreesToRadians(f2.B))) <= DEVIATION_SIN
+                    && Math.Abs(Math.Cos(MathConstant.DegreesToRadians(f1.C)) - Math.Cos(MathConstant.DegreesToRadians(f2.C))) <= DEVIATION_SIN;
         }
 
         /// <summary>
