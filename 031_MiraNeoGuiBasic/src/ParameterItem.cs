@@ -190,10 +190,9 @@ namespace MiraNeoGuiBasic
         }
 
         /// <summary>
-        /// Row collapses to height 0 unless both logic and rights allow it; IsHidden raises a
-        /// change but does not enter this height.
+        /// Row collapses to height 0 unless both logic and rights allow it and it is not hidden.
         /// </summary>
-        public double ValueHeight => (_visibleByLogic && _visibleByRights) ? 50 : 0;
+        public double ValueHeight => (_visibleByLogic && _visibleByRights && !_isHidden) ? 50 : 0;
     }
 
     /// <summary>
