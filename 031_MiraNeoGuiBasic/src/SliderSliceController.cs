@@ -75,9 +75,9 @@ namespace MiraNeoGuiBasic
             else
             {
                 _bInteraction = true;
-                // Same linear mapping as the gate slider; a RangeCount of 1 makes the step
-                // infinite.
-                double step = _RunnerAreaSize / (RangeCount - 1);
+                // Same linear mapping as the gate slider; a RangeCount of 1 parks the runner
+                // at the start.
+                double step = RangeCount > 1 ? _RunnerAreaSize / (RangeCount - 1) : 0;
 
                 PositionSlice = _RunnerAreaBegin + _slice.Index * step;
                 LabelSliceText = _slice.ToString();
