@@ -212,13 +212,13 @@ namespace DataManagement
 
                 try
                 {
-                    // A failed move is only logged; true still comes back because the source
-                    // folder existed.
+                    // A failed move is logged and false comes back.
                     Directory.Move(srcFolder, dstFolder);
                 }
                 catch (Exception ex)
                 {
                     Trace.TraceWarning("Unable to rename measurement folder. Exception: " + ex.Message);
+                    return false;
                 }
                 return true;
             }
