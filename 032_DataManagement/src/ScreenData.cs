@@ -147,12 +147,28 @@ namespace DataManagement
         }
 
         /// <summary>
-        /// Returns the reference-based hash, so two equal instances usually get different hash
-        /// codes; as dictionary keys or in hash sets, equal layouts are not matched.
+        /// Returns a hash of the same fields that Equals compares, so equal layouts get equal hash
+        /// codes and are matched as dictionary keys or in hash sets.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + SliceWidth;
+                hash = hash * 31 + SliceHeight;
+                hash = hash * 31 + SliceCount;
+                hash = hash * 31 + SectorWidth;
+                hash = hash * 31 + SectorHeight;
+                hash = hash * 31 + SectorCount;
+                hash = hash * 31 + Left;
+                hash = hash * 31 + Top;
+                hash = hash * 31 + Right;
+                hash = hash * 31 + Bottom;
+                hash = hash * 31 + StepH.GetHashCode();
+                hash = hash * 31 + StepV.GetHashCode();
+                return hash;
+            }
         }
 
     }
