@@ -225,7 +225,7 @@ namespace DataManagement
                 {
                     // 2048 * 56 = 114,688 samples. Any other raw data length in a version 1.0 or
                     // 1.2 measurement forces configuration_type 1.
-                    if (RawData.Length != 2048 * 56)
+                    if (RawData != null && RawData.Length != 2048 * 56)
                         config.config.configuration_type = 1;
                 }
             }
