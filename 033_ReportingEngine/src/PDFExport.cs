@@ -98,8 +98,8 @@ namespace ReportingEngine
                 curY += blockOffset + textHeight;
             }
 
-            // Save failures such as the file being open in a viewer are only traced, so the caller
-            // cannot tell the PDF was not written.
+            // Save failures such as the file being open in a viewer are traced and then passed on
+            // to the caller.
             try
             {
                 document.Save(outputPath);
@@ -107,6 +107,7 @@ namespace ReportingEngine
             catch(Exception e)
             {
                 Trace.TraceWarning("Exception on generating PDF report: " + e.Message);
+                throw;
             }
         }
 
