@@ -97,10 +97,10 @@ namespace ReportingEngine
         /// </summary>
         public static string GenerateImageFileName()
         {
-            // The name has one-second resolution, so two images added within the same second share
-            // a file name and the second overwrites the first.
+            // The time stamp has one-second resolution, so a unique suffix keeps names of images
+            // added within the same second apart.
             var timeStamp = DateTime.Now.ToString("yyyyMMddTHHmmss");
-            return timeStamp;
+            return timeStamp + "_" + Guid.NewGuid().ToString("N");
         }
 
         /// <summary>

@@ -91,6 +91,8 @@ namespace MiraNeo.Tests
             restarted.RemoveItem(0);
             Assert.False(restarted.IsReportGenerated);
             Assert.False(File.Exists(ReportFile));
+            // Items added within one second have images of their own, which outlive the removed one.
+            Assert.All(restarted.GetReportItems(), i => Assert.True(File.Exists(i.FileName), i.Title + " lost its image"));
         }
 
         [Fact]
