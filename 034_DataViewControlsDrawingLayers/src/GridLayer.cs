@@ -109,6 +109,8 @@ namespace DataViewControlsDrawingLayers
 
 				_Lines = lines;
 			}
+			else
+				_Lines = new ObservableCollection<LineDO>();
 		}
 
 		protected override void UpdateViewModel(bool isFull)
