@@ -69,10 +69,13 @@ void main()
             float p2 = sqrt(z / (x2 + 25.0 * y2 + z));
 
             int index = int(roundEven((r2 + r1) * u_freqSpeed + u_freqDelay)) - 1;
-            int pos = pair * VECTOR_LENGTH + index;
-            float weight = p1 * p2;
-            sumRe += inputData[2 * pos] * weight;
-            sumIm += inputData[2 * pos + 1] * weight;
+            if (index >= 0 && index < VECTOR_LENGTH)
+            {
+                int pos = pair * VECTOR_LENGTH + index;
+                float weight = p1 * p2;
+                sumRe += inputData[2 * pos] * weight;
+                sumIm += inputData[2 * pos + 1] * weight;
+            }
         }
     }
 

@@ -149,12 +149,14 @@ namespace MiraNeoMatrixCpuLibrary.Maths
                         float cos = cos1 * cos2;
 
                         // Round-trip distance in mm over speed plus the delay in microseconds,
-                        // times the sample rate, gives the sample index; an index outside the
-                        // vector throws.
+                        // times the sample rate, gives the sample index; a sample outside this
+                        // pair's vector adds nothing.
                         int delay0 = (int)System.Math.Round(((R2_C + R1_C) / 1000.0f / fSpeed + fDelay / 1e6f) * fADCfreq) - 1;
-
-                        sumRe += dataRe[pos * _pConstants.VECTOR_LENGTH + delay0] * cos;
-                        sumIm += dataIm[pos * _pConstants.VECTOR_LENGTH + delay0] * cos;
+                        if (delay0 >= 0 && delay0 < _pConstants.VECTOR_LENGTH)
+                        {
+                            sumRe += dataRe[pos * _pConstants.VECTOR_LENGTH + delay0] * cos;
+                            sumIm += dataIm[pos * _pConstants.VECTOR_LENGTH + delay0] * cos;
+                        }
                     }
                 }
             }
