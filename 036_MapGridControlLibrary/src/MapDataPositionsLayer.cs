@@ -77,7 +77,7 @@ namespace MapGridControlLibrary
             // The square side is the pixel width of one cell averaged over both axes; at 20 px by
             // 10 px per cell the side is 15 px.
             var halfCell = ConvertDistanceWorld2Pixel(new Point(0.5, 0.5));
-            var size = (halfCell.X + halfCell.Y) / 2.0;
+            var size = halfCell.X + halfCell.Y;
             _Rectangles = new ObservableCollection<RectangleDO>();
             for (var i = 0; i < _positions.Count; i++)
             {
