@@ -466,9 +466,9 @@ namespace MapGridControlLibrary
             // A cursor 30 px past the right edge, with 10 px per cell, gives a pan of 40 px, which
             // is 4 cells.
             if (pw.X >= w) dpx = pw.X - w + dw.X;
-            if (pw.X <= 0) dpx = 0 - pw.X - dw.X;
+            if (pw.X <= 0) dpx = pw.X - dw.X;
             if (pw.Y >= h) dpy = pw.Y - h + dw.Y;
-            if (pw.Y <= 0) dpy = 0 - pw.Y - dw.Y;
+            if (pw.Y <= 0) dpy = pw.Y - dw.Y;
             var delta = ConvertDistancePixel2World(new Point(dpx, dpy));
             return delta;
         }
