@@ -224,6 +224,12 @@ namespace DebugDataController
     /// <returns>Full pathname.</returns>
     protected string GetMapPath(DataCaseEnum c1, DataCaseEnum c2, int x, int y, string fileName)
     {
+      var mapSize = _mapSizes[new ValueTuple<DataCaseEnum, DataCaseEnum>(c1, c2)];
+      if (mapSize.Item1 == 0 || mapSize.Item2 == 0)
+      {
+        return null;
+      }
+
       return Path.Combine(_rootDirectoryToLoad, "MAP", ConvertToPathPart(c1), ConvertToPathPart(c2), ConvertToPosPart(c1, c2, x, y), fileName);
     }
 

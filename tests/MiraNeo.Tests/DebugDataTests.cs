@@ -54,6 +54,7 @@ namespace MiraNeo.Tests
                 // The map recorded is 2 x 1: position 3 wraps round to 1.
                 Assert.Equal(mapRaw, controller.GetMapRawData(DataCaseEnum.S8x4, DataCaseEnum.Linear, 3, 1));
                 Assert.Null(controller.GetBscanRawData(DataCaseEnum.S8x4, DataCaseEnum.Matrix));
+                Assert.Null(controller.GetMapRawData(DataCaseEnum.S8x4, DataCaseEnum.Matrix, 1, 1));
             }
             finally
             {
