@@ -163,6 +163,7 @@ namespace VolumeViewControlLibrary
             float scaleX = (float)(_initViewport.Width / width);
             float scaleY = (float)(_initViewport.Height / height);
             float scale = Math.Min(scaleX, scaleY);
+            scale = (float)Math.Max(1d, Math.Min((double)scale, (double)_MaxZoomFactor));
 
             _currentZoomFactorX = scale;
             _currentZoomFactorY = scale;
