@@ -228,9 +228,9 @@ namespace VolumeViewControlLibrary
 
                 if ( lstsetgatepositionmessageY.Count > 0 )
                 {
-                    // A Y gate position is only reported as processed; nothing is set on the
-                    // context for it.
+                    // A Y gate position sets the Y gate range on the context.
                     SetGatePositionMessage setgatepositionmessageY = lstsetgatepositionmessageY.First();
+                    _context.SetGateYPosition( setgatepositionmessageY.BeginPosition, setgatepositionmessageY.EndPosition );
                     processedMessages.Add( setgatepositionmessageY );
                 }
 
@@ -238,9 +238,9 @@ namespace VolumeViewControlLibrary
 
                 if ( lstsetgatepositionmessageZ.Count > 0 )
                 {
-                    // Likewise, a Z gate position is reported as processed without being applied
-                    // to the context.
+                    // Likewise, a Z gate position sets the Z gate range on the context.
                     SetGatePositionMessage setgatepositionmessageZ = lstsetgatepositionmessageZ.First();
+                    _context.SetGateZPosition( setgatepositionmessageZ.BeginPosition, setgatepositionmessageZ.EndPosition );
                     processedMessages.Add( setgatepositionmessageZ );
                 }
             }
