@@ -42,7 +42,20 @@ namespace VolumeViewControlLibrary
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + this.DimX;
+                hash = hash * 31 + this.DimY;
+                hash = hash * 31 + this.DimZ;
+                hash = hash * 31 + this.OriginX.GetHashCode();
+                hash = hash * 31 + this.OriginY.GetHashCode();
+                hash = hash * 31 + this.OriginZ.GetHashCode();
+                hash = hash * 31 + this.SizeX.GetHashCode();
+                hash = hash * 31 + this.SizeY.GetHashCode();
+                hash = hash * 31 + this.SizeZ.GetHashCode();
+                return hash;
+            }
         }
     }
 }
