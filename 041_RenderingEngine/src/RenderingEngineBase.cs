@@ -50,8 +50,8 @@ namespace RenderingEngine
 		/// </summary>
 		protected AutoResetEvent _LoopWaitHandler = new AutoResetEvent(false);
 		/// <summary>
-		/// Starts signalled and is reset only when the loop begins, so waiting before the thread
-		/// runs returns at once.
+		/// Starts signalled and is reset when the thread is launched, so waiting before launch
+		/// returns at once.
 		/// </summary>
 		protected ManualResetEvent _MessageQueueFinishedWaitHandler = new ManualResetEvent(true);
 
@@ -91,6 +91,7 @@ namespace RenderingEngine
 		{
 			RenderingThread = new Thread(RenderingEngineThread);
 			RenderingThread.Name = name; 
+			_MessageQueueFinishedWaitHandler.Reset();
 			RenderingThread.Start();
 		}
 
@@ -259,8 +260,9 @@ namespace RenderingEngine
 
 		public void Stop()
 		{
-			// Pushed straight on the queue, which is assumed to exist already.
-			messageQueue.PushMessage(new AbortMessage()); // abort
+			// Pushed on the queue when it exists; the loop also ends on the cleared flag.
+			isRunning = false;
+			messageQueue?.PushMessage(new AbortMessage()); // abort
 			ProcessRequest();
 			suspender.Set();
 			// Blocks until the worker leaves its loop; the handles are disposed only after that.
