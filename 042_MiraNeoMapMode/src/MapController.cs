@@ -692,12 +692,14 @@ namespace MiraNeoMapMode
 			_panelViewController.SetNewEnabled(!_dataManager.IsRuntime);
 			lock (_timerLocker)
 			{
-				if (_screenshotTimer != null)
+				var timer = sender as Timer;
+				if (timer != null)
 				{
-					_screenshotTimer.Stop();
-					_screenshotTimer.Elapsed -= ScreenshotTimer_Elapsed;
-					_screenshotTimer.Dispose();
-					_screenshotTimer = null;
+					timer.Stop();
+					timer.Elapsed -= ScreenshotTimer_Elapsed;
+					timer.Dispose();
+					if (_screenshotTimer == timer)
+						_screenshotTimer = null;
 				}
 			}
 		}
