@@ -978,7 +978,7 @@ namespace MiraNeoMapMode
                     
                         for (var x = 0; x < screenDataWidth; x++)
                         {
-                            var dataX = (int) Math.Round(scale*x);
+                            var dataX = (int) Math.Floor(scale*x);
                             for (var y = 0; y < _dataHeight; y++)
                             {
                                 var screenIndex = y * screenDataWidth + x;
