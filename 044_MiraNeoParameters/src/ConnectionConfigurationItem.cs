@@ -91,7 +91,7 @@ namespace MiraNeoParameters
 			{
 				_deviceSlave = null;
 			}
-			if (slave != null && DeviceDescription.Equal(_deviceMaster, slave))
+			if (_deviceSlave != null && DeviceDescription.Equal(_deviceMaster, _deviceSlave))
 			{
 				_deviceMaster = null;
 			}
