@@ -150,13 +150,14 @@ namespace MiraNeoSectorProcessing
         {
             // Stop any running SAFT processing
             // Stop background worker
-            if (_saftWorker != null)
+            // Reset clears any earlier completion signal, so WaitOne waits for the job that is
+            // running now. WaitOne has no timeout, and this call blocks until the DoWork
+            // handler reaches its finally block.
+            _saftWaitHandler.Reset();
+            var worker = _saftWorker;
+            if (worker != null)
             {
-                // Reset clears any earlier completion signal, so WaitOne waits for the job that is
-                // running now. WaitOne has no timeout, and this call blocks until the DoWork
-                // handler reaches its finally block.
-                _saftWaitHandler.Reset();
-                _saftWorker.CancelAsync();
+                worker.CancelAsync();
                 // This call is made on the caller's thread; if the completion path needs that same
                 // thread, the call can block until the job finishes.
                 _saftWaitHandler.WaitOne();
@@ -235,12 +236,13 @@ namespace MiraNeoSectorProcessing
         protected void StartProcessingInBackThread(DoWorkEventHandler processingHandler)
         {
             // Stop background worker
-            if (_saftWorker != null)
+            // These are the same cancel-and-wait steps as in DisposeSaft. They block the
+            // caller until the previous job has set the wait handle.
+            _saftWaitHandler.Reset();
+            var worker = _saftWorker;
+            if (worker != null)
             {
-                // These are the same cancel-and-wait steps as in DisposeSaft. They block the
-                // caller until the previous job has set the wait handle.
-                _saftWaitHandler.Reset();
-                _saftWorker.CancelAsync();
+                worker.CancelAsync();
                 _saftWaitHandler.WaitOne();
             }
 
@@ -248,8 +250,7 @@ namespace MiraNeoSectorProcessing
             _saftWorker = new BackgroundWorker() { WorkerSupportsCancellation = true };
             _saftWorker.DoWork += processingHandler;
             // A new BackgroundWorker is created for each job. The completion handler is detached
-            // again in _saftWorker_RunWorkerCompleted, provided a worker field is still set at
-            // that point.
+            // again in _saftWorker_RunWorkerCompleted, from the worker that raised the event.
             _saftWorker.RunWorkerCompleted += _saftWorker_RunWorkerCompleted;
             _saftWorker.RunWorkerAsync();
         }
@@ -257,11 +258,11 @@ namespace MiraNeoSectorProcessing
         private void _saftWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             OnProcessingFinished?.Invoke();
-            // By the time this runs, DoWork has usually already set _saftWorker to null, so the
-            // detach is normally skipped.
-            if (_saftWorker != null)
+            // The handler is detached from the worker that raised the event, which may no longer
+            // be the one held in _saftWorker.
+            if (sender is BackgroundWorker worker)
             {
-                _saftWorker.RunWorkerCompleted -= _saftWorker_RunWorkerCompleted;
+                worker.RunWorkerCompleted -= _saftWorker_RunWorkerCompleted;
             }
         }
 
