@@ -73,7 +73,21 @@ namespace MiraNeoExperimentalMode
             {
                 // If the read throws, AddChirp is never reached, so the model and the grid stay in
                 // step.
-                string lContent = File.ReadAllText(lDialog.FileName);
+                string lContent;
+                try
+                {
+                    lContent = File.ReadAllText(lDialog.FileName);
+                }
+                catch (IOException ex)
+                {
+                    MessageBox.Show(ex.Message);
+                    return;
+                }
+                catch (UnauthorizedAccessException ex)
+                {
+                    MessageBox.Show(ex.Message);
+                    return;
+                }
                 // The model is updated first, and the cell is marked active only after the event
                 // has been raised without throwing.
                 _chirps.AddChirp(r, c, lContent);
