@@ -49,6 +49,10 @@ namespace FeedbackReporter.Jira
             }
             foreach (var attachment in content.Attachments)
             {
+                if (attachment == null)
+                {
+                    continue;
+                }
                 await _jsdRestApiHelper.AttachFile(issueKey, attachment);
             }
         }
@@ -112,7 +116,7 @@ namespace FeedbackReporter.Jira
                         // Attachment paths in the saved content point to the original machine's
                         // locations, so each is remapped by file name to the extracted copy; an
                         // attachment missing from the archive becomes null.
-                        var newAttFilePath = unzippedFiles.FirstOrDefault(f => f.EndsWith(attFileName));
+                        var newAttFilePath = unzippedFiles.FirstOrDefault(f => Path.GetFileName(f) == attFileName);
                         content.Attachments[i] = newAttFilePath;
                     }
                     await SendContent(content);
