@@ -383,7 +383,7 @@ namespace MiraNeoLinearCpuLibrary.Maths
             }
             // for i1=(2*DEL):g_length, SH(i1) = SH(i1) / exp((i1-2*DEL) * 0.02); end;
             int i_second = iDelay_smp*2 - 1;
-            for (int i = i_second; i < _pConstants.VECTOR_LENGTH; i++)
+            for (int i = Math.Max(0, i_second); i < _pConstants.VECTOR_LENGTH; i++)
             {
                 float v = (i - i_second)*0.02f;
                 SH[i] = SH[i] / (float)Math.Exp(v);
@@ -535,7 +535,7 @@ namespace MiraNeoLinearCpuLibrary.Maths
 
             // for i1=(2*DEL):g_length, SH(i1)=SH(i1)/exp((i1-2*DEL)*0.02); end;
             int i_second = iDelay_smp * 2;
-            for (int i = i_second - 1; i < _pConstants.VECTOR_LENGTH; i++)
+            for (int i = Math.Max(0, i_second - 1); i < _pConstants.VECTOR_LENGTH; i++)
             {
                 float v = (i + 1 - i_second) * 0.02f;
                 SH[i] = SH[i] / (float)Math.Exp(v);
@@ -634,7 +634,7 @@ namespace MiraNeoLinearCpuLibrary.Maths
 
             // for i1=(2*DEL):g_length, SH(i1)=SH(i1)/exp((i1-2*DEL)*0.02); end;
             int i_second = iDelay_smp * 2;
-            for (int i = i_second - 1; i < _pConstants.VECTOR_LENGTH; i++)
+            for (int i = Math.Max(0, i_second - 1); i < _pConstants.VECTOR_LENGTH; i++)
             {
                 float v = (i + 1 - i_second) * 0.02f;
                 SH[i] = SH[i] / (float)Math.Exp(v);
