@@ -78,8 +78,20 @@ namespace AccessPointRPCClient
         {
             RaiseLogMessage("AccessPointRPCClient start communication with server at " + RPCServerTarget, 1);
 
-            // A new channel is created on every attempt. The previous channel, if any, is replaced
-            // without being shut down here.
+            // A new channel is created on every attempt. The previous channel, if any, and its
+            // subscriptions are shut down before it is replaced.
+            UnsubscribeFromAPEvents();
+            if (_channel != null)
+            {
+                try
+                {
+                    await _channel.ShutdownAsync();
+                }
+                catch (InvalidOperationException)
+                {
+                    // The channel was already shut down.
+                }
+            }
             _channel = new Channel(RPCServerTarget, ChannelCredentials.Insecure);
             if (!await ConnectToChannelAsync())
             {
@@ -155,6 +167,7 @@ namespace AccessPointRPCClient
                 // client.
                 _subscriberAddresses.Unsubscribe();
                 _subscriberAddresses.Dispose();
+                _subscriberAddresses = null;
             }
 
             if (_subscriberAPStatus != null)
@@ -165,6 +178,7 @@ namespace AccessPointRPCClient
 
                 _subscriberAPStatus.Unsubscribe();
                 _subscriberAPStatus.Dispose();
+                _subscriberAPStatus = null;
             }
         }
 
@@ -425,10 +439,10 @@ namespace AccessPointRPCClient
             // reconnect even when this call fails.
             _accessPointSettings = accessPointSettings;
 
-            // Blocks for up to 10 seconds. If called from StartRPCConnection on a context that
-            // waits on the same thread, this Wait can block. The channel state is checked
+            // Blocks for up to 10 seconds. The connection is started on the thread pool so that
+            // its continuations do not need the calling thread. The channel state is checked
             // afterwards rather than trusting the returned value.
-            StartRPCConnection().Wait(10000);
+            Task.Run(() => StartRPCConnection()).Wait(10000);
 
             if (!IsRPCChannelOk)
             {
