@@ -41,7 +41,7 @@ namespace SignalViewControlLibrary
 			else
 			{
 				_Lines.Add(CreateLine(new Point(signalHPoint, zero.Y), new Point(signalHPoint, delayStart.Y)));
-				_Lines.Add(CreateLine(new Point(signalHPoint, delayStart.Y), new Point(w, delayStart.Y + delayStop.Y)));
+				_Lines.Add(CreateLine(new Point(signalHPoint, delayStart.Y), new Point(w, delayStart.Y + delayStop.Y - zero.Y)));
 			}
 
 		}
