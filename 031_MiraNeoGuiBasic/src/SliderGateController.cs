@@ -93,8 +93,8 @@ namespace MiraNeoGuiBasic
                 _bInteraction = true;
                 // Indices map linearly onto the runner area, first index at _RunnerAreaBegin and
                 // last at _RunnerAreaEnd; for example a 200 px area with 11 values gives step 20,
-                // so index 3 sits 60 px in. A RangeCount of 1 divides by zero here.
-                double step = _RunnerAreaSize / (RangeCount - 1);
+                // so index 3 sits 60 px in. A RangeCount of 1 parks the runners at the start.
+                double step = RangeCount > 1 ? _RunnerAreaSize / (RangeCount - 1) : 0;
                 PositionGateBegin = _RunnerAreaBegin + _gateBegin.Index * step;
                 PositionGateEnd = _RunnerAreaBegin + _gateEnd.Index * step;
                 LabelBeginText = _gateBegin.ToString();
