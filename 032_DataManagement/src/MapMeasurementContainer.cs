@@ -492,7 +492,7 @@ namespace DataManagement
                 var data = _shotData.First().Value;
                 // 4096 * 14 * 2 = 114688 samples; any other raw length sets configuration type 1.
                 int old = 4096 * 14 * 2; //4096 is length of computed rows
-                if (data.RawData.Length != old)
+                if (data.RawData != null && data.RawData.Length != old)
                 {
                     config.config.configuration_type = 1;
                 }
