@@ -916,9 +916,9 @@ namespace ViewOpenTK
 
             vec = Vector4d.Transform(vec, mmdl);
             vec = Vector4d.Transform(vec, proj);
-            // Divides by Z, not W, so this is an approximate perspective divide. The result is in
-            // window coordinates with the origin at the bottom-left.
-            Vector2d sc = new Vector2d((vec.X / vec.Z), (vec.Y / vec.Z));
+            // The perspective divide by W. The result is in window coordinates with the origin at
+            // the bottom-left.
+            Vector2d sc = new Vector2d((vec.X / vec.W), (vec.Y / vec.W));
 
             x_screen = viewport[0] + ((sc.X + 1) / 2.0) * viewport[2];
             y_screen = viewport[1] + ((sc.Y + 1) / 2.0) * viewport[3];
