@@ -281,11 +281,16 @@ namespace CommunicationShared
                 bool bSlaveConnectionSucceeded = slavePortsInitializer.StartConnection(msg.SlaveDeviceAddress);
 
                 // Both units must connect, or neither brick is created. A half-connected 16x4 pair
-                // is never driven.
+                // is never driven, and the unit that did connect is let go.
                 if (bMasterConnectionSucceeded && bSlaveConnectionSucceeded)
                 {
                     CreateBrick16x4Master();
                     CreateBrick16x4Slave();
+                }
+                else
+                {
+                    masterPortsInitializer.FinishConnection();
+                    slavePortsInitializer.FinishConnection();
                 }
 
                 NetworkConnectedEvent?.Invoke(bMasterConnectionSucceeded && bSlaveConnectionSucceeded);
