@@ -252,7 +252,7 @@ namespace CommunicationShared
             _dataCollector.Clear();
 
             DisposeBrickMaster();
-            DisposeBriskSlave();
+            DisposeBrickSlave();
 
             PortsInitializer masterPortsInitializer = new PortsInitializer();
             PortsInitializer slavePortsInitializer = new PortsInitializer();
@@ -512,7 +512,7 @@ namespace CommunicationShared
             #endregion
 
             DisposeBrickMaster();
-            DisposeBriskSlave();
+            DisposeBrickSlave();
 
             NetworkDisconnectedEvent?.Invoke();
         }
@@ -540,7 +540,7 @@ namespace CommunicationShared
             StopHeartbeatMaster();
         }
 
-        protected void DisposeBriskSlave()
+        protected void DisposeBrickSlave()
         {
             UnsubscribeDataReceiverSlave(_dataReceiverSlave);
             if (_brickSlave != null)

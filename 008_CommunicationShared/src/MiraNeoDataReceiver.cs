@@ -186,7 +186,7 @@ namespace CommunicationShared
 
         protected void OnMatrixDataReady(short[] speedData, short[] matrixData, int dataSize) => MatrixDataReadyEvent?.Invoke(speedData, matrixData, dataSize, DateTime.Now - _time0);
 
-        protected void OnBscanGolsyDataReady(short[] speedData, short[] golayAData, short[] golayBData, int dataSize) => BscanGolayDataReadyEvent?.Invoke(speedData, golayAData, golayBData, dataSize, DateTime.Now - _time0);
+        protected void OnBscanGolayDataReady(short[] speedData, short[] golayAData, short[] golayBData, int dataSize) => BscanGolayDataReadyEvent?.Invoke(speedData, golayAData, golayBData, dataSize, DateTime.Now - _time0);
 
         protected void OnMetrologyDataReady(short[] data, short[] gain) => MetrologyDataReadyEvent?.Invoke(data, gain);
 
@@ -626,7 +626,7 @@ namespace CommunicationShared
             }
             if (dstArrayIndex == 1 && shotIndex == _linearShotCount - 1)
             {
-                OnBscanGolsyDataReady(_speedData, _golayAData, _golayBData, _speedDataSize + _golayDataSize);
+                OnBscanGolayDataReady(_speedData, _golayAData, _golayBData, _speedDataSize + _golayDataSize);
                 CreateSpeedDataArray();
                 CreateGolayDataArrays();
             }

@@ -227,7 +227,7 @@ namespace CommunicationShared
             // Published only after the last shot of the B run, when both arrays are complete.
             if((a == 1) && (b == _linearShotCount - 1))
             {
-                OnBscanGolsyDataReady(_speedData, _golayAData, _golayBData, _speedDataSize + _golayDataSize);
+                OnBscanGolayDataReady(_speedData, _golayAData, _golayBData, _speedDataSize + _golayDataSize);
                  CreateSpeedDataArray();
                 CreateGolayDataArrays();
             }

@@ -261,7 +261,7 @@ namespace CommunicationShared
 
             if((a == 1) && (b == _linearShotCount - 1))
             {
-                OnBscanGolsyDataReady(_speedData, _golayAData, _golayBData, _speedDataSize + _golayDataSize);
+                OnBscanGolayDataReady(_speedData, _golayAData, _golayBData, _speedDataSize + _golayDataSize);
                  CreateSpeedDataArray();
                 CreateGolayDataArrays();
             }
