@@ -79,7 +79,7 @@ namespace ViewOpenTK
 
         private readonly float[] _ambient = { 0.0f, 0.0f, 0.0f, 1.0f };
         private readonly float[] _diffuse = { 1.0f, 1.0f, 1.0f, 1.0f };
-        private readonly float[] _spectacular = { 1.0f, 1.0f, 1.0f, 1.0f };
+        private readonly float[] _specular = { 1.0f, 1.0f, 1.0f, 1.0f };
         private readonly float[] _matAmbient = { 0.3f, 0.3f, 0.3f, 1.0f };
         private readonly float[] _matDiffuse = { 0.6f, 0.6f, 0.6f, 1.0f };
         private readonly float[] _matSpecular = { 0.6f, 0.6f, 0.6f, 1.0f };
@@ -470,7 +470,7 @@ namespace ViewOpenTK
 
             GL.Light(LightName.Light0, LightParameter.Ambient, _ambient);
             GL.Light(LightName.Light0, LightParameter.Diffuse, _diffuse);
-            GL.Light(LightName.Light0, LightParameter.Specular, _spectacular);
+            GL.Light(LightName.Light0, LightParameter.Specular, _specular);
             // Two-sided lighting lights back faces too, so the inside of open meshes does not
             // appear black.
             GL.LightModel(LightModelParameter.LightModelTwoSide, 1.0f);

@@ -1899,10 +1899,10 @@ namespace MiraNeoDesktop
     {
       if (!_config.SoundDaq.State) return;
 
-      var assembler = Assembly.GetExecutingAssembly();
-      var resourceName = assembler.GetManifestResourceNames().Single(str => str.EndsWith("ClickOn.wav"));
+      var assembly = Assembly.GetExecutingAssembly();
+      var resourceName = assembly.GetManifestResourceNames().Single(str => str.EndsWith("ClickOn.wav"));
 
-      var soundPlayer = new SoundPlayer(assembler.GetManifestResourceStream(resourceName));
+      var soundPlayer = new SoundPlayer(assembly.GetManifestResourceStream(resourceName));
       soundPlayer.Play();
     }
 

@@ -185,7 +185,7 @@ namespace SysaRel.Stages
             _p7pwg = new ProcessingWorkGroup2D(TIME1, _constants.SENSOR_COUNT * 4);
             CalculateWorkGroup(_p7pwg);
 
-            Assembly thisExe = Assembly.GetExecutingAssembly();
+            Assembly assembly = Assembly.GetExecutingAssembly();
             string shaderHeader = "";
             shaderHeader += string.Format("#define VECTOR_LENGTH {0}\n", _constants.VECTOR_LENGTH);
             // BASE_ITEM_SIZE must match the per-offset block length produced by
@@ -193,7 +193,7 @@ namespace SysaRel.Stages
             shaderHeader += string.Format("#define BASE_ITEM_SIZE {0}\n", _constants.SENSOR_COUNT * 4);
             shaderHeader += string.Format("#define TIME2 {0}\n", TIME2);
             _program1?.Dispose();
-            _program1 = ComputeShaderProgram.Create(shaderHeader + ShaderSource(thisExe, "sw_elim_1.comp"), _p1pwg.SizeX, _p1pwg.SizeY, 1);
+            _program1 = ComputeShaderProgram.Create(shaderHeader + ShaderSource(assembly, "sw_elim_1.comp"), _p1pwg.SizeX, _p1pwg.SizeY, 1);
 
             shaderHeader = "";
             shaderHeader += string.Format("#define VECTOR_LENGTH {0}\n", _constants.VECTOR_LENGTH);
@@ -201,20 +201,20 @@ namespace SysaRel.Stages
             shaderHeader += string.Format("#define TIME1 {0}\n", TIME1);
             shaderHeader += string.Format("#define ZA_ITEM_SIZE {0}\n", _constants.VECTOR_COUNT * TIME1);
             _program2?.Dispose();
-            _program2 = ComputeShaderProgram.Create(shaderHeader + ShaderSource(thisExe, "sw_elim_2.comp"), _p2pwg.SizeX, _p2pwg.SizeY, 1);
+            _program2 = ComputeShaderProgram.Create(shaderHeader + ShaderSource(assembly, "sw_elim_2.comp"), _p2pwg.SizeX, _p2pwg.SizeY, 1);
 
             shaderHeader = "";
             shaderHeader += string.Format("#define VECTOR_COUNT {0}\n", _constants.VECTOR_COUNT);
             shaderHeader += string.Format("#define TIME1 {0}\n", TIME1);
             shaderHeader += string.Format("#define ZA_ITEM_SIZE {0}\n", _constants.VECTOR_COUNT * TIME1);
             _program3?.Dispose();
-            _program3 = ComputeShaderProgram.Create(shaderHeader + ShaderSource(thisExe, "sw_elim_3.comp"), _p3pwg.SizeX, _p3pwg.SizeY, 1);
+            _program3 = ComputeShaderProgram.Create(shaderHeader + ShaderSource(assembly, "sw_elim_3.comp"), _p3pwg.SizeX, _p3pwg.SizeY, 1);
 
             shaderHeader = "";
             shaderHeader += string.Format("#define VECTOR_LENGTH {0}\n", _constants.VECTOR_LENGTH);
             shaderHeader += string.Format("#define TIME1 {0}\n", TIME1);
             _program4?.Dispose();
-            _program4 = ComputeShaderProgram.Create(shaderHeader + ShaderSource(thisExe, "sw_elim_4.comp"), _p4pwg.Size, 1, 1);
+            _program4 = ComputeShaderProgram.Create(shaderHeader + ShaderSource(assembly, "sw_elim_4.comp"), _p4pwg.Size, 1, 1);
 
             shaderHeader = "";
             shaderHeader += string.Format("#define TIME1 {0}\n", TIME1);
@@ -224,21 +224,21 @@ namespace SysaRel.Stages
             shaderHeader += string.Format("#define ZA_ITEM_SIZE {0}\n", _constants.VECTOR_COUNT * TIME1);
             shaderHeader += string.Format("#define MP_ITEM_SIZE {0}\n", _constants.VECTOR_COUNT * KAIN);
             _program5?.Dispose();
-            _program5 = ComputeShaderProgram.Create(shaderHeader + ShaderSource(thisExe, "sw_elim_5.comp"), _p5pwg.SizeX, _p5pwg.SizeY, 1);
+            _program5 = ComputeShaderProgram.Create(shaderHeader + ShaderSource(assembly, "sw_elim_5.comp"), _p5pwg.SizeX, _p5pwg.SizeY, 1);
 
             shaderHeader = "";
             shaderHeader += string.Format("#define KAIN {0}\n", KAIN);
             shaderHeader += string.Format("#define VECTOR_COUNT {0}\n", _constants.VECTOR_COUNT);
             shaderHeader += string.Format("#define MP_ITEM_SIZE {0}\n", _constants.VECTOR_COUNT * KAIN);
             _program6?.Dispose();
-            _program6 = ComputeShaderProgram.Create(shaderHeader + ShaderSource(thisExe, "sw_elim_6.comp"), _p6pwg.SizeX, _p6pwg.SizeY, 1);
+            _program6 = ComputeShaderProgram.Create(shaderHeader + ShaderSource(assembly, "sw_elim_6.comp"), _p6pwg.SizeX, _p6pwg.SizeY, 1);
 
             shaderHeader = "";
             shaderHeader += string.Format("#define VECTOR_COUNT {0}\n", _constants.VECTOR_COUNT);
             shaderHeader += string.Format("#define VECTOR_LENGTH {0}\n", _constants.VECTOR_LENGTH);
             shaderHeader += string.Format("#define BASE_ITEM_SIZE {0}\n", _constants.SENSOR_COUNT * 4);
             _program7?.Dispose();
-            _program7 = ComputeShaderProgram.Create(shaderHeader + ShaderSource(thisExe, "sw_elim_7.comp"), _p7pwg.SizeX, _p7pwg.SizeY, 1);
+            _program7 = ComputeShaderProgram.Create(shaderHeader + ShaderSource(assembly, "sw_elim_7.comp"), _p7pwg.SizeX, _p7pwg.SizeY, 1);
         }
 
         /// <summary>

@@ -164,13 +164,13 @@ namespace SysaRel.Stages
             _p7pwg = new ProcessingWorkGroup2D(TIME1, _constants.SENSOR_COUNT * 4);
             CalculateWorkGroup(_p7pwg);
 
-            Assembly thisExe = Assembly.GetExecutingAssembly();
+            Assembly assembly = Assembly.GetExecutingAssembly();
             string shaderHeader = "";
             shaderHeader += String.Format("#define VECTOR_LENGTH {0}\n", _constants.VECTOR_LENGTH);
             shaderHeader += String.Format("#define BASE_ITEM_SIZE {0}\n", _constants.SENSOR_COUNT * 4);
             // Unlike the full stage, program 1 gets no TIME2 define; u_time2 is set at run time
             // instead.
-            shaderHeader += ShaderSource(thisExe, "sw_elim_1.comp");
+            shaderHeader += ShaderSource(assembly, "sw_elim_1.comp");
             _program1?.Dispose();
             _program1 = ComputeShaderProgram.Create(shaderHeader, _p1pwg.SizeX, _p1pwg.SizeY, 1);
 
@@ -179,7 +179,7 @@ namespace SysaRel.Stages
             shaderHeader += String.Format("#define BASE_ITEM_SIZE {0}\n", _constants.SENSOR_COUNT * 4);
             shaderHeader += String.Format("#define TIME1 {0}\n", TIME1);
             shaderHeader += String.Format("#define ZA_ITEM_SIZE {0}\n", _constants.VECTOR_COUNT * TIME1);
-            shaderHeader += ShaderSource(thisExe, "sw_elim_2.comp");
+            shaderHeader += ShaderSource(assembly, "sw_elim_2.comp");
             _program2?.Dispose();
             _program2 = ComputeShaderProgram.Create(shaderHeader, _p2pwg.SizeX, _p2pwg.SizeY, 1);
 
@@ -187,14 +187,14 @@ namespace SysaRel.Stages
             shaderHeader += String.Format("#define VECTOR_COUNT {0}\n", _constants.VECTOR_COUNT);
             shaderHeader += String.Format("#define TIME1 {0}\n", TIME1);
             shaderHeader += String.Format("#define ZA_ITEM_SIZE {0}\n", _constants.VECTOR_COUNT * TIME1);
-            shaderHeader += ShaderSource(thisExe, "sw_elim_3.comp");
+            shaderHeader += ShaderSource(assembly, "sw_elim_3.comp");
             _program3?.Dispose();
             _program3 = ComputeShaderProgram.Create(shaderHeader, _p3pwg.SizeX, _p3pwg.SizeY, 1);
 
             shaderHeader = "";
             shaderHeader += String.Format("#define VECTOR_LENGTH {0}\n", _constants.VECTOR_LENGTH);
             shaderHeader += String.Format("#define TIME1 {0}\n", TIME1);
-            shaderHeader += ShaderSource(thisExe, "sw_elim_4.comp");
+            shaderHeader += ShaderSource(assembly, "sw_elim_4.comp");
             _program4?.Dispose();
             _program4 = ComputeShaderProgram.Create(shaderHeader, _p4pwg.Size, 1, 1);
 
@@ -205,7 +205,7 @@ namespace SysaRel.Stages
             shaderHeader += String.Format("#define VECTOR_LENGTH {0}\n", _constants.VECTOR_LENGTH);
             shaderHeader += String.Format("#define ZA_ITEM_SIZE {0}\n", _constants.VECTOR_COUNT * TIME1);
             shaderHeader += String.Format("#define MP_ITEM_SIZE {0}\n", _constants.VECTOR_COUNT * KAIN);
-            shaderHeader += ShaderSource(thisExe, "sw_elim_5.comp");
+            shaderHeader += ShaderSource(assembly, "sw_elim_5.comp");
             _program5?.Dispose();
             _program5 = ComputeShaderProgram.Create(shaderHeader, _p5pwg.SizeX, _p5pwg.SizeY, 1);
 
@@ -213,7 +213,7 @@ namespace SysaRel.Stages
             shaderHeader += String.Format("#define KAIN {0}\n", KAIN);
             shaderHeader += String.Format("#define VECTOR_COUNT {0}\n", _constants.VECTOR_COUNT);
             shaderHeader += String.Format("#define MP_ITEM_SIZE {0}\n", _constants.VECTOR_COUNT * KAIN);
-            shaderHeader += ShaderSource(thisExe, "sw_elim_6.comp");
+            shaderHeader += ShaderSource(assembly, "sw_elim_6.comp");
             _program6?.Dispose();
             _program6 = ComputeShaderProgram.Create(shaderHeader, _p6pwg.SizeX, _p6pwg.SizeY, 1);
 
@@ -221,7 +221,7 @@ namespace SysaRel.Stages
             shaderHeader += String.Format("#define VECTOR_COUNT {0}\n", _constants.VECTOR_COUNT);
             shaderHeader += String.Format("#define VECTOR_LENGTH {0}\n", _constants.VECTOR_LENGTH);
             shaderHeader += String.Format("#define BASE_ITEM_SIZE {0}\n", _constants.SENSOR_COUNT * 4);
-            shaderHeader += ShaderSource(thisExe, "sw_elim_7.comp");
+            shaderHeader += ShaderSource(assembly, "sw_elim_7.comp");
             _program7?.Dispose();
             _program7 = ComputeShaderProgram.Create(shaderHeader, _p7pwg.SizeX, _p7pwg.SizeY, 1);
         }
