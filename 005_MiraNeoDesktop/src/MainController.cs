@@ -1269,7 +1269,7 @@ namespace MiraNeoDesktop
 
 
 
-    [Obsolete("See task A1040-1019. Device serials check removed from desktop application")]
+    [Obsolete("Device serials check removed from desktop application")]
     private bool ConnectionConfiguration_CheckDevicesLicensing(ConfigurationTypeEnum configurationType, string master, string slave)
     {
       var serialsCheckResult = new LicensingEngineBootStrapperMiraNeoDesktop().
