@@ -341,7 +341,7 @@ namespace BelbeVio
             {
                 // The axis length is 4096 samples converted to microseconds at the current ADC
                 // frequency.
-                _farmViewController.SignalLength_unit = (double)_analysis.ConvertSampleToTimeMcs(4096);
+                _farmViewController.SignalLength_unit = _analysis.ConvertSampleToTimeMcs(4096);
                 _farmViewController.Update();
             }
         }
@@ -350,7 +350,7 @@ namespace BelbeVio
         {
             if (_ascanViewController != null)
             {
-                _ascanViewController.SignalLength_unit = (double)_analysis.ConvertSampleToTimeMcs(4096);
+                _ascanViewController.SignalLength_unit = _analysis.ConvertSampleToTimeMcs(4096);
                 _ascanViewController.Update();
             }
         }

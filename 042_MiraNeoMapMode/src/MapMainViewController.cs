@@ -726,13 +726,13 @@ namespace MiraNeoMapMode
                        DimY = _config.Calculator.MapDimY_pt,
                        DimZ = _config.Calculator.MapDimZ_pt_GL,
 
-                       OriginX = (float) _config.Calculator.MapOriginXLeft_mm,
-                       OriginY = (float) _config.Calculator.MapOriginYBack_mm,
+                       OriginX = _config.Calculator.MapOriginXLeft_mm,
+                       OriginY = _config.Calculator.MapOriginYBack_mm,
                        OriginZ = 0,
 
-                       SizeX = (float) _config.Calculator.MapSizeX_mm,
-                       SizeY = (float) _config.Calculator.MapSizeY_mm_GL,
-                       SizeZ = (float) _config.Calculator.MapSizeZ_mm,
+                       SizeX = _config.Calculator.MapSizeX_mm,
+                       SizeY = _config.Calculator.MapSizeY_mm_GL,
+                       SizeZ = _config.Calculator.MapSizeZ_mm,
                    };
 
                 // On a real size change the old volume is cleared before the new size is set, and
@@ -767,13 +767,13 @@ namespace MiraNeoMapMode
                        DimY = _config.Calculator.MapDimY_pt,
                        DimZ = _config.Calculator.MapDimZ_pt,
 
-                       OriginX = (float)_config.Calculator.MapOriginXLeft_mm,
-                       OriginY = (float)_config.Calculator.MapOriginYBack_mm,
+                       OriginX = _config.Calculator.MapOriginXLeft_mm,
+                       OriginY = _config.Calculator.MapOriginYBack_mm,
                        OriginZ = 0,
 
-                       SizeX = (float)_config.Calculator.MapSizeX_mm,
-                       SizeY = (float)_config.Calculator.MapSizeY_mm,
-                       SizeZ = (float)_config.Calculator.MapSizeZ_mm,
+                       SizeX = _config.Calculator.MapSizeX_mm,
+                       SizeY = _config.Calculator.MapSizeY_mm,
+                       SizeZ = _config.Calculator.MapSizeZ_mm,
                    };
 
             _ascanViewController.SetAscanSize(dataSize);
@@ -1085,21 +1085,21 @@ namespace MiraNeoMapMode
             // Each doubling of the data adds about 6 dB, so 6 dB per power is subtracted to keep
             // the displayed gain equal to the user setting; with power 4 and a gain of 10 dB the
             // renderer receives -14.
-            _volumeViewController.SetGain((float)(-6 * _dataScalePower + _config.ColorGain.Gain));
+            _volumeViewController.SetGain(-6 * _dataScalePower + _config.ColorGain.Gain);
         }
         protected void SetThreshold()
         {
             // Threshold is capped at 100 before it reaches the renderer.
-            _volumeViewController.SetThreshold((float)Math.Min(100, _config.MapThreshold.Threshold));
+            _volumeViewController.SetThreshold(Math.Min(100, _config.MapThreshold.Threshold));
         }
         protected void SetIsoLevel()
         {
             // Iso level is capped at 100 in the same way as the threshold.
-            _volumeViewController.SetIsoLevel((float)Math.Min(100, _config.MapIsoLevel.Level));
+            _volumeViewController.SetIsoLevel(Math.Min(100, _config.MapIsoLevel.Level));
         }
         protected void SetOpacity()
         {
-            _volumeViewController.SetOpacity((float)_config.MapOpacity.Opacity);
+            _volumeViewController.SetOpacity(_config.MapOpacity.Opacity);
         }
         #endregion // Data to render
 
