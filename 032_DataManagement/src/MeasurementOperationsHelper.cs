@@ -37,9 +37,7 @@ namespace DataManagement
         /// <returns></returns>
         protected int GetNexId()
         {
-            int ret = NEXT_ID++;
-
-            return ret;
+            return NEXT_ID++;
         }
 
 

@@ -16,9 +16,7 @@ namespace DataManagement
                 WriteIndented = pretty
             };
 
-            string json = JsonSerializer.Serialize(obj, options);
-
-            return json;
+            return JsonSerializer.Serialize(obj, options);
         }
 
         /// <summary>
@@ -27,8 +25,7 @@ namespace DataManagement
         /// </summary>
         public static TType Deserialize<TType>(string str)
         {
-            TType obj = JsonSerializer.Deserialize<TType>(str);
-            return obj;
+            return JsonSerializer.Deserialize<TType>(str);
         }
 
     }
