@@ -17,10 +17,10 @@ namespace MiraNeoDesktop
         private static int SNRDB = 14;
         private static float COSIM = 0.9f;
 
-        private static int sensorCountX = 8;
-        private static int sensorCountY = 4;
-        private static int sensorCount = 32;
-        private static int signalLength = 4096;
+        private static int sensorCountX = ArraySelfchekConstants.SENSOR_COUNT_X;
+        private static int sensorCountY = ArraySelfchekConstants.SENSOR_COUNT_Y;
+        private static int sensorCount = ArraySelfchekConstants.SENSOR_COUNT;
+        private static int signalLength = ArraySelfchekConstants.VECTOR_LENGTH;
 
         /// <summary>
         /// Shared static buffers, so concurrent calls to Do would overwrite each other.
@@ -33,9 +33,9 @@ namespace MiraNeoDesktop
 
         public static void Do(short[] noise, short[] signals, out bool[] status, out float[] medb, out float[] simpc)
         {
-            status = new bool[32];
-            medb = new float[32];
-            simpc = new float[32];
+            status = new bool[sensorCount];
+            medb = new float[sensorCount];
+            simpc = new float[sensorCount];
             for (int x = 0; x < sensorCountX; x++)      //по х
             {
                 for (int y = 0; y < sensorCountY; y++) //по y
