@@ -1039,7 +1039,7 @@ namespace MiraNeoMapMode
 
         protected void CalculateVolumeGain(ushort[] volumeData)
         {
-            const int MAX = 32767;
+            const int MAX = short.MaxValue;
             var maxV = volumeData.AsParallel().Max();
 
             var power = 0;
