@@ -220,8 +220,8 @@ namespace CommunicationShared
 
         protected void CreateAscanMetrologyDataArray()
         {
-            _ascanMetrologyData = new short[32 * 4096];
-            _ascanMetrologyGain = new short[32];
+            _ascanMetrologyData = new short[DataHelper.MAX_VECTOR_COUNT * DataHelper.SORTED_VECTOR_LENGTH];
+            _ascanMetrologyGain = new short[DataHelper.MAX_VECTOR_COUNT];
         }
 
         protected void CreateSpeedDataArray()
@@ -249,12 +249,12 @@ namespace CommunicationShared
             _matrixDataSize = 0;
         }
 
-        protected void CreateLausSwBasicDataArray() => _lausSwBasicData = new short[28 * 4096];
+        protected void CreateLausSwBasicDataArray() => _lausSwBasicData = new short[28 * DataHelper.SORTED_VECTOR_LENGTH];
 
         protected void CreateLausSwGolayDataArrays()
         {
-            _lausSwGolayADataArray = new short[28 * 4096];
-            _lausSwGolayBDataArray = new short[28 * 4096];
+            _lausSwGolayADataArray = new short[28 * DataHelper.SORTED_VECTOR_LENGTH];
+            _lausSwGolayBDataArray = new short[28 * DataHelper.SORTED_VECTOR_LENGTH];
         }
 
         protected void CreateLausSingleDataArray() => _lausSingleDataArray = new short[32 * DataHelper.MAX_VECTOR_LENGTH];
@@ -342,7 +342,7 @@ namespace CommunicationShared
 
             ParseHeader(header, out var dataType, out var dataIndex, out var vectorLength, out var vectorCount);
             if (vectorLength < 0 || vectorLength > DataHelper.MAX_VECTOR_LENGTH ||
-                vectorCount < 0 || vectorCount > 32 ||
+                vectorCount < 0 || vectorCount > DataHelper.MAX_VECTOR_COUNT ||
                 buffer.Length < vectorCount * vectorLength * 2)
                 return;
             OnSaveRawData(dataType, dataIndex, header, buffer);
