@@ -24,7 +24,7 @@ using LicensingEngine;
 using PubSub;
 using WPFShared;
 using ControlAdornerLayer;
-using BelbeVio;
+using MiraNeoAscanMode;
 using MiraNeoEnergyBoostongProcessing;
 using CommunicationShared;
 using MiraNeoGuiBasic;
@@ -66,7 +66,7 @@ namespace MiraNeoDesktop
     protected DiagnosticsController _diagnosticsController;
     protected BatteryUnderloadWatcher _batteryUnderloadWatcher;
     protected SetupController _setupController;
-    protected BelbeVio.AscanController _ascanCntroller;
+    protected MiraNeoAscanMode.AscanController _ascanCntroller;
     protected BscanController _bscanController;
     protected CrackController _crackController;
     protected MapController _mapController;

@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
-using BelbeVio;
+using MiraNeoAscanMode;
 using MiraNeoDiagnostics;
 using MiraNeoExperimentalMode;
 using MiraNeoInterfaces;

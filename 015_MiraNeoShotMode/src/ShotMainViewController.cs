@@ -1,5 +1,5 @@
 using ColorTables;
-using EvmeRo;
+using MainViewControlLibrary;
 using MiraNeoGuiBasic;
 using MiraNeoParameters;
 using MiraNeoPopupControls;

@@ -3,7 +3,7 @@ using MiraNeoGuiBasic;
 using MiraNeoInterfaces;
 using MiraNeoParameters;
 using MiraNeoPopupControls;
-using RaldaVik;
+using ReportingGUI;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

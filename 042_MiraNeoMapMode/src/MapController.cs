@@ -10,7 +10,7 @@ using MiraNeoSectorProcessing;
 using ControlAdornerLayer;
 using WPFShared;
 using System.Timers;
-using RaldaVik;
+using ReportingGUI;
 
 namespace MiraNeoMapMode
 {

@@ -4,7 +4,7 @@ using System.Threading;
 using System.Windows.Media;
 using ColorTables;
 using DataManagement;
-using EvmeRo;
+using MainViewControlLibrary;
 using MiraNeoParameters;
 using MiraNeoGuiBasic;
 using MiraNeoPopupControls;

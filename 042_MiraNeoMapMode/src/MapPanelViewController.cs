@@ -17,8 +17,8 @@ namespace MiraNeoMapMode
         protected MiraNeoGuiBasic.PanelParametersViewModel _panelConfigViewModel;
         protected MiraNeoGuiBasic.PanelParametersViewModel _panelSettingsViewModel;
         protected MiraNeoGuiBasic.PanelDataViewModel _panelDataViewModel;
-        protected RaldaVik.PanelReportingViewModel _panelReportingViewModel;
-        protected RaldaVik.PanelReportingViewModelFactory _reportingViewModelFactory;
+        protected ReportingGUI.PanelReportingViewModel _panelReportingViewModel;
+        protected ReportingGUI.PanelReportingViewModelFactory _reportingViewModelFactory;
         protected MiraNeoGuiBasic.ContainerViewModel _panelViewModel;
 
         protected MiraNeoGuiBasic.ParameterItemViewModel _dpyDelayItemVM;
@@ -374,7 +374,7 @@ namespace MiraNeoMapMode
 
         private void InitializeReportingPanel()
         {
-            _reportingViewModelFactory = new RaldaVik.PanelReportingViewModelFactory
+            _reportingViewModelFactory = new ReportingGUI.PanelReportingViewModelFactory
             {
                 ReportingController = this.ReportingController,
                 CloseMessageBox = () => _adornerLayerController?.Close(),

@@ -1,5 +1,5 @@
-using SysaRel;
-using SysaRel.Stages;
+using MiraNeoMatrixShaderLibrary;
+using MiraNeoMatrixShaderLibrary.Stages;
 
 namespace MiraNeoProcessing
 {

@@ -1,4 +1,4 @@
-using SysaRel;
+using MiraNeoMatrixShaderLibrary;
 using ShaderCommonLibrary;
 using System;
 using System.Diagnostics;

@@ -1,4 +1,4 @@
-using BelbeVio;
+using MiraNeoAscanMode;
 using DataManagement;
 using LicensingEngine;
 using MiraNeoParameters;

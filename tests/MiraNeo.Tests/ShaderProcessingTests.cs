@@ -8,7 +8,7 @@ using MiraNeoMatrixCpuLibrary;
 using MiraNeoParameters;
 using MiraNeoSectorProcessing;
 using ProcessingInterfaces;
-using SysaRel;
+using MiraNeoMatrixShaderLibrary;
 using Xunit;
 using LinearCpuConstants = MiraNeoLinearCpuLibrary.MiraNeoLinearCpuConstants;
 using LinearCpuHandler = MiraNeoLinearCpuLibrary.LinearCpuProcessingHandler;
