@@ -1,8 +1,8 @@
-// Stand-in for the access point device that AccessPointRPCClient (056) drives over gRPC (service
-// AccessPointRPC.AccessPointRPC of 057). It serves on a loopback address only, keeps the Wi-Fi
-// settings it is given, turns its access point on and off, and while the access point is on it
-// lists the station addresses it was given (by default the DeviceEmulator's probes) as connected.
-// Status and address changes go out on the subscription streams.
+// Stand-in for the access point device that AccessPointRPCClient drives over gRPC (service
+// AccessPointRPC.AccessPointRPC of AccessPoint.RPC). It serves on a loopback address only, keeps
+// the Wi-Fi settings it is given, turns its access point on and off, and while the access point is
+// on it lists the station addresses it was given (by default the DeviceEmulator's probes) as
+// connected. Status and address changes go out on the subscription streams.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -13,7 +13,7 @@ using Client = AccessPointRPCClient.AccessPointRPCClient;
 namespace MiraNeo.Tests
 {
     /// <summary>
-    /// The access point link: AccessPointRPCClient (056) as the program's IDevicesPinger, against the
+    /// The access point link: AccessPointRPCClient as the program's IDevicesPinger, against the
     /// access point stand-in (stubs/AccessPointService) on the loopback address of the
     /// AccessPointRPCServerIp setting in the test project's App.config.
     /// </summary>

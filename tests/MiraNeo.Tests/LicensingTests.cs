@@ -53,7 +53,7 @@ namespace MiraNeo.Tests
         public LicensingTests(LicenceServerFixture fixture)
         {
             _fixture = fixture;
-            // Built as LicensingEngineBootStrapperMiraNeoDesktop (005) builds it: the base
+            // Built as LicensingEngineBootStrapperMiraNeoDesktop builds it: the base
             // bootstrapper with a supported product; only the store is a temporary file.
             _engine = new LicensingEngineBootStrapper
             {
@@ -74,7 +74,7 @@ namespace MiraNeo.Tests
             });
 
         /// <summary>
-        /// The controller as LicenseChecker (005) starts it, with the product of
+        /// The controller as LicenseChecker (MiraNeoDesktop) starts it, with the product of
         /// LicensingEngineBootStrapperMiraNeoDesktop and a licence file name of its own.
         /// </summary>
         private static LicensingGUIController StartController(string licenseFileName)

@@ -20,7 +20,8 @@ using BoundingBox = MathLib.BoundingBox;
 namespace MiraNeo.Tests
 {
     /// <summary>
-    /// Off-screen 3D rendering (002, 014, 038) in hidden GL contexts; runs under xvfb-run.
+    /// Off-screen 3D rendering (ViewOpenTK, VolumeDataSimpleRenderer3D, VolumeViewControlLibrary)
+    /// in hidden GL contexts; runs under xvfb-run.
     /// </summary>
     public class Rendering3DTests
     {

@@ -15,7 +15,7 @@ namespace MiraNeo.Tests
 {
     /// <summary>
     /// The setup mode's device tests against the probe stand-ins on loopback. SetupController
-    /// builds its view models with 031's parameter rows, which need PresentationCore and so do not
+    /// builds its view models with MiraNeoGuiBasic's parameter rows, which need PresentationCore and so do not
     /// load under Mono; the tests start one step below it, at the pair view it hands its events
     /// from, and handle those events as MainController's SetupController_* handlers do.
     /// </summary>

@@ -13,10 +13,10 @@ using Xunit;
 namespace MiraNeo.Tests
 {
     /// <summary>
-    /// The B-scan shot and the crack analysis through 015's controllers, joined as MainController
+    /// The B-scan shot and the crack analysis through MiraNeoShotMode's controllers, joined as MainController
     /// joins them (ControllersCreator, SwitchSectorProcessingToController, the engine's data events).
     /// Under Mono the views' view models cannot be built: ShotMainViewController.CreateViewModels
-    /// stops at 031's SliderController (a System.Windows.Media.Color field, PresentationCore), so
+    /// stops at MiraNeoGuiBasic's SliderController (a System.Windows.Media.Color field, PresentationCore), so
     /// Initialize throws there and the job runs up to the hand-over of the image to the volume view.
     /// </summary>
     public class ShotModeTests : IDisposable
