@@ -243,7 +243,7 @@ namespace MiraNeoAscanMode
             }
             // This is the inverse of ConvertTimeMcsToSample and also truncates, so sample-to-time
             // round trips can lose up to one microsecond.
-            return (int)((float)sample / (float)_config.ADCFrequency_Hz * 1e6f);
+            return (int)((float)sample / _config.ADCFrequency_Hz * 1e6f);
         }
 
         public int ConvertPcToAmplitude(float pc)

@@ -48,7 +48,7 @@ namespace PortClientShared
         /// The ASCII request text is followed by one zero byte as a terminator.
         /// </summary>
         public byte[] RequestBytes =>
-            new List<byte>(Encoding.ASCII.GetBytes(RequestString)) { (byte)0 }.ToArray();
+            new List<byte>(Encoding.ASCII.GetBytes(RequestString)) { 0 }.ToArray();
 
         private const string OK_STRING = "OK";
 
