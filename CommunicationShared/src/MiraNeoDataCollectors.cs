@@ -643,7 +643,7 @@ namespace CommunicationShared
             {
                 // The vector length is set again before every Process call, because the processor
                 // is a settable property and can be replaced between blocks.
-                EBoostingProcessing.SetVectorLength(4096);
+                EBoostingProcessing.SetVectorLength(DataHelper.SORTED_VECTOR_LENGTH);
                 short[] bscanResult2 = EBoostingProcessing.Process(bscanAResult, bscanBResult);
 
                 // Golay B-scan results are raised through LinearDataReadyEvent as a single

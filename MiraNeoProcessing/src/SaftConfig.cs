@@ -106,7 +106,7 @@ namespace MiraNeoProcessing
 
         public SaftConfig()
         {
-            m_SignalLength = 4096;
+            m_SignalLength = MIRANEOConstants.VectorLength;
             // One slice until SetMatrixResolution or SetMatrixSliceCount sets another count.
             m_SliceCount = 1;
 
