@@ -203,9 +203,8 @@ namespace ViewOpenTK
 		/// </summary>
 		public void SetViewAndUp (Vector3 view,Vector3 up)
 		{
-			// Uses the eye's distance from the world origin, not from LookAt, so this only keeps
-			// the distance when LookAt is at the origin.
-			Position.Eye = (view.Normalized * Position.Eye.ToVector().Magnitude).ToPoint();
+			// The eye keeps its distance from LookAt.
+			Position.Eye = Position.LookAt + view.Normalized * Position.LookAtEyeDistance;
 			Position.Up  = up.Normalized * Position.Up.Magnitude;  
 			RiseOnCameraMoved();
 		}
@@ -256,8 +255,8 @@ namespace ViewOpenTK
 			newYAngle = (float)MathConstant.DegreesToRadians(newYAngle); 
 			newZAngle = (float)MathConstant.DegreesToRadians(newZAngle);
 			
-			// Rotations are applied in the order Z (roll), X (pitch), Y (yaw), each using vectors
-			// computed before any of them ran.
+			// Rotations are applied in the order Z (roll), X (pitch), Y (yaw); the yaw turns the
+			// view direction that the pitch left.
 			if (Math.Abs(newZAngle)>0)
 			{
 				Vector3 newCamUp = rightView*(float)Math.Sin(newZAngle) + Position.Up*(float)Math.Cos(newZAngle);
@@ -272,6 +271,7 @@ namespace ViewOpenTK
 				Position.Eye = Position.LookAt + dl*daz;
 				Vector3 d2az = Vector3.Cross(daz,rightView).Normalized;
 				Position.Up=d2az;
+				newCamDir = daz;
 			}
 			if (Math.Abs(newYAngle)>0)
 			{

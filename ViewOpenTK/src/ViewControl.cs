@@ -108,8 +108,8 @@ namespace ViewOpenTK
             // ResetCamera replaces it once the control is loaded.
             CameraEye = new Vector3(26, -140, 1);
             CameraUp = new Vector3(0, 0, 1);
-            BoundingBoxMin = DefaultBoundingBoxMin;
-            BoundingBoxMax = DefaultBoundingBoxMax;
+            BoundingBoxMin = new Vector3(DefaultBoundingBoxMin);
+            BoundingBoxMax = new Vector3(DefaultBoundingBoxMax);
 
             this._sceneController = scene;
             this._sceneController.ParentControl = this;
@@ -242,9 +242,10 @@ namespace ViewOpenTK
         /// <param name="up">new camera tilt</param>
         public void SetCamera(Vector3 view, Vector3 up)
         {
-            // Only the directions change: eye and up keep their current lengths. A zero-length
-            // input vector cannot be normalized and would leave NaN components.
-            CameraEye = view.Normalized * CameraEye.Magnitude;
+            // Only the directions change: the eye keeps its distance from the target and up its
+            // length. A zero-length input vector cannot be normalized and would leave NaN
+            // components.
+            CameraEye = CameraLookAt + view.Normalized * (CameraEye - CameraLookAt).Magnitude;
             CameraUp = up.Normalized * CameraUp.Magnitude;
 
             _isSceneChanged = true;
@@ -289,13 +290,13 @@ namespace ViewOpenTK
             ResetCamera();
         }
         /// <summary>
-        /// The defaults are assigned by reference, so growth from ComputeBoundingBox also changes
-        /// DefaultBoundingBoxMin/Max and a reset does not shrink back to ±50.
+        /// The box gets copies of the defaults, so growth from ComputeBoundingBox leaves
+        /// DefaultBoundingBoxMin/Max as they are and a reset shrinks back to ±50.
         /// </summary>
         public void ResetControl()
         {
-            BoundingBoxMin = DefaultBoundingBoxMin;
-            BoundingBoxMax = DefaultBoundingBoxMax;
+            BoundingBoxMin = new Vector3(DefaultBoundingBoxMin);
+            BoundingBoxMax = new Vector3(DefaultBoundingBoxMax);
 
             ResetCamera();
         }
@@ -377,14 +378,14 @@ namespace ViewOpenTK
                 // perpendicular to the view.
                 Vector3 fi_uh = Vector3.Cross(fi1, uh).Normalized;
                 CameraUp = fi_uh;
+                fi = fi1;
             }
 
             if (Math.Abs(newYAngle) > 0)
             {
                 double r = ((CameraEye - CameraLookAt).Magnitude * fi).Magnitude;
-                // Yaw turns fi toward the right axis around the target. It uses fi from before the
-                // pitch, so a call that has both X and Y angles lets the yaw replace the pitch's
-                // eye position.
+                // Yaw turns fi toward the right axis around the target. fi is the forward axis
+                // after the pitch, so a call that has both X and Y angles keeps the pitch.
                 Vector3 fi2 = fi * (float)Math.Cos(newYAngle) + uh * (float)Math.Sin(newYAngle);
                 CameraEye = CameraLookAt + r * fi2;
             }
@@ -666,13 +667,13 @@ namespace ViewOpenTK
                         model.Render();
                     }
 
-                    EndGL();
-
-                    // Reads the buffer after SwapBuffers. GL rows start at the bottom, so the
-                    // image is flipped vertically afterwards (Rotate180FlipX is equivalent to a
-                    // vertical flip).
+                    // Reads the back buffer before SwapBuffers, while it holds this frame. GL rows
+                    // start at the bottom, so the image is flipped vertically afterwards
+                    // (Rotate180FlipX is equivalent to a vertical flip).
                     GL.ReadPixels(0, 0, this.Width, this.Height,
                         OpenTK.Graphics.OpenGL.PixelFormat.Bgra, PixelType.UnsignedByte, data.Scan0);
+
+                    EndGL();
                     _bmp.UnlockBits(data);
                     _bmp.RotateFlip(RotateFlipType.Rotate180FlipX);
 

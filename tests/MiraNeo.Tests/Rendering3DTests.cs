@@ -49,6 +49,67 @@ namespace MiraNeo.Tests
         }
 
         [Fact]
+        public void ImageQuadBlendsItsStraightAlphaAndMovesAlongItsOwnNormal()
+        {
+            var scene = new Scene();
+            var view = new ViewControlOffscreen(scene);
+            view.SetWindowSize(160, 120);
+            view.ResetCamera(0, 0, 0, 10, 10, 10);
+            var bmp = new Bitmap(2, 2);
+            using (var graphics = Graphics.FromImage(bmp))
+                graphics.Clear(Color.FromArgb(128, 255, 0, 0));
+            var image = new ImageModel(bmp, new[] { new Point3(0, 0, 5), new Point3(10, 0, 5), new Point3(10, 10, 5), new Point3(0, 10, 5) });
+            scene.AddModel(image);
+
+            // Half-transparent red adds half its red to the background, not all of it.
+            using (Bitmap frame = view.Paint())
+                Assert.True(Near(frame, view.Camera.WorldToDisplay(new Point3(5, 5, 5)), c => c.R > 120 && c.R < 230 && c.G < 130));
+
+            // A turn and a turn back leave the normal on the plane's axis (Z), and a new offset
+            // replaces the last one.
+            image.Position = new FramePoint.Frame(0, 0, 0, 0, 90, 0);
+            image.Position = new FramePoint.Frame(0, 0, 0, 0, 0, 0);
+            image.Offset = 1;
+            image.Offset = 2;
+            BoundingBox box = image.BoundingBox;
+            Assert.Equal(10, box.Max.X - box.Min.X, 9);
+            Assert.Equal(2, Math.Abs(box.Min.Z - 5), 9);
+            Assert.Equal(box.Min.Z, box.Max.Z, 9);
+        }
+
+        [Fact]
+        public void CamerasTurnAndAimAboutTheirTargetAndTheWindowedViewResetsToTheDefaultBox()
+        {
+            // A diagonal drag pitches and yaws in one call: up stays perpendicular to the view.
+            var camera = new SceneCamera { SceneBoundingBox = new BoundingBox(new Point3(0, 0, 0), new Point3(10, 20, 40)) };
+            camera.Reset();
+            camera.Rotate(30, 20, 0);
+            Assert.Equal(0, Vector3.Dot(camera.Position.Up, camera.Position.ViewDirection), 6);
+            // After a pan the target is off the origin; a new view keeps the eye's distance to it.
+            camera.SetViewAndUp(new Vector3(0, 0, 1), new Vector3(0, 1, 0));
+            Assert.Equal(0, Point3.Distance(new Point3(5, 10, 140), camera.Position.Eye), 4);
+
+            using (var control = new ViewControl(new Scene()))
+            {
+                control.CameraLookAt = new Vector3(10, 0, 0);
+                control.CameraEye = new Vector3(10, -100, 0);
+                control.SetCamera(new Vector3(1, 0, 0), new Vector3(0, 0, 1));
+                Assert.Equal(0, (control.CameraEye - new Vector3(110, 0, 0)).Magnitude, 6);
+                control.Rotate(30, 20, 0);
+                Assert.Equal(0, Vector3.Dot(control.CameraUp, control.CameraEye - control.CameraLookAt), 6);
+
+                // A large model grows the box; each reset shrinks it back to the default.
+                var model = new TriangleSetModel(new List<Triangle> { new Triangle(new Point3(0, 0, 0), new Point3(200, 0, 0), new Point3(0, 200, 0)) });
+                control.ComputeBoundingBox(model);
+                Assert.Equal(200, control.BoundingBoxMax.X);
+                control.ResetControl();
+                control.ComputeBoundingBox(model);
+                control.ResetControl();
+                Assert.Equal(50, control.BoundingBoxMax.X);
+            }
+        }
+
+        [Fact]
         public void CameraResetFramesTheBoxAndZoomMovesTheEyeByItsDistance()
         {
             var camera = new SceneCamera { SceneBoundingBox = new BoundingBox(new Point3(0, 0, 0), new Point3(10, 20, 40)) };

@@ -79,10 +79,10 @@ namespace ViewOpenTK.Model3D
             {
                 if (value != _Offset)
                 {
-                    // Each change adds the full new offset to the current corners, so shifts add
-                    // up: setting 1 then 2 moves the corners by 3 normals, not 2.
+                    // Each change moves the corners by the difference to the previous offset, so
+                    // setting 1 then 2 leaves them 2 normals from where they started.
+					Vector3 offsetVec = (value - _Offset) * _Normal;
                     _Offset = value;
-					Vector3 offsetVec = _Offset * _Normal;
                     for (int i = 0; i < _Corners.Length; i++)
                     {
                         _Corners[i] += offsetVec;
@@ -109,8 +109,9 @@ namespace ViewOpenTK.Model3D
 				base.Position = value;
 				if (Position != null && _Normal != null)
 				{
-					// Only the normal is rotated; the corners are left as they are.
-					_Normal = Position.GetRotationMatrix () * _Normal;
+					// Only the normal is rotated, from the plane of the corners, so rotations do not
+					// add up; the corners are left as they are.
+					_Normal = Position.GetRotationMatrix () * new Triangle () { Vertices = new List<Point3> () { _Corners [0], _Corners [1], _Corners [2] } }.Normal;
 				}
             }
         }
@@ -246,8 +247,9 @@ namespace ViewOpenTK.Model3D
             GL.Enable(EnableCap.Texture2D);
             GL.Disable(EnableCap.CullFace);
 			GL.Enable(EnableCap.Blend);
-			// The One source factor assumes premultiplied alpha in the image.
-			GL.BlendFunc(BlendingFactorSrc.One, BlendingFactorDest.OneMinusSrcAlpha);
+			// The image is locked with straight (not premultiplied) alpha, so the source is scaled
+			// by its alpha.
+			GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
             GL.BindTexture(TextureTarget.Texture2D, _textureID);
 
             // Pushes the quad slightly back in depth so lines or surfaces drawn at the same place

@@ -239,9 +239,9 @@ namespace ViewOpenTK.Model3D
             GL.Enable(EnableCap.Texture2D);
             GL.Disable(EnableCap.CullFace);
             GL.Enable(EnableCap.Blend);
-            // One / OneMinusSrcAlpha treats the colour as premultiplied by alpha, so the
-            // transparent background adds nothing.
-            GL.BlendFunc(BlendingFactorSrc.One, BlendingFactorDest.OneMinusSrcAlpha);
+            // The bitmap is locked with straight (not premultiplied) alpha, so the colour is
+            // scaled by its alpha and the transparent background adds nothing.
+            GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
             GL.BindTexture(TextureTarget.Texture2D, _textureID);
 
             GL.Enable(EnableCap.PolygonOffsetFill);

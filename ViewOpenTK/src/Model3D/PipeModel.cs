@@ -174,8 +174,8 @@ namespace ViewOpenTK.Model3D
             GL.Enable(EnableCap.Texture2D);
 			GL.Disable(EnableCap.CullFace);
 			GL.Enable(EnableCap.Blend);
-			// Premultiplied-alpha blending: source colour is added unscaled.
-			GL.BlendFunc(BlendingFactorSrc.One, BlendingFactorDest.OneMinusSrcAlpha);
+			// Straight-alpha blending, as the bitmap is locked: source colour is scaled by its alpha.
+			GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
 			GL.BindTexture(TextureTarget.Texture2D, _textureID);
 			GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, (float)TextureEnvMode.Replace);
 
