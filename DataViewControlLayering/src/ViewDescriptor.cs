@@ -89,8 +89,6 @@ namespace DataViewControlLayering
 
 		private Viewport _InitViewport;
 		private Viewport _CurrentViewport;
-		private Point _CurrentViewportTL;
-		private Point _CurrentViewportBR;
 		private System.Windows.Size _BitmapSize;
 		private ViewCoordinateConvertor _Convertor;
 
@@ -108,12 +106,13 @@ namespace DataViewControlLayering
 				// Resetting the initial viewport also resets the current one.
 				_CurrentViewport = _InitViewport = value;
 
-				InitViewportSet?.Invoke();
-
 				// Invoked without a null check, which relies on InitInternalEvents having
 				// subscribed. An override that skips it throws here.
 				_InitViewportChangedInternalEvent();
 				RiseViewportChangedEvents();
+
+				// Raised after the internal handlers, so listeners see updated convertors.
+				InitViewportSet?.Invoke();
 			}
 		}
 
@@ -144,15 +143,14 @@ namespace DataViewControlLayering
 		{
 			get
 			{
-				return _CurrentViewportTL;
+				return _CurrentViewport.TopLeft;
 			}
 			set
 			{
-				// This corner is stored separately and is not written into _CurrentViewport, so
-				// conversions do not see it.
-				if (!_CurrentViewportTL.Equals(value))
+				// The corner is written into _CurrentViewport, so conversions see it.
+				if (!_CurrentViewport.TopLeft.Equals(value))
 				{
-					_CurrentViewportTL = value;
+					_CurrentViewport.TopLeft = value;
 					RiseViewportChangedEvents();
 				}
 			}
@@ -165,13 +163,13 @@ namespace DataViewControlLayering
 		{
 			get
 			{
-				return _CurrentViewportBR;
+				return _CurrentViewport.BottomRight;
 			}
 			set
 			{
-				if (!_CurrentViewportBR.Equals(value))
+				if (!_CurrentViewport.BottomRight.Equals(value))
 				{
-					_CurrentViewportBR = value;
+					_CurrentViewport.BottomRight = value;
 					RiseViewportChangedEvents();
 				}
 			}

@@ -15,7 +15,12 @@ namespace SignalViewControlLibrary
 		public ViewModelBase AscanControlVM
 		{
 			get { return _AscanControlVM; }
-			set { Set(ref _AscanControlVM, value); }
+			set
+			{
+				// WidthAscan follows the view model, so the bound panel width is told too.
+				if (Set(ref _AscanControlVM, value))
+					OnPropertyChanged(nameof(WidthAscan));
+			}
 		}
 
 		/// <summary>

@@ -153,6 +153,45 @@ namespace MiraNeo.Tests
         }
 
         [Fact]
+        public void NewInitialViewportResetsTheZoomAndIsAnnouncedWithUpdatedConvertors()
+        {
+            var view = new ViewDescriptor();
+            view.UpdateBitmapSize(new Size(200, 100));
+            var zoom = new ZoomController();
+            zoom.SetViewDescriptor(view);
+            zoom.IsZoomOn = true;
+            Point centre = default(Point);
+            view.InitViewportSet += () => centre = view.PixelConvertor.ConvertPositionWorld2Pixel(view.InitViewport.CenterPoint);
+
+            view.InitViewport = new Viewport(new Point(0, 0), new Size(50, 25));
+            Assert.Equal(new Point(100, 50), centre);
+            zoom.ZoomIn();
+            Assert.True(zoom.ZoomOutAvailable());
+
+            // The new viewport shows all of itself at factor 1: nothing to zoom out of or pan.
+            view.InitViewport = new Viewport(new Point(0, 0), new Size(100, 50));
+            Assert.Equal(new Point(100, 50), centre);
+            Assert.False(zoom.ZoomOutAvailable() || zoom.PanAvailable());
+
+            // A corner set on its own moves the current viewport.
+            view.CurrentViewportTopLeft = new Point(10, 5);
+            Assert.Equal(new Point(10, 5), view.CurrentViewport.TopLeft);
+            Assert.Equal(new Point(100, 50), view.CurrentViewportBottomRight);
+        }
+
+        [Fact]
+        public void SignalPanelWidthFollowsItsAscanViewModel()
+        {
+            var signals = new VolumeSignalsViewViewModel();
+            var changed = new List<string>();
+            signals.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+
+            signals.AscanControlVM = new ViewModelBase();
+            Assert.Equal(150, signals.WidthAscan);
+            Assert.Contains(nameof(VolumeSignalsViewViewModel.WidthAscan), changed);
+        }
+
+        [Fact]
         public void GridTicksFallOnRoundValuesInsideTheViewport()
         {
             // As SignalGridLayer asks for them: 500 px over world 30..250, a tick every 50 px

@@ -15,11 +15,12 @@ namespace DataViewControlLayering.Zoom
                 _zoomHelper = zoomHelper;
         }
         /// <summary>
-        /// Each new initial viewport resets the helper to the full view and routes its window
-        /// changes to the view descriptor.
+        /// Each new initial viewport resets the helper to the full view at factor 1 and routes its
+        /// window changes to the view descriptor.
         /// </summary>
         protected override void ViewDescriptor_InitViewportSet()
         {
+            _zoomHelper.CurrentZoomFactorX = _zoomHelper.CurrentZoomFactorY = 1;
             _zoomHelper.InitViewport = _ViewDescriptor.InitViewport;
             _zoomHelper.CurrentViewport = _ViewDescriptor.InitViewport;
             _zoomHelper.CurrentViewportChanged += ZoomHelper_CurrentViewportChanged;
