@@ -32,6 +32,9 @@ namespace MiraNeoPopupControls
 
         protected void UpdateListValues()
         {
+            // The old entries stop listening to the parameter before they are dropped.
+            foreach (var item in ListValues)
+                item.Dispose();
             ListValues.Clear();
             // Indices run symmetrically from -PanMaxSteps to +PanMaxSteps, with 0 in the middle.
             for (int panInd = -_parameter.PanMaxSteps; panInd <= _parameter.PanMaxSteps; panInd++)
@@ -49,8 +52,8 @@ namespace MiraNeoPopupControls
         }
 
         /// <summary>
-        /// Rebuilding creates new entries, each subscribing to the parameter again, while the
-        /// cleared entries stay subscribed.
+        /// Rebuilding creates new entries, each subscribing to the parameter; the cleared entries
+        /// are unsubscribed first.
         /// </summary>
         private void Parameter_ParameterChangedEvent()
         {

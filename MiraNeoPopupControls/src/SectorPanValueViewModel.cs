@@ -27,6 +27,11 @@ namespace MiraNeoPopupControls
             OnPropertyChanged("IsSelected");
         }
 
+        public override void Dispose()
+        {
+            _parameter.ParameterChangedEvent -= Parameter_ParameterChangedEvent;
+        }
+
         public string LabelValue
         {
             get

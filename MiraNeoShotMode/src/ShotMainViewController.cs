@@ -986,9 +986,11 @@ namespace MiraNeoShotMode
 
             try
             {
-                // Reads _data inside the lock, so it must already have been set by SetSourceData.
-                // A null _data fails at the Length access.
+                // Reads _data inside the lock. A reset or resize that ran since SetSourceData
+                // set it has dropped it, and nothing is built from the discarded data.
                 var screenData = _data;
+                if (screenData == null)
+                    return null;
                 int channelCount = screenData.Length;
 
                 // The output is ordered depth first, then channel, then sample: element (h, ch, w)

@@ -216,6 +216,23 @@ namespace MiraNeo.Tests
             Assert.False(panel.Visible("_volumeHelpedViewItemVM"));
         }
 
+        [Fact]
+        public void PanSelectionRebuiltOnAChangeLeavesNoOldEntryListening()
+        {
+            var config = CreateConfig(ConfigurationTypeEnum.TYPE_8x4);
+            var pan = new MiraNeoPopupControls.SectorPanSelectionViewModel(config.SectorPan);
+            var old = pan.ListValues[0];
+            int calls = 0;
+            old.PropertyChanged += (sender, e) => calls++;
+
+            // Each selection rebuilds the list; the entry it replaced hears no later change.
+            pan.ListValues[4].IsSelected = true;
+            int heard = calls;
+            pan.ListValues[1].IsSelected = true;
+            Assert.Equal(-1, config.SectorPan.PanIndex);
+            Assert.Equal(heard, calls);
+        }
+
         private class Main : BscanMainViewController
         {
             public Main(ParameterSetExt config) : base(config) { }
