@@ -448,13 +448,13 @@ namespace MiraNeoAscanMode
 
         private void AscanRepresentation_ParameterChangedEvent()
         {
-            // Without a stored frame there is nothing to reprocess, and the axis polarity is left
-            // unchanged until data exists.
+            // The axis polarity follows the representation at once, with or without a stored
+            // frame, so frames that arrive later are drawn on the matching axis.
+            _ascanViewController.IsPositive = _config.AscanRepresentation.Representation != AscanRepresentationEnum.RF;
+
             if (_rawData != null)
             {
                 ProcessData(_rawData);
-
-                _ascanViewController.IsPositive = _config.AscanRepresentation.Representation != AscanRepresentationEnum.RF;
 
                 // Update is called before SignalData is assigned, the same order used at start-up,
                 // so the axis change takes effect before the new trace is drawn.
@@ -462,6 +462,13 @@ namespace MiraNeoAscanMode
                 _ascanViewController.SignalData = _processedData;
 
                 DoAnalysis();
+            }
+            else if (_isAscanViewInitialized)
+            {
+                // Without a frame there is nothing to reprocess; the empty trace is redrawn on the
+                // new axis. Before the view has started, its start applies the polarity itself.
+                _ascanViewController.Update();
+                _ascanViewController.SignalData = _emptyData;
             }
         }
 
@@ -515,6 +522,7 @@ namespace MiraNeoAscanMode
                 // and both views are blanked.
                 _rawData = null;
                 _farmViewController.SignalData = null;
+                Array.Clear(_processedData, 0, _processedData.Length);
                 _ascanViewController.SignalData = _emptyData;
 
                 DoAnalysis();
@@ -664,6 +672,8 @@ namespace MiraNeoAscanMode
                 // present.
                 _config.AnalysisOverflowResult.SetNewValue(null);
 
+                // The trace is cleared, so the analysis below finds no echo of the last frame.
+                Array.Clear(_processedData, 0, _processedData.Length);
                 _ascanViewController.SignalData = _emptyData;
             }
             else
@@ -678,7 +688,7 @@ namespace MiraNeoAscanMode
             }
 
             // Analysis runs even without data, so the gate results are refreshed against
-            // _processedData. That buffer still holds the last trace, or zeros.
+            // _processedData: the new trace, or zeros.
             DoAnalysis();
         }
 
