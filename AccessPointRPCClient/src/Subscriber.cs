@@ -84,12 +84,14 @@ namespace AccessPointRPCClient
                 switch (e.StatusCode)
                 {
                     // Cancellation, whether from Unsubscribe or from the server, is logged but
-                    // does not raise FailureOccured. Other RPC errors do not raise it either.
+                    // does not raise FailureOccured. Other RPC errors, such as a lost server,
+                    // raise it.
                     case StatusCode.Cancelled:
                         RaiseLogMessage("RPC is cancelled", 1);
                         break;
                     default:
                         RaiseLogMessage("RPC caused an exception: " + e.Message, 2);
+                        FailureOccured?.Invoke();
                         break;
                 }
             }

@@ -6,7 +6,9 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using AccessPoint.RPC;
 using AccessPointService;
+using AccessPointRPCClient;
 using CommunicationShared;
+using Grpc.Core;
 using Xunit;
 using Client = AccessPointRPCClient.AccessPointRPCClient;
 
@@ -92,6 +94,18 @@ namespace MiraNeo.Tests
                 Assert.False(await Task.Run(() => client.SetAccessPointSettings(settings)));
                 Assert.Equal(AccessPointStatus.Off, client.GetAccessPointStatus());
                 Assert.Null(client.Scan());
+
+                // A status stream that cannot reach the server reports the failure.
+                var channel = new Channel("127.0.0.1", port, ChannelCredentials.Insecure);
+                var subscriber = new Subscriber<AccessPointStatusResponse>
+                {
+                    GetListenStream = (subscription, token) => new AccessPointRPC.AccessPointRPCClient(channel).SubscribeAccessPointStatus(subscription, cancellationToken: token)
+                };
+                bool failed = false;
+                subscriber.FailureOccured += () => failed = true;
+                await subscriber.Subscribe();
+                Assert.True(failed);
+                await channel.ShutdownAsync();
 
                 server.Start();
                 Assert.Equal(string.Empty, await client.Start());
