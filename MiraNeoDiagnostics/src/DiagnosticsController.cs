@@ -91,18 +91,19 @@ namespace MiraNeoDiagnostics
 
             Trace.TraceInformation("Show diagnostics window");
 
-            _diagWindow = new MiraNeoDiagWindow();
-            _diagWindow.Closing += Window_Closing;
-
-            // The view model is built before Show so the bindings see the controllers.
-            DiagWindowViewModel vm = new DiagWindowViewModel();
-            vm.ConsoleVM = _consoleController?.GetViewModel();
-            vm.AcquisitionTimeVM = acquisitionTimeController?.GetViewModel();
-            vm.PerformanceEstimationVM = performanceEstimationController?.GetViewModel();
-            _diagWindow.DataContext = vm;
-
+            // The window is created and shown on the UI thread.
             InvokeActionInMainThread?.Invoke(() =>
             {
+                _diagWindow = new MiraNeoDiagWindow();
+                _diagWindow.Closing += Window_Closing;
+
+                // The view model is built before Show so the bindings see the controllers.
+                DiagWindowViewModel vm = new DiagWindowViewModel();
+                vm.ConsoleVM = _consoleController?.GetViewModel();
+                vm.AcquisitionTimeVM = acquisitionTimeController?.GetViewModel();
+                vm.PerformanceEstimationVM = performanceEstimationController?.GetViewModel();
+                _diagWindow.DataContext = vm;
+
                 _diagWindow.Show();
             });
         }

@@ -477,15 +477,23 @@ namespace OpenTKBasedRenderer3D
         }
 
         /// <summary>
-        /// Runs in a fixed order each pass: single removals, then adds, then remove-all, then
-        /// recolours, then picking. A model added and cleared in the same pass is therefore gone,
-        /// while a recolour queued after a clear finds no model and does nothing.
+        /// Runs in a fixed order each pass: remove-all, then single removals, then adds, then
+        /// recolours, then picking. Models added in the same pass as a clear therefore stay, while
+        /// a recolour queued after a clear finds no model and does nothing.
         /// </summary>
         protected override List<Message> CheckOtherMessages()
         {
             IMessageQueue messageQueue = this.messageQueue;
             List<Message> processedMessages = new List<Message>();
 
+            // Only the last queued remove-all is taken, since several clears in one pass have the
+            // same effect as one.
+            RemoveAllModelsMessage removeAllModelsMessages;
+            if (messageQueue.GetLastMessageOfType(out removeAllModelsMessages))
+            {
+                _contextOTK3D.RemoveAllObjects();
+                processedMessages.Add(removeAllModelsMessages);
+            }
             List<RemoveModelMessage> removeModelMessages;
             if (messageQueue.GetAllMessageOfType(out removeModelMessages))
             {
@@ -503,14 +511,6 @@ namespace OpenTKBasedRenderer3D
                     _contextOTK3D.AddModel(m.ID, m.Model);
                 }
                 processedMessages.AddRange(addModelMessages);
-            }
-            // Only the last queued remove-all is taken, since several clears in one pass have the
-            // same effect as one.
-            RemoveAllModelsMessage removeAllModelsMessages;
-            if (messageQueue.GetLastMessageOfType(out removeAllModelsMessages))
-            {
-                _contextOTK3D.RemoveAllObjects();
-                processedMessages.Add(removeAllModelsMessages);
             }
             List<ChangeModelColorMessage> changeModelColorMessages;
             if (messageQueue.GetAllMessageOfType(out changeModelColorMessages))

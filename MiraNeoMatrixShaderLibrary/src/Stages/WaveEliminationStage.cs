@@ -252,13 +252,12 @@ namespace MiraNeoMatrixShaderLibrary.Stages
                 return;
             }
 
-            // Скорость звука, м/с
-            float waveSpeed = parameters.WaveSpeed;
+            // Путь звука за один отсчет, м
+            float waveSpeed = (float)parameters.WaveSpeed / parameters.WaveADCFrequency_Hz;
             // Расстояние между соседними сенсорами, м
             float distance = _constants.SENSOR_STEP / 1000.0f;
-            // Delay, in samples, of the wave reaching the neighbour. It is computed from distance
-            // and speed only; no sampling frequency appears in this formula. The result is rounded
-            // to the nearest whole sample.
+            // Delay, in samples, of the wave reaching the neighbour, rounded to the nearest whole
+            // sample.
             int diffTime = (int)Math.Round(distance / waveSpeed);
             // Number of samples left after skipping the neighbour delay. If diffTime exceeds
             // VECTOR_LENGTH, this becomes negative.
